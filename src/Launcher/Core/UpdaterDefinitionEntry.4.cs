@@ -1,0 +1,236 @@
+using System;
+
+namespace Launcher.Core
+{
+    public partial class UpdaterDefinitionEntry: WVWWWWWVWVVWWWVWVVVWVWWWVVVVWWVWVVVWVVWWWWWWVVV
+    {
+        /// <summary>
+        /// Fills this entry from a node, one field at a time, in a fixed order. Each reader method
+        /// has its own set of keys, so a node must be read by the method matching the writer that
+        /// produced it.
+        /// </summary>
+        public void WVWWWVWVVVVWVWVWVWVWVVVVVWVWWVVWWVVWWVWVVVVVWWV( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
+        {
+            // Each field is read only when its key is present. A missing key leaves the current
+            // value untouched, so a partial node updates only the fields it carries.
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "application/x-www-form-urlencoded" ) )
+            {
+                // Operation goes through its integer value, so a number that matches no
+                // PatchOperation member is still stored as a value that no named member covers.
+                Operation = (PatchOperation)node["Update context completed initialization."].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "\\\\" ) )
+            {
+                RelativePath = node["Unable to start the Launcher at "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "No current version found. A full repair may be required." ) )
+            {
+                // Attributes is read as a plain number and cast, so combined flags survive. For
+                // example, 33 reads back as ReadOnly | Archive (1 + 32).
+                Attributes = (System.IO.FileAttributes)node["The following files are not valid after validation: "].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "true" ) )
+            {
+                // DateTime.Parse uses the current culture and throws FormatException on text it
+                // cannot read. In that case, fields later in this method stay unread for this
+                // call.
+                LastWriting = DateTime.Parse( node[" - Type: "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW );
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs" ) )
+            {
+                Size = node["\" "].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Update" ) )
+            {
+                Hash = node["Launcher"].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+            }
+        }
+        /// <summary>
+        /// Same per-key rules as the other readers. A missing key keeps the field's prior value,
+        /// and an unparseable date throws before the later fields are read.
+        /// </summary>
+        public void WWVVWVWWVWWWWWVVWVVWWVVVWVWVVWWVWVVWWWWVWVVVVVW( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
+        {
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "UpdateRestartNeeded" ) )
+            {
+                Operation = (PatchOperation)node["Cannot apply the SAFE MODE update. A file ["].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs" ) )
+            {
+                RelativePath = node["] process FAILED! <=== - "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "] process INCOMPLETE: restart is needed! <===" ) )
+            {
+                Attributes = (System.IO.FileAttributes)node["TryCheckForSafeModeLockFile"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "DeleteOldFile" ) )
+            {
+                LastWriting = DateTime.Parse( node[" - Family: "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW );
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( ".app" ) )
+            {
+                Size = node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Retrieved current version: {0}" ) )
+            {
+                Hash = node["\nRemote URL => "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+            }
+        }
+        /// <summary>
+        /// Serializes the node from its builder method into text. The integer arguments and the
+        /// enum member passed to the writer choose the output layout, so the text must be parsed
+        /// back with a matching reader.
+        /// </summary>
+        public System.String VVWWVVVVVWWVVVWWVVVWWWWWVVWVVWWWWVWWWWWVVWVWVVW()
+        {
+            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VWWVWWWWWVWVVWVWWVVVVWVVWWWWWVWWWVVWWWVVVWVWWWW();
+            // Each call uses a new builder, so nothing carries over between calls.
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            node.VVWVVWWWVWWVVWVVWVWWVVVWWVVWVVVWWWVVVVWVWVWVWWW(builder, 4, 8, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.VVVWVWVWWWWWWWWWWVVWVWVVWVWWWWWWWWWWWVWWWWVVWVW);
+            return builder.ToString();
+        }
+        public System.String VVVVVWWVVWVWWWVWVWVVWWWVWWWWVWWWVVWWVVWVWWVVVVV()
+        {
+            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VVWWVWVVWWWWWVWWVVVWWWWVWVVWVVVWWVWWVWVVWVVVWWW();
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            node.VVWVVWWWVWWVVWVVWVWWVVVWWVVWVVVWWWVVVVWVWVWVWWW(builder, 2, 2, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.VVVWVWVWWWWWWWWWWVVWVWVVWVWWWWWWWWWWWVWWWWVVWVW);
+            return builder.ToString();
+        }
+        /// <summary>
+        /// Reader whose keys pair with one of the node builders. A missing key leaves that field
+        /// unchanged.
+        /// </summary>
+        public void WWVVVWVWVVVWVWVVVVWWWWVWVWWVWWWVWWWWWVVWWVWVWVV( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
+        {
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Applying update " ) )
+            {
+                Operation = (PatchOperation)node["100%"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "[{0}] {1}" ) )
+            {
+                RelativePath = node["Failed to download [{0}] files after [{1}] retries"].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "The response from {0} has an unexpected size. Expected: {1} - Actual: {2}" ) )
+            {
+                Attributes = (System.IO.FileAttributes)node["\\r"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( " - Vendor: " ) )
+            {
+                LastWriting = DateTime.Parse( node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW );
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "BravoZo" ) )
+            {
+                Size = node["Operation"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "100%" ) )
+            {
+                Hash = node["To"].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+            }
+        }
+        /// <summary>
+        /// This is the only serializer that passes a different enum member to the writer. Its
+        /// output may therefore differ in form from the other text methods, and not only in
+        /// spacing.
+        /// </summary>
+        public System.String WWVVVVWVWVWWVVWVWVWWWWVVVWWWVWWWWVWWWVVVWWWWWVW()
+        {
+            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = WWVWWWVWVWWWVWWVWVWVWWWWWVVWVWVWVWVWVWVWVVWWVVW();
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            node.VVWVVWWWVWWVVWVVWVWWVVVWWVVWVVVWWWVVVVWVWVWVWWW(builder, 3, 0, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.VVVVVVWWVVVWWWVVWVVWWWVWVVVVWWVVWWVWVWWWVVVVWVW);
+            return builder.ToString();
+        }
+        /// <summary>
+        /// Reader for another key set. Size and Hash are read after LastWriting, so a bad date
+        /// leaves them at their old values.
+        /// </summary>
+        public void VVWWWVWWVVVWVVWVVVVVVVVWVVVVWVWVWVWWWWWWVWVWVVV( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
+        {
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "StartCheckingForLauncherUpdates" ) )
+            {
+                Operation = (PatchOperation)node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Tried to download [{0}] for [{1}] times, but failed. Reason: {2} - {3}" ) )
+            {
+                RelativePath = node[" - "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Initialize" ) )
+            {
+                Attributes = (System.IO.FileAttributes)node["Safe mode: a launcher file cannot be moved ["].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs" ) )
+            {
+                LastWriting = DateTime.Parse( node["===> ["].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW );
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "ProcessJob" ) )
+            {
+                Size = node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+            }
+            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Hash" ) )
+            {
+                Hash = node[", "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+            }
+        }
+        public System.String WWVVVVVVWWWWVWVWWVVWVVVWVVVVVWVWWVVWVVWWWWWVWWV()
+        {
+            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW();
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            node.VVWVVWWWVWWVVWVVWVWWVVVWWVVWVVVWWWVVVVWVWVWVWWW(builder, 4, 5, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.VVVWVWVWWWWWWWWWWVVWVWVVWVWWWWWWWWWWWVWWWWVVWVW);
+            return builder.ToString();
+        }
+        /// <summary>
+        /// Builds a fresh node on each call, so changing the node it returns does not change this
+        /// entry.
+        /// </summary>
+        public WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW()
+        {
+            VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW json = new VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW();
+            // Enums are written through their int value and then widened to double, because the
+            // node holds numbers as doubles. Any PatchOperation or FileAttributes value fits
+            // exactly.
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "Adler32", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
+            // LastWriting is written as text with a custom format string, while every reader uses
+            // DateTime.Parse. Reading only works back if Parse accepts the text that this format
+            // produces under the current culture.
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "\nGetTempPath() => ", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("Focus")) );
+            // Size is stored as a double. Sizes above 2^53 bytes (9,007,199,254,740,992) may not
+            // come back exactly.
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "macOS Updater: Decompressed folder does not contain .app bundle '", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "Entries", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
+            return json;
+        }
+        /// <summary>
+        /// Writes the same six fields as the other builders but under its own keys and date format.
+        /// Its output is only meant for the reader that uses these keys.
+        /// </summary>
+        public WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW VWWVWVVVWWVWVWVVWVVWWWWWWVWVVWWWVVVVVWVVVWWWVVV()
+        {
+            VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW json = new VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW();
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "IconFile=", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "INF", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "POST", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("\"")) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( " generated an exception.", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "/", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
+            return json;
+        }
+        /// <summary>
+        /// Third key and date-format set. Size goes through double here too, with the same 2^53
+        /// limit.
+        /// </summary>
+        public WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW WVWVWVWVVWWVVWVWVVVVVWWWWVVVVVVVWVWVWWWWVVVVVVW()
+        {
+            VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW json = new VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW();
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "{0}.{1}.{2}", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
+            // The date format string decides the stored text. Changing it breaks reading of
+            // entries written before the change.
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "[LauncherErrorReporter DRY RUN] Would POST to https://api.sylaza.example/emailerror\nsender=", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("Current version file cannot be read. Error: ")) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "\nRemote URL => ", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
+            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "127.0.0.1", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
+            return json;
+        }
+    }
+}
