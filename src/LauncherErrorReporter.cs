@@ -63,7 +63,7 @@ public static class LauncherErrorReporter
                 return true;
             }
 
-            var webRequest = (HttpWebRequest)WebRequest.Create(LauncherLogErrorWebhookUrl);
+            var webRequest = (HttpWebRequest)WebRequest.Create(Environment.GetEnvironmentVariable("LAUNCHER_ERROR_WEBHOOK_URL") ?? LauncherLogErrorWebhookUrl);
             webRequest.Method = "POST";
             webRequest.Timeout = timeoutMilliseconds;
             webRequest.ReadWriteTimeout = timeoutMilliseconds;
