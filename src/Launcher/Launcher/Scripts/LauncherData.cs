@@ -25,6 +25,8 @@ namespace Launcher.Launcher.Scripts
         public Dialog dialog;
         public TextMeshProUGUI downloadedSizeText;
         public TextMeshProUGUI versionText;
+        public bool DebugMode;
+        public bool LaunchAnywayOnError;
 
         public const string PatchWorkspace = "PATCHWorkspace";
 
@@ -192,6 +194,14 @@ namespace Launcher.Launcher.Scripts
             // Invoke keeps the text write on the dispatcher, so this may be called from worker
             // threads.
             dispatcher.Invoke(() => patchNotesText.text = message);
+        }
+
+        /// <summary>
+        /// Stops the elapsed-time and speed display once the downloader has finished.
+        /// </summary>
+        public void DownloadComplete(object sender, EventArgs e)
+        {
+            updateTimer?.Dispose();
         }
 
         public void OnPatchError(object sender, EventArgs e)

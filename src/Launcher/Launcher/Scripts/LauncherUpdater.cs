@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Launcher.Core;
 using Launcher.Core.Client;
+using Launcher.Core.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -11,9 +12,9 @@ namespace Launcher.Launcher.Scripts
     public sealed class LauncherUpdater : LauncherBase
     {
         public int SceneToLoad;
-        private LauncherUpdateStep _launcherUpdateStep;
+        private PatcherUpdater _launcherUpdateStep;
 
-        protected override string ModuleWithErrorName => "Launcher updating";
+        protected override string UpdateProcessName => "Launcher updating";
 
         protected override void Initialize(UpdatingContext context)
         {
@@ -25,17 +26,17 @@ namespace Launcher.Launcher.Scripts
                 originalSettings.PatcherUpdaterSafeMode = settingsOverride.PatcherUpdaterSafeMode;
             });
 
-            context.Downloader = new FileDownloader(context);
+            context.Downloader = new ChunkedDownloader(context);
             context.Downloader.DownloadComplete += Data.DownloadComplete;
 
             ProgressTracker = new ProgressTracker();
 
-            _launcherUpdateStep = new LauncherUpdateStep(context);
+            _launcherUpdateStep = new PatcherUpdater(context);
             context.RegisterUpdateStep(_launcherUpdateStep);
 
-            context.ChangeTracker.ContextDirty += (sender, updater) =>
+            context.Runner.PerformedStep += (sender, updater) =>
             {
-                if (context.TryGetDirtyFiles(out List<string> files, out List<object> relatedInfos))
+                if (context.IsDirty(out List<string> files, out List<object> relatedInfos))
                 {
                     string what = "";
                     foreach (string f in files)
@@ -47,7 +48,7 @@ namespace Launcher.Launcher.Scripts
                     // "a.dll, b.dll". This needs at least one file, because an empty list gives a
                     // length of 0.
                     what = what.Substring(0, what.Length - 2);
-                    context.Logger.LogWarning("Context is set to dirty: updater restart required. The files " + what + " have been replaced.");
+                    context.Logger.Warning("Context is set to dirty: updater restart required. The files " + what + " have been replaced.");
 
                     // Only the first related info is checked. A safe-mode definition restarts into
                     // its own executable instead of the launcher.
@@ -68,12 +69,12 @@ namespace Launcher.Launcher.Scripts
             string rootPath = string.Empty;
             // Goes two levels above the data folder, so "<root>/Game/Game_Data" gives "<root>".
             rootPath = Directory.GetParent(Directory.GetParent(Application.dataPath).FullName).FullName;
-            settings.RootPath = PathHelper.SanitizePath(rootPath);
+            settings.RootPath = FilesManager.SanitizePath(rootPath);
         }
 
         protected override void UpdateCompleted()
         {
-            Data.Dispatcher.Invoke(SetProgressCompleted);
+            Data.dispatcher.Invoke(SetProgressCompleted);
 
             Repairer repairer = new Repairer(Context);
             Updater updater = new Updater(Context);
@@ -87,49 +88,49 @@ namespace Launcher.Launcher.Scripts
                 return;
             }
 
-            Data.Log(Context.Localization.UpdateProcessCompleted);
-            Context.Logger.LogInfo($"===> [{ModuleWithErrorName}] process COMPLETED! <===");
+            Data.ShowLogMessage(Context.Localization.UpdateProcessCompleted);
+            Context.Logger.Info($"===> [{UpdateProcessName}] process COMPLETED! <===");
 
             StartGameScene();
         }
 
         protected override void UpdateRestartNeeded(string executableName = "", string details = "")
         {
-            Data.Log(Context.Localization.UpdateRestartNeeded);
-            Context.Logger.LogInfo($"===> [{ModuleWithErrorName}] process INCOMPLETE: restart is needed! <===");
+            Data.ShowLogMessage(Context.Localization.UpdateRestartNeeded);
+            Context.Logger.Info($"===> [{UpdateProcessName}] process INCOMPLETE: restart is needed! <===");
 
             // This is always the launcher executable, even when a safe-mode executable is the one
             // being started.
-            EnsureExecutePrivileges(PathUtility.Combine(Context.Settings.RootPath, Data.LauncherExecutableName));
+            EnsureExecutePrivileges(PathsManager.Combine(Context.Settings.RootPath, Data.executableName));
 
             string executablePath;
             if (!string.IsNullOrWhiteSpace(executableName))
             {
-                executablePath = PathUtility.Combine(Context.Settings.RootPath, executableName);
+                executablePath = PathsManager.Combine(Context.Settings.RootPath, executableName);
             }
             else
             {
-                executablePath = PathUtility.Combine(Context.Settings.RootPath, Data.LauncherExecutableName);
+                executablePath = PathsManager.Combine(Context.Settings.RootPath, Data.executableName);
             }
 
             try
             {
-                ApplicationStarter.StartApplication(executablePath, "");
+                LauncherRestart.HardRestart(executablePath, "");
                 // Quits only after the new process started. If the start throws, control goes to
                 // UpdateFailed, which may still load the game.
-                Data.Dispatcher.Invoke(Application.Quit);
+                Data.dispatcher.Invoke(Application.Quit);
             }
             catch (Exception ex)
             {
-                Context.Logger.LogError(null, "Unable to start the Launcher at " + executablePath + ".");
+                Context.Logger.Error(null, "Unable to start the Launcher at " + executablePath + ".");
                 UpdateFailed(ex);
             }
         }
 
         protected override void UpdateFailed(Exception e)
         {
-            Data.Log(Context.Localization.UpdateProcessFailed);
-            Context.Logger.LogError(e, $"===> [{ModuleWithErrorName}] process FAILED! <=== - {e.Message} - {e.StackTrace}");
+            Data.ShowLogMessage(Context.Localization.UpdateProcessFailed);
+            Context.Logger.Error(e, $"===> [{UpdateProcessName}] process FAILED! <=== - {e.Message} - {e.StackTrace}");
 
             if (Data.LaunchAnywayOnError)
             {
@@ -144,17 +145,17 @@ namespace Launcher.Launcher.Scripts
             // A zero speed clears the label instead of showing a zero rate.
             if (Context.Downloader.Metrics.DownloadSpeed > 0L)
             {
-                Data.DownloadSpeed.text = Context.Downloader.Metrics.FormattedDownloadSpeed;
+                Data.downloadSpeedText.text = Context.Downloader.Metrics.FormattedDownloadSpeed;
 
                 return;
             }
 
-            Data.DownloadSpeed.text = string.Empty;
+            Data.downloadSpeedText.text = string.Empty;
         }
 
         protected override void EnableDownloadSpeedDisplay()
         {
-            Data.ScheduleRepeating(UpdateDownloadSpeed);
+            Data.StartDownloadSpeedTimer(UpdateDownloadSpeed);
         }
 
         protected override void ProceedToGame()
@@ -170,13 +171,13 @@ namespace Launcher.Launcher.Scripts
 
         private void SetProgressCompleted()
         {
-            Data.ProgressBar.Progress = 1f;
-            Data.ProgressPercentage.text = "100%";
+            Data.progressBar.progress = 1f;
+            Data.progressText.text = "100%";
         }
 
         private void StartGameScene()
         {
-            Data.Dispatcher.Invoke(LoadGameScene);
+            Data.dispatcher.Invoke(LoadGameScene);
         }
 
         private void LoadGameScene()

@@ -1,0 +1,68 @@
+using System.IO;
+
+namespace Launcher.Core
+{
+    /// <summary>
+    /// The settings of one updater run, from the scene's LauncherData and the override file. Each
+    /// path the updaters use comes from one method here.
+    /// </summary>
+    public class LauncherSettings
+    {
+        public string RemoteUrl { get; set; }
+
+        public string LauncherName { get; set; }
+
+        public string UpdaterName { get; set; }
+
+        public bool SafeMode { get; set; }
+
+        public bool AutoStart { get; set; }
+
+        public string RootPath { get; set; }
+
+        public bool DebugMode { get; set; }
+
+        public bool PatcherUpdaterSafeMode { get; set; }
+
+        /// <summary>
+        /// The folder the launcher runs from: the root, where its executable and files are.
+        /// </summary>
+        public string GetLauncherPath()
+        {
+            return RootPath;
+        }
+
+        public string GetLogsDirectoryPath()
+        {
+            return Path.Combine(RootPath, "Logs");
+        }
+
+        public string GetLogFilePath()
+        {
+            return Path.Combine(GetLogsDirectoryPath(), "launcher.log");
+        }
+
+        public string GetSettingsOverridePath()
+        {
+            return Path.Combine(RootPath, "settings_override.json");
+        }
+
+        /// <summary>
+        /// The remote folder of the launcher's files, with the updater definition beside them.
+        /// </summary>
+        public string GetRemoteUpdaterUrl()
+        {
+            return RemoteUrl.TrimEnd('/') + "/updater/";
+        }
+
+        public string GetRemoteUpdaterDefinitionUrl()
+        {
+            return GetRemoteUpdaterUrl() + "updater.json";
+        }
+
+        public string GetRemoteUpdaterFileUrl(string relativePath)
+        {
+            return GetRemoteUpdaterUrl() + relativePath.Replace('\\', '/');
+        }
+    }
+}
