@@ -10,8 +10,8 @@ internal sealed class SignatureBuilder {
 
     public SignatureBuilder() {
         ChunkSize = DefaultChunkSize;
-        HashAlgorithm = SupportedAlgorithms.Hashing.Default();
-        RollingChecksumAlgorithm = SupportedAlgorithms.Checksum.Default();
+        HashAlgorithm = AlgorithmRegistry.StrongHashes.Default();
+        RollingChecksumAlgorithm = AlgorithmRegistry.RollingChecksums.Default();
         ProgressReporter = new NullProgressReporter();
     }
 
@@ -60,7 +60,7 @@ internal sealed class SignatureBuilder {
             // Length fits a short because read never exceeds ChunkSize, which the setter caps at
             // 31744. Normally only the last chunk is shorter than ChunkSize.
             signatureWriter.WriteChunk(new ChunkSignature {
-                StartOffset = start,
+                Offset = start,
                 Length = (short)read,
                 Hash = hashAlgorithm.ComputeHash(block, 0, read),
                 RollingChecksum = checksumAlgorithm.Calculate(block, 0, read)

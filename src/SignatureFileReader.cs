@@ -5,31 +5,31 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 	/// Progress is reported as the current stream position against the total stream length, so each
 	/// report reflects how far through the file reading has got.
 	/// </summary>
-	private readonly        ProgressReporter _progress;
+	private readonly        IProgressReporter _progress;
 
 	private readonly BinaryReader _reader;
 
 	private void ReportUpdatingContext() {
-		_progress.Report(
+		_progress.ReportProgress(
 			"D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs",
 			_reader.BaseStream.Position,
 			_reader.BaseStream.Length);
 	}
 
 	private void ReportPatcherUpdater() {
-		_progress.Report(
+		_progress.ReportProgress(
 			"D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs",
 			_reader.BaseStream.Position,
 			_reader.BaseStream.Length);
 	}
 
 	private void ReportSize() {
-		_progress.Report("Size", _reader.BaseStream.Position,
+		_progress.ReportProgress("Size", _reader.BaseStream.Position,
 			_reader.BaseStream.Length);
 	}
 
 	private void ReportUpdatingFile() {
-		_progress.Report("Updating file: {0}", _reader.BaseStream.Position,
+		_progress.ReportProgress("Updating file: {0}", _reader.BaseStream.Position,
 			_reader.BaseStream.Length);
 	}
 
@@ -42,7 +42,7 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 		// ReadBytes returns fewer bytes when the stream ends early, so a truncated file fails the
 		// magic comparison here instead of throwing end-of-stream.
 		var magic = _reader.ReadBytes(SignatureFormat.Magic.Length);
-		if (!ByteArrays.BytesMatch(SignatureFormat.Magic,
+		if (!ByteArrays.BytesEqual(SignatureFormat.Magic,
 			magic)) {
 			throw new SignatureFormatException(".Trash");
 		}
@@ -60,7 +60,7 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 			throw new SignatureFormatException("/s");
 		}
 
-		ReportHeaderRead();
+		ReportReadingSignature();
 		// The hash algorithm has to be created before any record is read, because its HashLength
 		// sets how many hash bytes each record holds.
 		StrongHashAlgorithm hashAlgorithm = AlgorithmRegistry.StrongHashes.Create(hashName);
@@ -70,10 +70,10 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 		long offset = 1;
 		var streamLength = _reader.BaseStream.Length;
 		// Everything after the header must divide evenly into records. For example, with
-		// hashLength 32, recordSize is 36, so 720 remaining bytes pass as 20 records and 721
+		// hashLength 32, recordSize is 38, so 760 remaining bytes pass as 20 records and 761
 		// throw.
 		var    remaining = streamLength - _reader.BaseStream.Position;
-		var    recordSize = 4 + hashLength;
+		var    recordSize = 6 + hashLength;
 		if (remaining % recordSize != 0) {
 			throw new SignatureFormatException("Size");
 		}
@@ -93,25 +93,25 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 			// Each block's offset is the starting value plus the lengths of all blocks before it,
 			// so records must stay in file order.
 			offset += length;
-			ReportChunkRead();
+			ReportReadingSignature();
 		}
 		return signature;
 	}
 
 	private void ReportChunkedDownloader() {
-		_progress.Report(
+		_progress.ReportProgress(
 			"D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.IDownloader.cs",
 			_reader.BaseStream.Position,
 			_reader.BaseStream.Length);
 	}
 
 	private void ReportReadingSignature() {
-		_progress.Report("Reading signature", _reader.BaseStream.Position,
+		_progress.ReportProgress("Reading signature", _reader.BaseStream.Position,
 			_reader.BaseStream.Length);
 	}
 
 	private void ReportLauncher() {
-		_progress.Report(
+		_progress.ReportProgress(
 			"D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs",
 			_reader.BaseStream.Position,
 			_reader.BaseStream.Length);
@@ -123,7 +123,7 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 	public Signature ReadSignatureV2() {
 		ReportPatcherUpdater();
 		var magic = _reader.ReadBytes(SignatureFormat.Magic.Length);
-		if (!ByteArrays.SequenceMatches(SignatureFormat.Magic,
+		if (!ByteArrays.BytesEqual(SignatureFormat.Magic,
 			magic)) {
 			throw new SignatureFormatException("\n\nError Message\n");
 		}
@@ -134,11 +134,11 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 		string hashName = _reader.ReadString();
 		string checksumName = _reader.ReadString();
 		var           marker = _reader.ReadBytes(SignatureFormat.Marker.Length);
-		if (!ByteArrays.SequenceEquals(SignatureFormat.Marker, marker)) {
+		if (!ByteArrays.BytesEqual(SignatureFormat.Marker, marker)) {
 			throw new SignatureFormatException("_");
 		}
 
-		ReportHeaderReadV2();
+		ReportReadingSignature();
 		StrongHashAlgorithm hashAlgorithm = AlgorithmRegistry.StrongHashes.Create(hashName);
 		Signature signature = new Signature(hashAlgorithm,
 			AlgorithmRegistry.RollingChecksums.Create(checksumName));
@@ -146,7 +146,7 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 		long offset = 0;
 		var streamLength = _reader.BaseStream.Length;
 		var    remaining = streamLength - _reader.BaseStream.Position;
-		var    recordSize = 3 + hashLength;
+		var    recordSize = 6 + hashLength;
 		if (remaining % recordSize != 0) {
 			throw new SignatureFormatException("0");
 		}
@@ -155,29 +155,29 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 			var length = _reader.ReadInt16();
 			var    checksum = _reader.ReadUInt32();
 			var    hash = _reader.ReadBytes(hashLength);
-			signature.GetBlocks().Add(new ChunkSignature() {
+			signature.GetChunks().Add(new ChunkSignature() {
 				Offset = offset
 			, Length = length
 			, RollingChecksum = checksum
 			, Hash = hash
 			});
 			offset += length;
-			ReportBlockRead();
+			ReportReadingSignature();
 		}
 		return signature;
 	}
 
 	private void ReportSwitch() {
-		_progress.Report(
+		_progress.ReportProgress(
 			"/s",
 			_reader.BaseStream.Position,
 			_reader.BaseStream.Length);
 	}
 
 	public Signature ReadSignatureV3() {
-		ReportStart();
+		ReportReadingSignature();
 		var magic = _reader.ReadBytes(SignatureFormat.Magic.Length);
-		if (!ByteArrays.AreSame(SignatureFormat.Magic,
+		if (!ByteArrays.BytesEqual(SignatureFormat.Magic,
 			magic)) {
 			throw new SignatureFormatException("");
 		}
@@ -189,11 +189,11 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 		string hashName = _reader.ReadString();
 		string checksumName = _reader.ReadString();
 		var           marker = _reader.ReadBytes(SignatureFormat.Marker.Length);
-		if (!ByteArrays.AreEqual(SignatureFormat.Marker, marker)) {
+		if (!ByteArrays.BytesEqual(SignatureFormat.Marker, marker)) {
 			throw new SignatureFormatException("Preparing launcher replacement script...");
 		}
 
-		ReportBlockRead();
+		ReportReadingSignature();
 		StrongHashAlgorithm hashAlgorithm = AlgorithmRegistry.StrongHashes.Create(hashName);
 		Signature signature = new Signature(hashAlgorithm,
 			AlgorithmRegistry.RollingChecksums.Create(checksumName));
@@ -203,7 +203,7 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 		var    remaining = streamLength - _reader.BaseStream.Position;
 		// The remaining byte count is checked against this record size before the loop, so a
 		// mismatch throws before any block is added.
-		var    recordSize = 1 + hashLength;
+		var    recordSize = 6 + hashLength;
 		if (remaining % recordSize != 0) {
 			throw new SignatureFormatException("macOS Updater: Failed to decompress .app bundle zip '");
 		}
@@ -212,20 +212,20 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 			short length = _reader.ReadInt16();
 			var    checksum = _reader.ReadUInt32();
 			var    hash = _reader.ReadBytes(hashLength);
-			signature.GetEntries().Add(new ChunkSignature() {
+			signature.GetChunks().Add(new ChunkSignature() {
 				Offset = offset
 			, Length = length
 			, RollingChecksum = checksum
 			, Hash = hash
 			});
 			offset += length;
-			ReportEntryRead();
+			ReportReadingSignature();
 		}
 		return signature;
 	}
 
 	private void ReportDownloadEx() {
-		_progress.Report("DownloadEx", _reader.BaseStream.Position,
+		_progress.ReportProgress("DownloadEx", _reader.BaseStream.Position,
 			_reader.BaseStream.Length);
 	}
 }

@@ -1,4 +1,4 @@
-internal sealed class UpdatingContextStrings : UpdatingContextStringsBase
+internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBase
 {
     /// <summary>
     /// The sums start at 0, so an empty range returns 0 and a run of zero bytes also returns 0.

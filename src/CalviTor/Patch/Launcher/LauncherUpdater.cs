@@ -143,7 +143,7 @@ namespace CalviTor.Patch.Launcher
                 Console.WriteLine("Cannot apply the SAFE MODE update. A file [", _displayMessage, e);
             }
         }
-    	public void ReportPercentage(String displayMessage, long progress, long total) {
+    	public void ReportProgress(String displayMessage, long progress, long total) {
             // Adding 0.5 before the truncating cast rounds to the nearest whole percent for
             // non-negative ratios. For example, 45 of 100 gives 45.5, which truncates to 45 and
             // prints nothing. 50 of 100 gives 50.5, which truncates to 50 and prints "Name: 50%".

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of UpdatingContextStrings; it adds nothing yet.
+/// </summary>
+internal abstract class UpdatingContextStringsBase
+{
+}
