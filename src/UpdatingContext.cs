@@ -11,13 +11,13 @@ public class UpdatingContext : UpdatingContextBase
     /// <summary>
     /// Plain backing field with no validation, so null is stored as given.
     /// </summary>
-    public IWebProxy Proxy
+    public override IWebProxy Proxy
     {
         get => _proxy;
         set => _proxy = value;
     }
 
-    public NetworkCredential Credentials
+    public override NetworkCredential Credentials
     {
         get => _credentials;
         set => _credentials = value;

@@ -403,4 +403,14 @@ internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBas
         low = (ushort)(low - subtract + add);
         return (uint)(ushort)(high - factor * subtract + low - 1) << 22 | low;
     }
+
+    public string UpdateProcessCompleted => "Update completed.";
+
+    public string UpdateRestartNeeded => "Update installed: the launcher restarts to apply it.";
+
+    public string UpdateProcessFailed => "Update failed.";
+
+    public string RemoteServiceUnavailable => "The update service is not available. Please try again later.";
+
+    public string NotEnoughPrivileges => "The launcher cannot write into its folder. Please check its permissions.";
 }

@@ -1,0 +1,34 @@
+using System;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace LauncherHost
+{
+    /// <summary>
+    /// Starts the launcher scene: LauncherHost ROOT REMOTE_URL [--launch-anyway] [--timeout SECONDS].
+    /// ROOT is the launcher's root folder, REMOTE_URL the update server (127.0.0.1).
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("usage: LauncherHost ROOT REMOTE_URL [--launch-anyway] [--timeout SECONDS]");
+                return 2;
+            }
+            // Error reports go to the update server's host unless another address is given.
+            if (Environment.GetEnvironmentVariable("LAUNCHER_ERROR_WEBHOOK_URL") == null)
+            {
+                Environment.SetEnvironmentVariable("LAUNCHER_ERROR_WEBHOOK_URL", args[1].TrimEnd('/') + "/error-report");
+            }
+            int timeoutIndex = Array.IndexOf(args, "--timeout");
+            double timeout = timeoutIndex > 0 ? double.Parse(args[timeoutIndex + 1]) : 60;
+
+            var scene = LauncherScene.Build(args[0], args[1], args.Contains("--launch-anyway"), 1);
+            bool ended = scene.Run(TimeSpan.FromSeconds(timeout));
+            Console.WriteLine(ended ? "Scene loaded: " + SceneManager.loadedSceneIndex : "The launcher scene stays.");
+            return 0;
+        }
+    }
+}
