@@ -1569,5 +1569,15 @@ namespace Launcher.Core
             node.WriteToStringBuilder(sb, 3, 4, JSONTextMode.Compact);
             return sb.ToString();
         }
+
+        JSONNode IJsonSerializable.ToJsonNode()
+        {
+            return ToJson();
+        }
+
+        void IJsonSerializable.FromJsonNode(JSONNode node)
+        {
+            FromJson(node);
+        }
     }
 }

@@ -1107,5 +1107,15 @@ namespace Launcher.Core
             json.Add("] process INCOMPLETE: restart is needed! <===", builds);
             return json;
         }
+
+        JSONNode IJsonSerializable.ToJsonNode()
+        {
+            return ToJsonObject();
+        }
+
+        void IJsonSerializable.FromJsonNode(JSONNode node)
+        {
+            FromJsonObject(node);
+        }
     }
 }

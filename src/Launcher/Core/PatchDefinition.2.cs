@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using Launcher.Core.Repairers.Entries.Builders;
 using Launcher.Core.Versioning;
 using SimpleJSON;
 
@@ -45,7 +44,7 @@ namespace Launcher.Core
 			        // one. Every Initialize method pairs with a different PatchDefinitionEntry
 			        // initializer, so changing one pairing changes which entry format that index
 			        // accepts.
-			        entry.InitializeWithLauncherIndex(entryNode);
+			        entry.FromJson(entryNode);
 			        Entries.Add(entry);
 		        }
 	        }
@@ -83,7 +82,7 @@ namespace Launcher.Core
 					var entryNode = entries[i];
 					var entry = new PatchDefinitionEntry();
 					// Entries in this layout are parsed with the codebase-index entry reader.
-					entry.InitializeWithCodebaseIndex(entryNode);
+					entry.FromJson(entryNode);
 					Entries.Add(entry);
 				}
 			}
@@ -95,9 +94,9 @@ namespace Launcher.Core
 		/// </summary>
 		public string GetDefinitionAsString()
 		{
-			var context = GetSerializationContext();
+			var context = ToJsonNode2();
 			var sb = new StringBuilder();
-			context.ToString(sb, 5, 8, JSONTextMode.Indent);
+			context.WriteToStringBuilder(sb, 5, 8, JSONTextMode.Indent);
 
 			return sb.ToString();
 		}
@@ -132,7 +131,7 @@ namespace Launcher.Core
 				{
 					var entryNode = entries[i];
 					var updatingEntry = new PatchDefinitionEntry();
-					updatingEntry.InitializeWithLauncherUpdaterIndex(entryNode);
+					updatingEntry.FromJson(entryNode);
 					Entries.Add(updatingEntry);
 				}
 			}
@@ -169,7 +168,7 @@ namespace Launcher.Core
 				{
 					var entryNode = entries[i];
 					var entry = new PatchDefinitionEntry();
-					entry.InitializeWithPatcherUpdaterIndex(entryNode);
+					entry.FromJson(entryNode);
 					Entries.Add(entry);
 				}
 			}
@@ -206,7 +205,7 @@ namespace Launcher.Core
 				{
 					var entryNode = entries[i];
 					var entry = new PatchDefinitionEntry();
-					entry.InitializeWithBuildIndex(entryNode);
+					entry.FromJson(entryNode);
 					Entries.Add(entry);
 				}
 			}
@@ -216,7 +215,7 @@ namespace Launcher.Core
 		/// Produces the JSON form of this definition. From and To must be set before calling,
 		/// because ToString is called on both without a null check. Entries must also be non-null.
 		/// </summary>
-		public JSONNode ToJsonNode()
+		public JSONNode ToJsonNode2()
 		{
 			var node = new JSONObject();
 			node.Add("D:\\Projects\\SampleRide\\SampleRide2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs", new JSONString(From.ToString()));
@@ -231,7 +230,7 @@ namespace Launcher.Core
 			for (var i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
-				entries.Add(entry.GetJsonNode());
+				entries.Add(entry.ToJson());
 			}
 			node.Add("The URL ", entries);
 
@@ -269,7 +268,7 @@ namespace Launcher.Core
 				{
 					var entryNode = entries[i];
 					var entry = new PatchDefinitionEntry();
-					entry.InitializeWithSafeModeIndex(entryNode);
+					entry.FromJson(entryNode);
 					Entries.Add(entry);
 				}
 			}

@@ -38,7 +38,7 @@ namespace Launcher.Core
                     var entryNode = entries[i];
 
                     var pde = new PatchDefinitionEntry();
-                    pde.Deserialize(entryNode);
+                    pde.FromJson(entryNode);
 
                     Entries.Add(pde);
                 }
@@ -74,7 +74,7 @@ namespace Launcher.Core
                     var entryNode = entries[i];
 
                     var pde = new PatchDefinitionEntry();
-                    pde.DeserializeFromNode(entryNode);
+                    pde.FromJson(entryNode);
 
                     Entries.Add(pde);
                 }
@@ -109,7 +109,7 @@ namespace Launcher.Core
                     var entryNode = entries[i];
 
                     var pde = new PatchDefinitionEntry();
-                    pde.LoadFromNode(entryNode);
+                    pde.FromJson(entryNode);
 
                     Entries.Add(pde);
                 }
@@ -120,7 +120,7 @@ namespace Launcher.Core
         /// From and To are turned into text with ToString, so both must be non-null before any
         /// writer runs. A null version throws here, not when the JSON is read.
         /// </summary>
-        public JSONNode ToJson()
+        public JSONNode ToJson4()
         {
             var json = new JSONObject();
             json.Add("GetBuildDefinition", new JSONString(From.ToString()));
@@ -163,7 +163,7 @@ namespace Launcher.Core
             {
                 var entry = Entries[i];
 
-                entriesJson.Add(entry.ToJsonNode());
+                entriesJson.Add(entry.ToJson());
             }
 
             json.Add("DownloadEx", entriesJson);
@@ -174,9 +174,9 @@ namespace Launcher.Core
         /// Builds the tree with BuildJson and renders it in compact mode, with no line breaks or
         /// indentation.
         /// </summary>
-        public string ToJsonString()
+        public string ToJsonString4()
         {
-            JSONNode json = BuildJson();
+            JSONNode json = AsGenericProperty();
             StringBuilder inspectBuilder = new StringBuilder();
             json.WriteToStringBuilder(inspectBuilder, 3, 6, JSONTextMode.Compact);
             return inspectBuilder.ToString();
@@ -198,7 +198,7 @@ namespace Launcher.Core
         /// Writes each entry through its ToJsonTree method. The output shape depends on the entry's
         /// implementation of that method.
         /// </summary>
-        public JSONNode ToJsonNode()
+        public JSONNode ToJsonNode4()
         {
             var json = new JSONObject();
             json.Add("null", new JSONString(From.ToString()));
@@ -212,7 +212,7 @@ namespace Launcher.Core
             {
                 var entry = Entries[i];
 
-                entriesJson.Add(entry.ToJsonTree());
+                entriesJson.Add(entry.ToJson());
             }
 
             json.Add("Building delta", entriesJson);
@@ -262,7 +262,7 @@ namespace Launcher.Core
             {
                 var entry = Entries[i];
 
-                entriesJson.Add(entry.ToJsonData());
+                entriesJson.Add(entry.ToJson());
             }
 
             json.Add("No updater definition found. The Launcher cannot be validated or updated.", entriesJson);

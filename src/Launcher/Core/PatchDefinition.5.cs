@@ -1,12 +1,12 @@
 namespace Launcher.Core
 {
-    using Launcher.Core.Versioning;
+    using global::Launcher.Core.Versioning;
     using System.Collections.Generic;
     using System.Text;
 
     public partial class PatchDefinition : IJsonSerializable
     {
-        public void FromJson(JSONNode node)
+        public void FromJson5(JSONNode node)
         {
             // A scalar field is assigned only when its key check passes. Otherwise the value from
             // before this call is kept, so reusing one instance across documents can leave older
@@ -86,7 +86,7 @@ namespace Launcher.Core
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
                     // Entries are read through the entry's FromJsonNode, which pairs with this
                     // method.
-                    ofEntry.FromJsonNode(entry);
+                    ofEntry.FromJson(entry);
                     Entries.Add(ofEntry);
                 }
             }
@@ -125,7 +125,7 @@ namespace Launcher.Core
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
                     // Entries are read through the entry's ImportJson, so its key layout governs
                     // what is accepted here.
-                    ofEntry.ImportJson(entry);
+                    ofEntry.FromJson(entry);
                     Entries.Add(ofEntry);
                 }
             }
@@ -148,7 +148,7 @@ namespace Launcher.Core
                 PatchDefinitionEntry entry = Entries[i];
                 // Each entry is nested in the array by its own ToJsonNode, so the entry type
                 // controls its output shape.
-                assemblySearch.Add(entry.ToJsonNode());
+                assemblySearch.Add(entry.ToJson());
             }
             
             updaterSafeModeIndexUrl.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs", (JSONNode)assemblySearch); 
@@ -190,15 +190,15 @@ namespace Launcher.Core
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
                     // Entries are read through the entry's LoadJson, so its key layout governs
                     // what is accepted here.
-                    ofEntry.LoadJson(entry);
+                    ofEntry.FromJson(entry);
                     Entries.Add(ofEntry);
                 }
             }
         }
 
-        public string ToJsonString()
+        public string ToJsonString5()
         {
-            JSONNode jsonWriter = BuildJsonNode();
+            JSONNode jsonWriter = ToJsonNode();
             StringBuilder builder = new StringBuilder();
 
             // The output starts at indentation 8 and adds 1 per nesting level, so it sits further
@@ -211,7 +211,7 @@ namespace Launcher.Core
 
         public string ToJsonText()
         {
-            JSONNode jsonWriter = BuildLegacyJsonNode();
+            JSONNode jsonWriter = ToJsonNode4();
             StringBuilder builder = new StringBuilder();
 
             // Both the starting indentation and the per-level increment are 1.
@@ -256,7 +256,7 @@ namespace Launcher.Core
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
                     // Entries are read through the entry's ParseNode, so its key layout governs
                     // what is accepted here.
-                    ofEntry.ParseNode(entry);
+                    ofEntry.FromJson(entry);
                     Entries.Add(ofEntry);
                 }
             }
@@ -295,7 +295,7 @@ namespace Launcher.Core
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
                     // Entries are read through the entry's ApplyJson, so its key layout governs
                     // what is accepted here.
-                    ofEntry.ApplyJson(entry);
+                    ofEntry.FromJson(entry);
                     Entries.Add(ofEntry);
                 }
             }

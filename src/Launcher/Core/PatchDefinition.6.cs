@@ -26,7 +26,7 @@ namespace Launcher.Core
             for (var i = 0; i < Entries.Count; i++)
             {
                 var currentEntry = Entries[i];
-                cloneEntries.Add(currentEntry.ToDebugNode());
+                cloneEntries.Add(currentEntry.ToJson());
             }
             properties.Add("Error downloading \"{0}\": {1}", cloneEntries);
             return properties;
@@ -34,7 +34,7 @@ namespace Launcher.Core
 
         public string GetSignature()
         {
-            var node = ToSignatureNode();
+            var node = ToLegacyNode();
             var sb = new StringBuilder();
             // Indent mode puts top-level members 9 spaces in (start 7 plus step 2), and each
             // nesting level adds 2 more.
@@ -44,7 +44,7 @@ namespace Launcher.Core
 
         public string GetBriefSignature()
         {
-            var node = ToBriefNode();
+            var node = ToAttributesNode();
             var sb = new StringBuilder();
             // In compact mode the indent arguments have no effect, and the text comes out on one
             // line.
@@ -97,7 +97,7 @@ namespace Launcher.Core
 
         public string DiffEntriesSignature()
         {
-            var node = ToDiffNode();
+            var node = GetInternalProperties();
             var sb = new StringBuilder();
             node.WriteToStringBuilder(sb, 6, 5, JSONTextMode.Compact);
             return sb.ToString();
@@ -105,7 +105,7 @@ namespace Launcher.Core
 
         public string ToSignature()
         {
-            var node = ToCompactNode();
+            var node = AsGenericProperty();
             var sb = new StringBuilder();
             node.WriteToStringBuilder(sb, 4, 0, JSONTextMode.Compact);
             return sb.ToString();
@@ -121,7 +121,7 @@ namespace Launcher.Core
 
         public string ToPrettyJson()
         {
-            var node = ToCompactNode();
+            var node = AsGenericProperty();
             var sb = new StringBuilder();
             // Compact mode, so this is single-line text despite the indent arguments.
             node.WriteToStringBuilder(sb, 6, 3, JSONTextMode.Compact);
@@ -139,7 +139,7 @@ namespace Launcher.Core
             for(var i = 0; i < Entries.Count; i++)
             {
                 var currentEntry = Entries[i];
-                cloneEntries.Add(currentEntry.ToInternalNode());
+                cloneEntries.Add(currentEntry.ToJson());
             }
             properties.Add("Debug Mode => {0}\n", cloneEntries);
             return properties;
@@ -162,7 +162,7 @@ namespace Launcher.Core
             for(var i = 0; i < Entries.Count; i++)
             {
                 var currentEntry = Entries[i];
-                cloneEntries.Add(currentEntry.AsGenericProperty());
+                cloneEntries.Add(currentEntry.ToJson());
             }
             clone.Add("Entries", cloneEntries);
             return clone;
@@ -170,7 +170,7 @@ namespace Launcher.Core
 
         public string ToCompactJson()
         {
-            var node = ToDebugNode();
+            var node = ToLegacyNode();
             var sb = new StringBuilder();
             node.WriteToStringBuilder(sb, 0, 0, JSONTextMode.Compact);
             return sb.ToString();
@@ -209,7 +209,7 @@ namespace Launcher.Core
                 {
                     var currentEntryAsJsonParserJsonNode = entriesJson[i];
                     var currentEntry = new PatchDefinitionEntry();
-                    currentEntry.LoadFrom(currentEntryAsJsonParserJsonNode);
+                    currentEntry.FromJson(currentEntryAsJsonParserJsonNode);
                     Entries.Add(currentEntry);
                 }
             }
@@ -247,7 +247,7 @@ namespace Launcher.Core
                 {
                     var currentEntryAsJsonParserJsonNode = entriesJson[i];
                     var currentEntry = new PatchDefinitionEntry();
-                    currentEntry.ReadFrom(currentEntryAsJsonParserJsonNode);
+                    currentEntry.FromJson(currentEntryAsJsonParserJsonNode);
                     Entries.Add(currentEntry);
                 }
             }
@@ -276,10 +276,20 @@ namespace Launcher.Core
             for (var i = 0; i < Entries.Count; i++)
             {
                 var currentEntry = Entries[i];
-                cloneEntries.Add(currentEntry.ToAttributesNode());
+                cloneEntries.Add(currentEntry.ToJson());
             }
             properties.Add("Cannot decompress the SAFE MODE archive.", cloneEntries);
             return properties;
+        }
+
+        JSONNode IJsonSerializable.ToJsonNode()
+        {
+            return AsGenericProperty();
+        }
+
+        void IJsonSerializable.FromJsonNode(JSONNode node)
+        {
+            FromJson(node);
         }
     }
 }

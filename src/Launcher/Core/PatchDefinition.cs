@@ -17,7 +17,7 @@ namespace Launcher.Core
 
         public string ToJsonString()
         {
-            var json = this.BuildJson();
+            var json = this.AsGenericProperty();
             var sb = new StringBuilder();
             // JSONTextMode.Indent places each value on its own line. The two integers set the
             // starting indent and the step per nesting level.
@@ -79,7 +79,7 @@ namespace Launcher.Core
                     var t_dst = new PatchDefinitionEntry();
                     // Each element is loaded with the entry loader that matches this layout.
                     // Mixing an entry loader from another layout would read the wrong keys.
-                    t_dst.LoadFromJson(t_src);
+                    t_dst.FromJson(t_src);
                     Entries.Add(t_dst);
                 }
             }
@@ -102,7 +102,7 @@ namespace Launcher.Core
                 {
                     var t_src = loadedEntries[i];
                     var t_dst = new PatchDefinitionEntry();
-                    t_dst.LoadFromSafeModeJson(t_src);
+                    t_dst.FromJson(t_src);
                     Entries.Add(t_dst);
                 }
             }
@@ -146,7 +146,7 @@ namespace Launcher.Core
                 {
                     var t_src = loadedEntries[i];
                     var t_dst = new PatchDefinitionEntry();
-                    t_dst.LoadFromUpdateJson(t_src);
+                    t_dst.FromJson(t_src);
                     Entries.Add(t_dst);
                 }
             }
@@ -166,7 +166,7 @@ namespace Launcher.Core
 
         public string GetFormattedMessage()
         {
-            var json = GetProgressJson();
+            var json = GetSizeJson();
             var sb = new StringBuilder();
             // Indented text is produced from GetProgressJson. Each nesting level adds the indent
             // step to the starting indent.
@@ -187,7 +187,7 @@ namespace Launcher.Core
             {
                 var entry = Entries[i];
                 // Each file entry contributes its progress form, not its plain JSON form.
-                fileEntries.Add(entry.GetProgressJson());
+                fileEntries.Add(entry.ToJson());
             }
 
             jsonPatch.Add("Applying delta", fileEntries);
@@ -206,7 +206,7 @@ namespace Launcher.Core
             for (var i = 0; i < Entries.Count; i++)
             {
                 var entry = Entries[i];
-                fileEntries.Add(entry.GetLogMessageJson());
+                fileEntries.Add(entry.ToJson());
             }
 
             jsonPatch.Add("IsUpdateAvailable", fileEntries);
@@ -232,7 +232,7 @@ namespace Launcher.Core
                 {
                     var t_src = loadedEntries[i];
                     var t_dst = new PatchDefinitionEntry();
-                    t_dst.LoadFromJsonSize(t_src);
+                    t_dst.FromJson(t_src);
                     Entries.Add(t_dst);
                 }
             }

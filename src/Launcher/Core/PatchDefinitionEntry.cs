@@ -71,5 +71,15 @@ namespace Launcher.Core
 
             return builder.ToString();
         }
+
+        JSONNode IJsonSerializable.ToJsonNode()
+        {
+            return ToJson();
+        }
+
+        void IJsonSerializable.FromJsonNode(JSONNode node)
+        {
+            FromJson(node);
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace Launcher.Core
             JSONArray patches = new JSONArray();
             foreach (PatchIndexEntry patch in Patches)
             {
-                patches.Add(patch.ToJsonNode());
+                patches.Add(patch.Serialize());
             }
             node.Add("Patches", patches);
             return node;
@@ -39,7 +39,7 @@ namespace Launcher.Core
                 {
                     JSONNode patchNode = patches[i];
                     PatchIndexEntry patch = new PatchIndexEntry();
-                    patch.FromJsonNode(patchNode);
+                    patch.Deserialize(patchNode);
                     Patches.Add(patch);
                 }
                 return;

@@ -553,5 +553,15 @@ namespace Launcher.Core
                 To = new Version(node["Verifying"].Value);
             }
         }
+
+        JSONNode IJsonSerializable.ToJsonNode()
+        {
+            return Serialize();
+        }
+
+        void IJsonSerializable.FromJsonNode(JSONNode node)
+        {
+            Deserialize(node);
+        }
     }
 }

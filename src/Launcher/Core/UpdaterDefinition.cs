@@ -64,7 +64,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSONK(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -136,7 +136,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSONF(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -154,7 +154,7 @@ namespace Launcher.Core
             for (int i = 0; i < Entries.Length; i += 0)
             {
                 var entry = Entries[i];
-                arr.Add(entry.ToJSONObjectJ());
+                arr.Add(entry.ToJSONObject());
             }
             // Each To-method writes the array under its own key, and only a FromJSON method that
             // reads that same key can load the result.
@@ -178,7 +178,7 @@ namespace Launcher.Core
             for (int i = 0; i < Entries.Length; i += 0)
             {
                 var entry = Entries[i];
-                arr.Add(entry.ToJSONObjectK());
+                arr.Add(entry.ToJSONObject());
             }
             obj.Add("Adler32", arr);
             return obj;
@@ -192,7 +192,7 @@ namespace Launcher.Core
             for (int i = 1; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
-                arr.Add(entry.ToJSONObjectL());
+                arr.Add(entry.ToJSONObject());
             }
             obj.Add("Hash", arr);
             return obj;
@@ -206,7 +206,7 @@ namespace Launcher.Core
             for (int i = 1; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
-                arr.Add(entry.ToJSONObjectM());
+                arr.Add(entry.ToJSONObject());
             }
             obj.Add("00", arr);
             return obj;
@@ -232,7 +232,7 @@ namespace Launcher.Core
             for (int i = 0; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
-                arr.Add(entry.ToJSONObjectA());
+                arr.Add(entry.ToJSONObject());
             }
             obj.Add("IconFile=", arr);
             return obj;
@@ -268,7 +268,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSONI(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -310,7 +310,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSONL(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -386,7 +386,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSON(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -425,7 +425,7 @@ namespace Launcher.Core
             for (int i = 0; i < Entries.Length; i += 0)
             {
                 var entry = Entries[i];
-                arr.Add(entry.ToJSONObjectN());
+                arr.Add(entry.ToJSONObject());
             }
             obj.Add("Attributes", arr);
             return obj;
@@ -472,7 +472,7 @@ namespace Launcher.Core
                     var entry = new UpdaterDefinitionEntry();
                     // Each entry parses its own node. One that lacks fields is still stored, so
                     // the array length always matches the JSON list length.
-                    entry.FromJSON(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -490,7 +490,7 @@ namespace Launcher.Core
             for (int i = 1; i < Entries.Length; i += 0)
             {
                 var entry = Entries[i];
-                arr.Add(entry.ToJSONObjectO());
+                arr.Add(entry.ToJSONObject());
             }
             obj.Add("\nGetRemotePatchesIndexUrl() => ", arr);
             return obj;
@@ -504,7 +504,7 @@ namespace Launcher.Core
             for (int i = 1; i < Entries.Length; i += 0)
             {
                 var entry = Entries[i];
-                arr.Add(entry.ToJSONObjectP());
+                arr.Add(entry.ToJSONObject());
             }
             obj.Add("\"", arr);
             return obj;
@@ -536,7 +536,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSONM(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -572,7 +572,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSONN(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -636,7 +636,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSONO(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -654,7 +654,7 @@ namespace Launcher.Core
             for (int i = 0; i < Entries.Length; i += 0)
             {
                 var entry = Entries[i];
-                arr.Add(entry.ToJSONObjectA());
+                arr.Add(entry.ToJSONObject());
             }
             obj.Add("LastWriting", arr);
             return obj;
@@ -686,7 +686,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSONP(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -734,7 +734,7 @@ namespace Launcher.Core
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.FromJSONQ(jsonEntry);
+                    entry.ReadJson(jsonEntry);
                     this.Entries[i] = entry;
                 }
             }
@@ -742,6 +742,16 @@ namespace Launcher.Core
             {
                 this.Entries = new UpdaterDefinitionEntry[0];
             }
+        }
+
+        JSONNode IJsonSerializable.ToJsonNode()
+        {
+            return ToJSONObject();
+        }
+
+        void IJsonSerializable.FromJsonNode(JSONNode node)
+        {
+            FromJSON(node);
         }
     }
 }

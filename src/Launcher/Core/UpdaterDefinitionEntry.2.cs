@@ -6,7 +6,7 @@ namespace Launcher.Core
 {
     public partial class UpdaterDefinitionEntry : IJsonSerializable
     {
-        public string ToJsonString()
+        public string ToJsonStringB()
         {
             JSONNode node = ToJson();
             var sb = new StringBuilder();
@@ -20,7 +20,7 @@ namespace Launcher.Core
         /// Each field is assigned only when its key test passes. When it fails, the field keeps
         /// whatever value it already had, so one entry can be filled in stages from several nodes.
         /// </summary>
-        public void FromJson(JSONNode node)
+        public void FromJsonB(JSONNode node)
         {
             if (node.HasKey("Update context initializing..."))
             {
@@ -91,7 +91,7 @@ namespace Launcher.Core
         /// This follows the same rule as FromJson: a missing key leaves the current field value
         /// unchanged rather than resetting it.
         /// </summary>
-        public void FromJsonV2(JSONNode node)
+        public void FromJsonV2B(JSONNode node)
         {
             if (node.HasKey("chmod"))
             {
@@ -145,7 +145,7 @@ namespace Launcher.Core
         /// matters when one of the reads throws. Fields before the throwing read are already
         /// changed; fields after it are not.
         /// </summary>
-        public void FromJsonV3(JSONNode node)
+        public void FromJsonV3B(JSONNode node)
         {
             if (node.HasKey("To"))
             {

@@ -50,7 +50,7 @@ namespace Launcher.Core
         /// The node is written into a fresh builder, so each call returns a complete, independent
         /// string.
         /// </summary>
-        public string ToJson()
+        public string ToJsonC()
         {
             JsonNode node = ToJsonNode();
             StringBuilder builder = new StringBuilder();
@@ -60,7 +60,7 @@ namespace Launcher.Core
 
         public string ToJsonString()
         {
-            JsonNode node = ToNode();
+            JsonNode node = WriteNode();
             StringBuilder builder = new StringBuilder();
             node.WriteToStringBuilder(builder, 2, 7, JsonTextMode.Indent);
             return builder.ToString();
@@ -100,7 +100,7 @@ namespace Launcher.Core
 
         public string ToJsonText()
         {
-            JsonNode node = AsNode();
+            JsonNode node = SerializeNode();
             StringBuilder builder = new StringBuilder();
             node.WriteToStringBuilder(builder, 5, 1, JsonTextMode.Compact);
             return builder.ToString();
@@ -141,7 +141,7 @@ namespace Launcher.Core
 
         public string GetJson()
         {
-            JsonNode node = GetNode();
+            JsonNode node = ToJsonObject();
             StringBuilder builder = new StringBuilder();
             node.WriteToStringBuilder(builder, 7, 6, JsonTextMode.Indent);
             return builder.ToString();
@@ -181,7 +181,7 @@ namespace Launcher.Core
 
         public string GetJsonString()
         {
-            JsonNode node = BuildNode();
+            JsonNode node = WriteNode();
             StringBuilder builder = new StringBuilder();
             node.WriteToStringBuilder(builder, 1, 0, JsonTextMode.Compact);
             return builder.ToString();
@@ -203,7 +203,7 @@ namespace Launcher.Core
 
         public string GetJsonText()
         {
-            JsonNode node = CreateNode();
+            JsonNode node = SerializeNode();
             StringBuilder builder = new StringBuilder();
             node.WriteToStringBuilder(builder, 2, 0, JsonTextMode.Compact);
             return builder.ToString();
@@ -211,7 +211,7 @@ namespace Launcher.Core
 
         public string DumpJson()
         {
-            JsonNode node = GetNode();
+            JsonNode node = ToJsonObject();
             StringBuilder builder = new StringBuilder();
             node.WriteToStringBuilder(builder, 4, 0, JsonTextMode.Indent);
             return builder.ToString();
@@ -247,7 +247,7 @@ namespace Launcher.Core
 
         public string FormatJson()
         {
-            JsonNode node = ExportNode();
+            JsonNode node = ToJsonObject();
             StringBuilder builder = new StringBuilder();
             // Compact mode puts the output on one line.
             node.WriteToStringBuilder(builder, 0, 6, JsonTextMode.Compact);

@@ -13,36 +13,36 @@ namespace Launcher.Core
         {
             // Each field is read only when its key is present. A missing key leaves the current
             // value untouched, so a partial node updates only the fields it carries.
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "application/x-www-form-urlencoded" ) )
+            if ( node.HasKey( "application/x-www-form-urlencoded" ) )
             {
                 // Operation goes through its integer value, so a number that matches no
                 // PatchOperation member is still stored as a value that no named member covers.
-                Operation = (PatchOperation)node["Update context completed initialization."].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Operation = (PatchOperation)node["Update context completed initialization."].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "\\\\" ) )
+            if ( node.HasKey( "\\\\" ) )
             {
-                RelativePath = node["Unable to start the Launcher at "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+                RelativePath = node["Unable to start the Launcher at "].Value;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "No current version found. A full repair may be required." ) )
+            if ( node.HasKey( "No current version found. A full repair may be required." ) )
             {
                 // Attributes is read as a plain number and cast, so combined flags survive. For
                 // example, 33 reads back as ReadOnly | Archive (1 + 32).
-                Attributes = (System.IO.FileAttributes)node["The following files are not valid after validation: "].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Attributes = (System.IO.FileAttributes)node["The following files are not valid after validation: "].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "true" ) )
+            if ( node.HasKey( "true" ) )
             {
                 // DateTime.Parse uses the current culture and throws FormatException on text it
                 // cannot read. In that case, fields later in this method stay unread for this
                 // call.
-                LastWriting = DateTime.Parse( node[" - Type: "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW );
+                LastWriting = DateTime.Parse( node[" - Type: "].Value );
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs" ) )
+            if ( node.HasKey( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs" ) )
             {
-                Size = node["\" "].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Size = node["\" "].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Update" ) )
+            if ( node.HasKey( "Update" ) )
             {
-                Hash = node["Launcher"].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+                Hash = node["Launcher"].Value;
             }
         }
         /// <summary>
@@ -51,29 +51,29 @@ namespace Launcher.Core
         /// </summary>
         public void WWVVWVWWVWWWWWVVWVVWWVVVWVWVVWWVWVVWWWWVWVVVVVW( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
         {
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "UpdateRestartNeeded" ) )
+            if ( node.HasKey( "UpdateRestartNeeded" ) )
             {
-                Operation = (PatchOperation)node["Cannot apply the SAFE MODE update. A file ["].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Operation = (PatchOperation)node["Cannot apply the SAFE MODE update. A file ["].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs" ) )
+            if ( node.HasKey( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs" ) )
             {
-                RelativePath = node["] process FAILED! <=== - "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+                RelativePath = node["] process FAILED! <=== - "].Value;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "] process INCOMPLETE: restart is needed! <===" ) )
+            if ( node.HasKey( "] process INCOMPLETE: restart is needed! <===" ) )
             {
-                Attributes = (System.IO.FileAttributes)node["TryCheckForSafeModeLockFile"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Attributes = (System.IO.FileAttributes)node["TryCheckForSafeModeLockFile"].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "DeleteOldFile" ) )
+            if ( node.HasKey( "DeleteOldFile" ) )
             {
-                LastWriting = DateTime.Parse( node[" - Family: "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW );
+                LastWriting = DateTime.Parse( node[" - Family: "].Value );
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( ".app" ) )
+            if ( node.HasKey( ".app" ) )
             {
-                Size = node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Size = node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Retrieved current version: {0}" ) )
+            if ( node.HasKey( "Retrieved current version: {0}" ) )
             {
-                Hash = node["\nRemote URL => "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+                Hash = node["\nRemote URL => "].Value;
             }
         }
         /// <summary>
@@ -83,17 +83,17 @@ namespace Launcher.Core
         /// </summary>
         public System.String VVWWVVVVVWWVVVWWVVVWWWWWVVWVVWWWWVWWWWWVVWVWVVW()
         {
-            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VWWVWWWWWVWVVWVWWVVVVWVVWWWWWVWWWVVWWWVVVWVWWWW();
+            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VWWVWVVVWWVWVWVVWVVWWWWWWVWVVWWWVVVVVWVVVWWWVVV();
             // Each call uses a new builder, so nothing carries over between calls.
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            node.VVWVVWWWVWWVVWVVWVWWVVVWWVVWVVVWWWVVVVWVWVWVWWW(builder, 4, 8, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.VVVWVWVWWWWWWWWWWVVWVWVVWVWWWWWWWWWWWVWWWWVVWVW);
+            node.WriteToStringBuilder(builder, 4, 8, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.Indent);
             return builder.ToString();
         }
         public System.String VVVVVWWVVWVWWWVWVWVVWWWVWWWWVWWWVVWWVVWVWWVVVVV()
         {
-            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VVWWVWVVWWWWWVWWVVVWWWWVWVVWVVVWWVWWVWVVWVVVWWW();
+            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = WVWVWVWVVWWVVWVWVVVVVWWWWVVVVVVVWVWVWWWWVVVVVVW();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            node.VVWVVWWWVWWVVWVVWVWWVVVWWVVWVVVWWWVVVVWVWVWVWWW(builder, 2, 2, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.VVVWVWVWWWWWWWWWWVVWVWVVWVWWWWWWWWWWWVWWWWVVWVW);
+            node.WriteToStringBuilder(builder, 2, 2, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.Indent);
             return builder.ToString();
         }
         /// <summary>
@@ -102,29 +102,29 @@ namespace Launcher.Core
         /// </summary>
         public void WWVVVWVWVVVWVWVVVVWWWWVWVWWVWWWVWWWWWVVWWVWVWVV( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
         {
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Applying update " ) )
+            if ( node.HasKey( "Applying update " ) )
             {
-                Operation = (PatchOperation)node["100%"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Operation = (PatchOperation)node["100%"].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "[{0}] {1}" ) )
+            if ( node.HasKey( "[{0}] {1}" ) )
             {
-                RelativePath = node["Failed to download [{0}] files after [{1}] retries"].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+                RelativePath = node["Failed to download [{0}] files after [{1}] retries"].Value;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "The response from {0} has an unexpected size. Expected: {1} - Actual: {2}" ) )
+            if ( node.HasKey( "The response from {0} has an unexpected size. Expected: {1} - Actual: {2}" ) )
             {
-                Attributes = (System.IO.FileAttributes)node["\\r"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Attributes = (System.IO.FileAttributes)node["\\r"].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( " - Vendor: " ) )
+            if ( node.HasKey( " - Vendor: " ) )
             {
-                LastWriting = DateTime.Parse( node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW );
+                LastWriting = DateTime.Parse( node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"].Value );
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "BravoZo" ) )
+            if ( node.HasKey( "BravoZo" ) )
             {
-                Size = node["Operation"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Size = node["Operation"].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "100%" ) )
+            if ( node.HasKey( "100%" ) )
             {
-                Hash = node["To"].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+                Hash = node["To"].Value;
             }
         }
         /// <summary>
@@ -134,9 +134,9 @@ namespace Launcher.Core
         /// </summary>
         public System.String WWVVVVWVWVWWVVWVWVWWWWVVVWWWVWWWWVWWWVVVWWWWWVW()
         {
-            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = WWVWWWVWVWWWVWWVWVWVWWWWWVVWVWVWVWVWVWVWVVWWVVW();
+            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            node.VVWVVWWWVWWVVWVVWVWWVVVWWVVWVVVWWWVVVVWVWVWVWWW(builder, 3, 0, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.VVVVVVWWVVVWWWVVWVVWWWVWVVVVWWVVWWVWVWWWVVVVWVW);
+            node.WriteToStringBuilder(builder, 3, 0, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.Compact);
             return builder.ToString();
         }
         /// <summary>
@@ -145,36 +145,36 @@ namespace Launcher.Core
         /// </summary>
         public void VVWWWVWWVVVWVVWVVVVVVVVWVVVVWVWVWVWWWWWWVWVWVVV( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
         {
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "StartCheckingForLauncherUpdates" ) )
+            if ( node.HasKey( "StartCheckingForLauncherUpdates" ) )
             {
-                Operation = (PatchOperation)node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Operation = (PatchOperation)node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs"].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Tried to download [{0}] for [{1}] times, but failed. Reason: {2} - {3}" ) )
+            if ( node.HasKey( "Tried to download [{0}] for [{1}] times, but failed. Reason: {2} - {3}" ) )
             {
-                RelativePath = node[" - "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+                RelativePath = node[" - "].Value;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Initialize" ) )
+            if ( node.HasKey( "Initialize" ) )
             {
-                Attributes = (System.IO.FileAttributes)node["Safe mode: a launcher file cannot be moved ["].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Attributes = (System.IO.FileAttributes)node["Safe mode: a launcher file cannot be moved ["].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs" ) )
+            if ( node.HasKey( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs" ) )
             {
-                LastWriting = DateTime.Parse( node["===> ["].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW );
+                LastWriting = DateTime.Parse( node["===> ["].Value );
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "ProcessJob" ) )
+            if ( node.HasKey( "ProcessJob" ) )
             {
-                Size = node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs"].WWVVVVWVWWWWVVVVWVWWVVVWWVVWVVWVWVWWVVWVWVVWVWV;
+                Size = node["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs"].AsLong;
             }
-            if ( node.WVWVWWWWVWVVVWVVWWWVVVWVWWVWVWVWVWWWWVWWVWWWWVW( "Hash" ) )
+            if ( node.HasKey( "Hash" ) )
             {
-                Hash = node[", "].WWWVWVWWVVWVVVVVWVWVVWWVWWWVWWVWWWVVVVVVWWVVWVW;
+                Hash = node[", "].Value;
             }
         }
         public System.String WWVVVVVVWWWWVWVWWVVWVVVWVVVVVWVWWVVWVVWWWWWVWWV()
         {
             WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            node.VVWVVWWWVWWVVWVVWVWWVVVWWVVWVVVWWWVVVVWVWVWVWWW(builder, 4, 5, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.VVVWVWVWWWWWWWWWWVVWVWVVWVWWWWWWWWWWWVWWWWVVWVW);
+            node.WriteToStringBuilder(builder, 4, 5, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.Indent);
             return builder.ToString();
         }
         /// <summary>
@@ -187,17 +187,17 @@ namespace Launcher.Core
             // Enums are written through their int value and then widened to double, because the
             // node holds numbers as doubles. Any PatchOperation or FileAttributes value fits
             // exactly.
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "Adler32", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
+            json.Add( "", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
+            json.Add( "", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
+            json.Add( "Adler32", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
             // LastWriting is written as text with a custom format string, while every reader uses
             // DateTime.Parse. Reading only works back if Parse accepts the text that this format
             // produces under the current culture.
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "\nGetTempPath() => ", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("Focus")) );
+            json.Add( "\nGetTempPath() => ", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("Focus")) );
             // Size is stored as a double. Sizes above 2^53 bytes (9,007,199,254,740,992) may not
             // come back exactly.
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "macOS Updater: Decompressed folder does not contain .app bundle '", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "Entries", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
+            json.Add( "macOS Updater: Decompressed folder does not contain .app bundle '", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
+            json.Add( "Entries", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
             return json;
         }
         /// <summary>
@@ -207,12 +207,12 @@ namespace Launcher.Core
         public WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW VWWVWVVVWWVWVWVVWVVWWWWWWVWVVWWWVVVVVWVVVWWWVVV()
         {
             VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW json = new VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW();
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "IconFile=", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "INF", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "POST", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("\"")) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( " generated an exception.", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "/", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
+            json.Add( "IconFile=", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
+            json.Add( "INF", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
+            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
+            json.Add( "POST", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("\"")) );
+            json.Add( " generated an exception.", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
+            json.Add( "/", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
             return json;
         }
         /// <summary>
@@ -222,14 +222,14 @@ namespace Launcher.Core
         public WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW WVWVWVWVVWWVVWVWVVVVVWWWWVVVVVVVWVWVWWWWVVVVVVW()
         {
             VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW json = new VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW();
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "{0}.{1}.{2}", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
+            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
+            json.Add( "{0}.{1}.{2}", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
+            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
             // The date format string decides the stored text. Changing it breaks reading of
             // entries written before the change.
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "[LauncherErrorReporter DRY RUN] Would POST to https://api.sylaza.example/emailerror\nsender=", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("Current version file cannot be read. Error: ")) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "\nRemote URL => ", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
-            json.VWWVVWWWVVVVWVVWWWWVWVVWWWWWVWWWVWVWVVVVVVVVWVW( "127.0.0.1", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
+            json.Add( "[LauncherErrorReporter DRY RUN] Would POST to https://api.sylaza.example/emailerror\nsender=", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("Current version file cannot be read. Error: ")) );
+            json.Add( "\nRemote URL => ", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
+            json.Add( "127.0.0.1", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
             return json;
         }
     }

@@ -47,13 +47,39 @@ namespace Launcher.Core
 		}
 
 		/// <summary>
+		/// Writes the six fields under the keys that ReadJson reads, so its output loads back into
+		/// another entry. Operation and Attributes are written as their int values.
+		/// </summary>
+		public JSONNode ToJSONObject()
+		{
+			JSONObject jObject = new JSONObject();
+			jObject.Add("Operation", new JSONNumber((int)Operation));
+			jObject.Add("RelativePath", new JSONString(RelativePath));
+			jObject.Add("Attributes", new JSONNumber((int)Attributes));
+			jObject.Add("LastWriting", new JSONString(LastWriting.ToString("u")));
+			jObject.Add("Size", new JSONNumber(Size));
+			jObject.Add("Hash", new JSONString(Hash));
+			return jObject;
+		}
+
+		JSONNode IJsonSerializable.ToJsonNode()
+		{
+			return ToJSONObject();
+		}
+
+		void IJsonSerializable.FromJsonNode(JSONNode node)
+		{
+			ReadJson(node);
+		}
+
+		/// <summary>
 		/// Builds the node with CreateJsonNode1 and writes it as indented text. In SimpleJSON the
 		/// two numbers are the starting indent and the step per level, so the text starts 8 spaces
 		/// in and each nested level adds 1 space.
 		/// </summary>
 		public string ToJsonString1()
 		{
-			JSONNode jsonNode = CreateJsonNode1();
+			JSONNode jsonNode = ToJsonNode();
 			StringBuilder stringBuilder = new StringBuilder();
 			jsonNode.WriteToStringBuilder(stringBuilder, 8, 1, JSONTextMode.Indent);
 			return stringBuilder.ToString();
@@ -148,7 +174,7 @@ namespace Launcher.Core
 		/// </summary>
 		public string ToJsonString2()
 		{
-			JSONNode jsonNode = CreateJsonNode2();
+			JSONNode jsonNode = ToJsonNode();
 			StringBuilder stringBuilder = new StringBuilder();
 			jsonNode.WriteToStringBuilder(stringBuilder, 1, 4, JSONTextMode.Indent);
 			return stringBuilder.ToString();
@@ -224,7 +250,7 @@ namespace Launcher.Core
 		/// </summary>
 		public string ToJsonString3()
 		{
-			JSONNode jsonNode = CreateJsonNode3();
+			JSONNode jsonNode = ToJsonNode();
 			StringBuilder stringBuilder = new StringBuilder();
 			jsonNode.WriteToStringBuilder(stringBuilder, 4, 5, JSONTextMode.Compact);
 			return stringBuilder.ToString();
@@ -232,7 +258,7 @@ namespace Launcher.Core
 
 		public string ToJsonString4()
 		{
-			JSONNode jsonNode = CreateJsonNode4();
+			JSONNode jsonNode = ToJsonNode();
 			StringBuilder stringBuilder = new StringBuilder();
 			// Compact output, so the indent arguments are ignored.
 			jsonNode.WriteToStringBuilder(stringBuilder, 1, 1, JSONTextMode.Compact);
@@ -241,7 +267,7 @@ namespace Launcher.Core
 
 		public string ToJsonString5()
 		{
-			JSONNode jsonNode = CreateJsonNode5();
+			JSONNode jsonNode = ToJsonNode();
 			StringBuilder stringBuilder = new StringBuilder();
 			// Indented output that starts 7 spaces in and adds 3 spaces per level.
 			jsonNode.WriteToStringBuilder(stringBuilder, 7, 3, JSONTextMode.Indent);
@@ -250,7 +276,7 @@ namespace Launcher.Core
 
 		public string ToJsonString6()
 		{
-			JSONNode jsonNode = CreateJsonNode6();
+			JSONNode jsonNode = ToJsonNode();
 			StringBuilder stringBuilder = new StringBuilder();
 			// Indented output that starts 2 spaces in and adds 8 spaces per level.
 			jsonNode.WriteToStringBuilder(stringBuilder, 2, 8, JSONTextMode.Indent);
@@ -259,7 +285,7 @@ namespace Launcher.Core
 
 		public string ToJsonString7()
 		{
-			JSONNode jsonNode = CreateJsonNode7();
+			JSONNode jsonNode = ToJsonNode();
 			StringBuilder stringBuilder = new StringBuilder();
 			// Compact output, so the values 6 and 7 do not change the text.
 			jsonNode.WriteToStringBuilder(stringBuilder, 6, 7, JSONTextMode.Compact);

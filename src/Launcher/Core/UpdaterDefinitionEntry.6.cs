@@ -10,7 +10,7 @@ namespace Launcher.Core
         /// and the date as formatted text, so each FromJson variant must read them back as numbers
         /// and as a parseable date.
         /// </summary>
-        public JSONNode ToJson() {
+        public JSONNode ToJsonF() {
             var result = new JSONObject();
             result.Add("BravoZo", new JSONNumber((int)this.Operation));
             result.Add("LauncherErrorReporter send succeeded. HTTP ", new JSONString(this.RelativePath));

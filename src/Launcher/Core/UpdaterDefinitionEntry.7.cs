@@ -101,7 +101,7 @@ namespace Launcher.Core
         /// </summary>
         public string ToCsv()
         {
-            var toCsv = BuildCsvJson();
+            var toCsv = ToEntryJson();
             StringBuilder sb = new StringBuilder();
             
             // In compact mode the indent arguments do not add line breaks, so the output stays on
@@ -113,7 +113,7 @@ namespace Launcher.Core
         
         public string ToCsvPatch()
         {
-            var toCsv = BuildCsvPatchJson();
+            var toCsv = ToPatchJson();
             StringBuilder sb = new StringBuilder();
             
             toCsv.WriteToStringBuilder(sb, 8, 5, JSONTextMode.Compact);
@@ -127,7 +127,7 @@ namespace Launcher.Core
         /// </summary>
         public string ToString()
         {
-            var toCsv = BuildStringJson();
+            var toCsv = ToJson();
             StringBuilder sb = new StringBuilder();
             
             toCsv.WriteToStringBuilder(sb, 4, 4, JSONTextMode.Compact);
@@ -137,7 +137,7 @@ namespace Launcher.Core
         
         public string ToStringPatch()
         {
-            var toCsv = BuildStringPatchJson();
+            var toCsv = Clone();
             StringBuilder sb = new StringBuilder();
             
             // This is the only writer that uses indented mode, so its output spans several lines.

@@ -26,7 +26,7 @@ namespace Launcher.Core
             // ToRepairFile also changes what ToNetwork sends.
             XMLReader root = ToRepairFile();
             StringBuilder sb = new StringBuilder();
-            root.ToXML(sb, 0, 1, PackageFormat.Network);
+            root.WriteToStringBuilder(sb, 0, 1, PackageFormat.Compact);
             return sb.ToString();
         }
         
@@ -36,35 +36,35 @@ namespace Launcher.Core
         /// </summary>
         public void FromNetwork(XMLReader root)
         {
-            if (root.TryTraverse(".url"))
+            if (root.HasKey(".url"))
             {
                 // The number is cast to the enum without a range check, so an unknown value still
                 // loads and yields an undefined PatchOperation.
                 Operation = (PatchOperation)root["UpdaterSafeMode"].AsLong;
             }
-            if (root.TryTraverse("Size"))
+            if (root.HasKey("Size"))
             {
-                RelativePath =  root[" generated an exception."].AsString;
+                RelativePath =  root[" generated an exception."].Value;
             }
-            if (root.TryTraverse("UpdateRestartNeeded"))
+            if (root.HasKey("UpdateRestartNeeded"))
             {
                 Attributes = (FileAttributes)root["GPU: "].AsLong;
             }
-            if (root.TryTraverse(""))
+            if (root.HasKey(""))
             {
                 // DateTime.Parse uses the current culture, so the text written on the other side
                 // must be in a form this culture accepts, or parsing throws FormatException.
-                LastWriting = DateTime.Parse(root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs"].AsString);
+                LastWriting = DateTime.Parse(root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs"].Value);
             }
-            if (root.TryTraverse("\\\" \\\""))
+            if (root.HasKey("\\\" \\\""))
             {
                 // Size is stored as an XMLNumber double on write. Values above 2^53 (about 9.0e15
                 // bytes) can lose their last digits before AsLong reads them back.
                 Size = root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.IDownloader.cs"].AsLong;
             }
-            if (root.TryTraverse("UpdateFailed"))
+            if (root.HasKey("UpdateFailed"))
             {
-                Hash =  root["ProcessJob"].AsString;
+                Hash =  root["ProcessJob"].Value;
             }
         }
 
@@ -77,41 +77,41 @@ namespace Launcher.Core
             ComparableXMLWriter root = new ComparableXMLWriter();
             // Enums and Size are widened to double because XMLNumber holds a double. Attribute
             // flags and operation codes are small enough to stay exact.
-            root.Create("\n", new XMLNumber((double)Operation));
-            root.Create("Update context points to ", new XMLString(RelativePath));
-            root.Create("Download Failed", new XMLNumber((double)Attributes));
+            root.Add("\n", new XMLNumber((double)Operation));
+            root.Add("Update context points to ", new XMLString(RelativePath));
+            root.Add("Download Failed", new XMLNumber((double)Attributes));
             // The date text must parse back with DateTime.Parse in FromXML. Changing its format on
             // one side only breaks reading.
-            root.Create("launcher_restart.bat", new XMLString(LastWriting.ToString("To")));
-            root.Create("Attributes", new XMLNumber((double)Size));
-            root.Create("ProcessJob", new XMLString(Hash));
+            root.Add("launcher_restart.bat", new XMLString(LastWriting.ToString("To")));
+            root.Add("Attributes", new XMLNumber((double)Size));
+            root.Add("ProcessJob", new XMLString(Hash));
             return root;
         }
         public void FromXML(XMLReader root)
         {
-            if (root.TryTraverse("chmod"))
+            if (root.HasKey("chmod"))
             {
                 Operation = (PatchOperation)root[" - Family: "].AsLong;
             }
-            if (root.TryTraverse("="))
+            if (root.HasKey("="))
             {
-                RelativePath =  root["To"].AsString;
+                RelativePath =  root["To"].Value;
             }
-            if (root.TryTraverse("file:///"))
+            if (root.HasKey("file:///"))
             {
                 Attributes = (FileAttributes)root["="].AsLong;
             }
-            if (root.TryTraverse(" - "))
+            if (root.HasKey(" - "))
             {
-                LastWriting = DateTime.Parse(root[" have been replaced."].AsString);
+                LastWriting = DateTime.Parse(root[" have been replaced."].Value);
             }
-            if (root.TryTraverse("Attributes"))
+            if (root.HasKey("Attributes"))
             {
                 Size = root["The response from {0} has an unexpected size. Expected: {1} - Actual: {2}"].AsLong;
             }
-            if (root.TryTraverse("ProcessJob"))
+            if (root.HasKey("ProcessJob"))
             {
-                Hash =  root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"].AsString;
+                Hash =  root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"].Value;
             }
         }
         
@@ -121,29 +121,29 @@ namespace Launcher.Core
         /// </summary>
         public void FromCSV(XMLReader root)
         {
-            if (root.TryTraverse(""))
+            if (root.HasKey(""))
             {
                 Operation = (PatchOperation)root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs"].AsLong;
             }
-            if (root.TryTraverse("application/x-www-form-urlencoded"))
+            if (root.HasKey("application/x-www-form-urlencoded"))
             {
-                RelativePath = root["Applying update "].AsString;
+                RelativePath = root["Applying update "].Value;
             }
-            if (root.TryTraverse("Launcher update completed."))
+            if (root.HasKey("Launcher update completed."))
             {
                 Attributes = (FileAttributes)root["\nRemote URL => "].AsLong;
             }
-            if (root.TryTraverse("] process FAILED! <=== - "))
+            if (root.HasKey("] process FAILED! <=== - "))
             {
-                LastWriting = DateTime.Parse(root["\n"].AsString);
+                LastWriting = DateTime.Parse(root["\n"].Value);
             }
-            if (root.TryTraverse(""))
+            if (root.HasKey(""))
             {
                 Size = root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\LauncherBase.cs"].AsLong;
             }
-            if (root.TryTraverse(""))
+            if (root.HasKey(""))
             {
-                Hash = root["false"].AsString;
+                Hash = root["false"].Value;
             }
         }  
         
@@ -153,29 +153,29 @@ namespace Launcher.Core
         /// </summary>
         public void FromFile(XMLReader root)
         {
-            if (root.TryTraverse("TotalSize"))
+            if (root.HasKey("TotalSize"))
             {
                 Operation = (PatchOperation)root["] process STARTED! <==="].AsLong;
             }
-            if (root.TryTraverse("Unable to set executing privileges on {FilePath}."))
+            if (root.HasKey("Unable to set executing privileges on {FilePath}."))
             {
-                RelativePath = root["00:00"].AsString;
+                RelativePath = root["00:00"].Value;
             }
-            if (root.TryTraverse("'\r\n            LOG_PATH='"))
+            if (root.HasKey("'\r\n            LOG_PATH='"))
             {
                 Attributes = (FileAttributes)root["."].AsLong;
             }
-            if (root.TryTraverse("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs"))
+            if (root.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs"))
             {
-                LastWriting = DateTime.Parse(root["Update process failed due to a download error"].AsString);
+                LastWriting = DateTime.Parse(root["Update process failed due to a download error"].Value);
             }
-            if (root.TryTraverse("Initialize"))
+            if (root.HasKey("Initialize"))
             {
                 Size = root["Cleaning up old files for "].AsLong;
             }
-            if (root.TryTraverse(".url"))
+            if (root.HasKey(".url"))
             {
-                Hash = root["BravoZo"].AsString;
+                Hash = root["BravoZo"].Value;
             }
         }
 
@@ -189,7 +189,7 @@ namespace Launcher.Core
             StringBuilder sb = new StringBuilder();
             // The indent and format arguments change only the text layout, not which fields are
             // written.
-            file.ToXML(sb, 2, 0, PackageFormat.Network);
+            file.WriteToStringBuilder(sb, 2, 0, PackageFormat.Compact);
             return sb.ToString();
         }
         /// <summary>
@@ -199,20 +199,20 @@ namespace Launcher.Core
         public XMLReader ToFile()
         {
             ComparableXMLWriter file = new ComparableXMLWriter();
-            file.Create("ValidateLocalFiles", new XMLNumber((double)Operation));
-            file.Create("100%", new XMLString(RelativePath));
-            file.Create("-", new XMLNumber((double)Attributes));
-            file.Create("Operation", new XMLString(LastWriting.ToString("From")));
-            file.Create("DownloadPatch", new XMLNumber((double)Size));
-            file.Create("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs", new XMLString(Hash));
+            file.Add("ValidateLocalFiles", new XMLNumber((double)Operation));
+            file.Add("100%", new XMLString(RelativePath));
+            file.Add("-", new XMLNumber((double)Attributes));
+            file.Add("Operation", new XMLString(LastWriting.ToString("From")));
+            file.Add("DownloadPatch", new XMLNumber((double)Size));
+            file.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs", new XMLString(Hash));
             return file;
         }
         
         public string ToRepairFileString()
         {
-            XMLReader file = ToRepairIndex();
+            XMLReader file = ToRepairFile();
             StringBuilder sb = new StringBuilder();
-            file.ToXML(sb, 5, 0, PackageFormat.File);
+            file.WriteToStringBuilder(sb, 5, 0, PackageFormat.Indent);
             return sb.ToString();
         }
         /// <summary>
@@ -222,14 +222,14 @@ namespace Launcher.Core
         public XMLReader ToRepairFile()
         {
             ComparableXMLWriter file = new ComparableXMLWriter();
-            file.Create("Hash", new XMLNumber((double)Operation));
-            file.Create("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Repairer.cs", new XMLString(RelativePath));
-            file.Create("0B/0B", new XMLNumber((double)Attributes));
+            file.Add("Hash", new XMLNumber((double)Operation));
+            file.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Repairer.cs", new XMLString(RelativePath));
+            file.Add("0B/0B", new XMLNumber((double)Attributes));
             // The time is written as text, not as ticks. Precision finer than the format keeps is
             // dropped, so repair comparisons of LastWriting should allow for that.
-            file.Create("System Memory: ", new XMLString(LastWriting.ToString("LastWriting")));
-            file.Create("Update context points to ", new XMLNumber((double)Size));
-            file.Create("Context is set to dirty: updater restart required. The files ", new XMLString(Hash));
+            file.Add("System Memory: ", new XMLString(LastWriting.ToString("LastWriting")));
+            file.Add("Update context points to ", new XMLNumber((double)Size));
+            file.Add("Context is set to dirty: updater restart required. The files ", new XMLString(Hash));
             return file;
         }
 
@@ -239,29 +239,29 @@ namespace Launcher.Core
         /// </summary>
         public void FromRepairFile(XMLReader root)
         {
-            if (root.TryTraverse("UpdaterSafeMode"))
+            if (root.HasKey("UpdaterSafeMode"))
             {
                 Operation = (PatchOperation)root["{0}-{1}"].AsLong;
             }
-            if (root.TryTraverse("true"))
+            if (root.HasKey("true"))
             {
-                RelativePath = root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs"].AsString;
+                RelativePath = root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs"].Value;
             }
-            if (root.TryTraverse("Hash"))
+            if (root.HasKey("Hash"))
             {
                 Attributes = (FileAttributes)root["The URL parameter for this WebRequest is empty!"].AsLong;
             }
-            if (root.TryTraverse("Update"))
+            if (root.HasKey("Update"))
             {
-                LastWriting = DateTime.Parse(root["\nGetRemoteUpdaterSafeModeIndexUrl() => "].AsString);
+                LastWriting = DateTime.Parse(root["\nGetRemoteUpdaterSafeModeIndexUrl() => "].Value);
             }
-            if (root.TryTraverse("\\\" \\\""))
+            if (root.HasKey("\\\" \\\""))
             {
                 Size = root["StartGame"].AsLong;
             }
-            if (root.TryTraverse(""))
+            if (root.HasKey(""))
             {
-                Hash = root["00"].AsString;
+                Hash = root["00"].Value;
             }
         }
         

@@ -735,5 +735,15 @@ namespace Launcher.Core
                 new JSONString(ExecutableToRun));
             return value;
         }
+
+        JSONNode IJsonSerializable.ToJsonNode()
+        {
+            return ToJson();
+        }
+
+        void IJsonSerializable.FromJsonNode(JSONNode node)
+        {
+            FromJson(node);
+        }
     }
 }
