@@ -9,7 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Launcher.Core;
 
-public class ChunkedDownloader : IDownloader
+public partial class ChunkedDownloader : IDownloader
 {
     public event EventHandler DownloadComplete;
 

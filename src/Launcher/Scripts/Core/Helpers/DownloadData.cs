@@ -62,13 +62,14 @@ namespace Launcher.Scripts.Core.Helpers
                     }
 
                     download._response = (HttpWebResponse)request.GetResponse();
-                    download._size = download._response.ContentLength;
 
                     if (download.Response.StatusCode != HttpStatusCode.PartialContent)
                     {
                         destination.Seek(0, SeekOrigin.Begin);
                         download._start = 0;
                     }
+
+                    download._size = download._start + download._response.ContentLength;
 
                     break;
                 }
@@ -102,7 +103,7 @@ namespace Launcher.Scripts.Core.Helpers
                 throw new ArgumentException("The URL parameter for this WebRequest is empty!", "url");
             }
 
-            ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(CertificateValidator.ValidateServerCertificate);
+            ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(DownloaderHelper.ValidateCertificate);
 
             var request = WebRequest.Create(url) as HttpWebRequest;
             if (request == null)
