@@ -33,6 +33,12 @@ public sealed class UpdateServer : IDisposable
             }
             return next(context);
         });
+        // With ResponseDelay set, each answer waits that many milliseconds, as on a slow line.
+        _app.Use(async (context, next) =>
+        {
+            await System.Threading.Tasks.Task.Delay(ResponseDelay);
+            await next(context);
+        });
         _app.UseStaticFiles(new StaticFileOptions
         {
             FileProvider = new PhysicalFileProvider(folder),
@@ -45,6 +51,8 @@ public sealed class UpdateServer : IDisposable
     public string Url { get; private set; }
 
     public bool IgnoreRanges { get; set; }
+
+    public int ResponseDelay { get; set; }
 
     public static UpdateServer Start(string folder, int port = 0)
     {

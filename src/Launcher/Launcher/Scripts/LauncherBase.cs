@@ -31,7 +31,7 @@ namespace Launcher.Launcher.Scripts
 
         protected virtual string UpdateProcessName => "Updating";
 
-        private void Start()
+        protected void Start()
         {
             var settings = new LauncherSettings
             {

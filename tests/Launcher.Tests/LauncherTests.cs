@@ -1,0 +1,126 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text.RegularExpressions;
+using LauncherHost;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Launcher.Tests
+{
+    /// <summary>
+    /// The launcher scene run from its start, as the host runs it, against a remote folder.
+    /// </summary>
+    public class LauncherTests : IDisposable
+    {
+        private readonly TempFolder _temp = new TempFolder();
+
+        public void Dispose()
+        {
+            _temp.Dispose();
+        }
+
+        private string Root => _temp.Combine("root");
+
+        private string Log => ReadShared(Path.Combine(Root, "Logs", "launcher.log"));
+
+        /// <summary>
+        /// Puts the files in the remote updater folder with their definition, and the given ones
+        /// also in the root.
+        /// </summary>
+        private void Files(Dictionary<string, byte[]> remote, params string[] local)
+        {
+            string folder = _temp.Combine("remote", "updater");
+            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(Root);
+            var entries = remote.Select(f => $"{{\"RelativePath\":\"{f.Key}\",\"Size\":{f.Value.Length},\"Hash\":\"{Convert.ToHexString(SHA1.HashData(f.Value)).ToLowerInvariant()}\"}}");
+            File.WriteAllText(Path.Combine(folder, "updater.json"), "{\"Version\":\"1.0\",\"Entries\":[" + string.Join(",", entries) + "]}");
+            foreach (var file in remote)
+            {
+                File.WriteAllBytes(Path.Combine(folder, file.Key), file.Value);
+            }
+            foreach (string name in local)
+            {
+                File.WriteAllBytes(Path.Combine(Root, name), remote[name]);
+            }
+        }
+
+        private bool Run(string remoteUrl, bool launchAnywayOnError, int seconds)
+        {
+            SceneManager.LoadScene(-1);
+            Environment.SetEnvironmentVariable("LAUNCHER_ERROR_WEBHOOK_URL", remoteUrl + "error-report");
+            return LauncherScene.Build(Root, remoteUrl, launchAnywayOnError, 3).Run(TimeSpan.FromSeconds(seconds));
+        }
+
+        private static string ReadShared(string path)
+        {
+            using var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            return new StreamReader(stream).ReadToEnd();
+        }
+
+        [Fact]
+        public void LauncherWithTheServersFilesLogsItsRunAndLoadsTheGameScene()
+        {
+            Files(new Dictionary<string, byte[]> { ["Launcher.dll"] = new byte[] { 1, 2, 3 } }, "Launcher.dll");
+            using var server = UpdateServer.Start(_temp.Combine("remote"));
+
+            Assert.True(Run(server.Url, false, 20));
+
+            Assert.Equal(3, SceneManager.loadedSceneIndex);
+            Assert.Contains("process STARTED!", Log);
+            Assert.Contains("[Launcher updating] process COMPLETED!", Log);
+            Assert.DoesNotContain("[INF]", Log);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ServerNotAnsweringIsLoggedAndTheGameLoadsOnlyWhenLaunchAnywayOnError(bool launchAnywayOnError)
+        {
+            Files(new Dictionary<string, byte[]>());
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint) listener.LocalEndpoint).Port + "/";
+            listener.Stop();
+
+            Assert.Equal(launchAnywayOnError, Run(url, launchAnywayOnError, launchAnywayOnError ? 20 : 3));
+
+            Assert.Equal(launchAnywayOnError ? 3 : -1, SceneManager.loadedSceneIndex);
+            Assert.Contains("[Launcher updating] process FAILED!", Log);
+        }
+
+        [Fact]
+        public void ScreenShowsZerosThenTheDownloadsProgressSizesSpeedAndTimeThenHundredPercent()
+        {
+            var big = new byte[24 * 1024 * 1024];
+            new Random(1).NextBytes(big);
+            Files(new Dictionary<string, byte[]> { ["Launcher.dll"] = big });
+            using var server = UpdateServer.Start(_temp.Combine("remote"));
+            server.ResponseDelay = 300;
+            using var console = new ConsoleCapture();
+
+            Run(server.Url, false, 6);
+
+            string screen = console.Text;
+            Assert.Contains("SceneManager.LoadScene -1\n[Progress] 0%\n[DownloadSpeed] 0B/s\n[Time] 00:00\n[PatchNotes] \n[DownloadedSize] 0B/0B\n", screen.Replace("\r", ""));
+            Assert.Matches(@"\[Progress\] [1-9][0-9]?%", screen);
+            Assert.Matches(@"\[DownloadedSize\] [0-9.]+MB/24MB", screen);
+            Assert.Matches(@"\[DownloadSpeed\] [0-9.]+ MB/s", screen);
+            Assert.Contains("[Time] 00:01", screen);
+            Assert.EndsWith("[Progress] 100%", Regex.Matches(screen, @"\[Progress\] \d+%").Last().Value);
+            Assert.Contains("Launcher.dll have been replaced", Log);
+        }
+
+        [Fact]
+        public void OverrideFileWithDebugModeTurnsTheLogsLevelsAndCallersOn()
+        {
+            Files(new Dictionary<string, byte[]>());
+            File.WriteAllText(Path.Combine(Root, "settings_override.json"), "{\"DebugMode\":true}");
+            using var server = UpdateServer.Start(_temp.Combine("remote"));
+
+            Assert.True(Run(server.Url, false, 20));
+
+            Assert.Contains("[INF] [LauncherUpdater.cs::UpdateCompleted@", Log);
+        }
+    }
+}
