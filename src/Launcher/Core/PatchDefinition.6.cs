@@ -178,7 +178,7 @@ namespace Launcher.Core
 
         /// <summary>
         /// Same rules as FromJson: absent scalars keep their values, Entries is rebuilt, and each
-        /// entry uses LoadFrom.
+        /// entry uses FromJson.
         /// </summary>
         public void LoadFrom(JSONNode myJson)
         {
@@ -216,7 +216,7 @@ namespace Launcher.Core
         }
 
         /// <summary>
-        /// Same rules as FromJson, with each entry read through ReadFrom.
+        /// Same rules as FromJson, with each entry read through its FromJson.
         /// </summary>
         public void ReadFrom(JSONNode myJson)
         {

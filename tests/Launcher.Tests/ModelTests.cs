@@ -1,0 +1,114 @@
+using Launcher.Core;
+using Launcher.Core.Client;
+using SimpleJSON;
+using Xunit;
+using Version = Launcher.Core.Versioning.Version;
+
+namespace Launcher.Tests
+{
+    public class ModelTests
+    {
+        private static readonly DateTime Written = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+
+        /// <summary>
+        /// Writes the object to JSON text and reads the text into a new object, the way the
+        /// serializer does it: through IJsonSerializable.
+        /// </summary>
+        private static T RoundTrip<T>(T source) where T : IJsonSerializable, new()
+        {
+            var copy = new T();
+            copy.FromJsonNode(JSONNode.Parse(source.ToJsonNode().ToString()));
+            return copy;
+        }
+
+        [Fact]
+        public void EachDefinitionReadsBackFromItsOwnJsonText()
+        {
+            var build = RoundTrip(new BuildDefinition { Entries = new[] { new BuildDefinitionEntry { RelativePath = "bin/game.exe", Attributes = FileAttributes.ReadOnly | FileAttributes.Archive, LastWriting = Written, Size = 5000000000, Hash = "a9993e36" } } });
+            var entry = Assert.Single(build.Entries);
+            Assert.Equal(("bin/game.exe", FileAttributes.ReadOnly | FileAttributes.Archive, Written, 5000000000L, "a9993e36"), (entry.RelativePath, entry.Attributes, entry.LastWriting.ToUniversalTime(), entry.Size, entry.Hash));
+
+            var patchIndex = RoundTrip(new PatchIndex { Patches = new List<PatchIndexEntry> { new PatchIndexEntry { From = new Version("1.0.0"), To = new Version("1.1.0") } } });
+            Assert.Equal("1.0.0->1.1.0", patchIndex.Patches[0].From + "->" + patchIndex.Patches[0].To);
+
+            var patch = RoundTrip(new PatchDefinition { From = new Version("1.0"), To = new Version("1.1"), Hash = "ff00", TotalSize = 123, Entries = new List<PatchDefinitionEntry> { new PatchDefinitionEntry { Operation = PatchOperation.Delete, RelativePath = "old.dll", Attributes = FileAttributes.Hidden, LastWriting = Written, Size = 7 } } });
+            Assert.Equal(("1.0", "1.1", "ff00", 123L), (patch.From.ToString(), patch.To.ToString(), patch.Hash, patch.TotalSize));
+            var patchEntry = Assert.Single(patch.Entries);
+            Assert.Equal((PatchOperation.Delete, "old.dll", FileAttributes.Hidden, Written, 7L), (patchEntry.Operation, patchEntry.RelativePath, patchEntry.Attributes, patchEntry.LastWriting.ToUniversalTime(), patchEntry.Size));
+
+            var updater = RoundTrip(new UpdaterDefinition { Version = "2.0.1", Entries = new[] { new UpdaterDefinitionEntry { Operation = PatchOperation.Update, RelativePath = "Launcher.exe", Attributes = FileAttributes.Normal, LastWriting = Written, Size = 42, Hash = "0beec7b5" } } });
+            Assert.Equal("2.0.1", updater.Version);
+            var updaterEntry = Assert.Single(updater.Entries);
+            Assert.Equal((PatchOperation.Update, "Launcher.exe", FileAttributes.Normal, Written, 42L, "0beec7b5"), (updaterEntry.Operation, updaterEntry.RelativePath, updaterEntry.Attributes, updaterEntry.LastWriting.ToUniversalTime(), updaterEntry.Size, updaterEntry.Hash));
+
+            var safeMode = RoundTrip(new UpdaterSafeModeDefinition { ArchiveName = "safe.zip", ExecutableToRun = "Launcher.exe" });
+            Assert.Equal(("safe.zip", "Launcher.exe"), (safeMode.ArchiveName, safeMode.ExecutableToRun));
+        }
+
+        [Fact]
+        public void BuildsIndexLookUpsAnswerOnALoadedIndex()
+        {
+            var index = RoundTrip(new BuildsIndex { AvailableBuilds = new List<IVersion> { new Version("1.0.0"), new Version("1.2.0"), new Version("1.10.0") } });
+
+            Assert.True(index.Contains(new Version("1.2.0")));
+            Assert.False(index.IsMissing(new Version("1.10.0")));
+            Assert.True(index.IsMissing(new Version("1.1.0")));
+            Assert.Equal("1.0.0", index.GetFirstBuild().ToString());
+            Assert.Equal("1.10.0", index.GetLastBuild().ToString());
+        }
+
+        [Fact]
+        public void BuildsIndexSkipsBuildsThatAreNotVersionStrings()
+        {
+            var index = new BuildsIndex();
+            index.FromJsonObject(JSONNode.Parse("{\"AvailableBuilds\":[1, \"1.0\", null, {\"a\":\"2.0\"}, \"not a version\", \"3.0\"]}"));
+
+            Assert.Equal(new[] { "1.0", "3.0" }, index.AvailableBuilds.Select(build => build.ToString()));
+        }
+
+        [Fact]
+        public void AbsentArraysGiveEmptyListsAndMissingKeysKeepValues()
+        {
+            var emptyIndex = new BuildsIndex();
+            emptyIndex.FromJsonObject(JSONNode.Parse("{}"));
+            Assert.Empty(emptyIndex.AvailableBuilds);
+            Assert.Null(emptyIndex.GetFirstBuild());
+
+            var patchIndex = new PatchIndex();
+            ((IJsonSerializable)patchIndex).FromJsonNode(JSONNode.Parse("{}"));
+            Assert.Empty(patchIndex.Patches);
+
+            var build = new BuildDefinition();
+            ((IJsonSerializable)build).FromJsonNode(JSONNode.Parse("{}"));
+            Assert.Empty(build.Entries);
+
+            var updater = new UpdaterDefinition { Version = "old" };
+            ((IJsonSerializable)updater).FromJsonNode(JSONNode.Parse("{\"Entries\":\"none\"}"));
+            Assert.Equal("", updater.Version);
+            Assert.Empty(updater.Entries);
+
+            var patch = new PatchDefinition { From = new Version("1.0"), Hash = "kept", TotalSize = 9 };
+            ((IJsonSerializable)patch).FromJsonNode(JSONNode.Parse("{\"To\":\"2.0\",\"Entries\":[{\"RelativePath\":\"a.txt\"}]}"));
+            Assert.Equal(("1.0", "2.0", "kept", 9L), (patch.From.ToString(), patch.To.ToString(), patch.Hash, patch.TotalSize));
+            Assert.Equal("a.txt", Assert.Single(patch.Entries).RelativePath);
+
+            var safeMode = new UpdaterSafeModeDefinition { ArchiveName = "kept.zip" };
+            ((IJsonSerializable)safeMode).FromJsonNode(JSONNode.Parse("{\"ExecutableToRun\":\"run.exe\"}"));
+            Assert.Equal(("kept.zip", "run.exe"), (safeMode.ArchiveName, safeMode.ExecutableToRun));
+        }
+
+        [Fact]
+        public void SettingsOverrideRestoresItsSwitchesAndKeepsDefaultsForMissingKeys()
+        {
+            var loaded = new SettingsOverride();
+            loaded.LoadFrom(JSONNode.Parse(new SettingsOverride { DebugMode = true, PatcherUpdaterSafeMode = true }.ToSettingsNode().ToString()));
+            Assert.True(loaded.DebugMode);
+            Assert.True(loaded.PatcherUpdaterSafeMode);
+
+            var partial = new SettingsOverride();
+            partial.LoadFrom(JSONNode.Parse("{\"PatcherUpdaterSafeMode\":true}"));
+            Assert.False(partial.DebugMode);
+            Assert.True(partial.PatcherUpdaterSafeMode);
+        }
+    }
+}
