@@ -89,7 +89,7 @@ namespace Launcher.Core
 		}
 
 		/// <summary>
-		/// Serializes the definition to indented JSON text. It relies on GetSerializationContext,
+		/// Serializes the definition to indented JSON text. It relies on ToJsonNode2,
 		/// which is declared elsewhere in this partial class.
 		/// </summary>
 		public string GetDefinitionAsString()

@@ -69,7 +69,7 @@ namespace Launcher.Core
 		}
 
 		/// <summary>
-		/// The text comes from BuildNodeG, not ToJsonNode, so it carries that builder's keys.
+		/// The text comes from BuildNodeA, not ToJsonNode, so it carries that builder's keys.
 		/// </summary>
 		public string ToJsonTextA ()
 		{

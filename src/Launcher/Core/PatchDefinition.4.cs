@@ -82,7 +82,7 @@ namespace Launcher.Core
         }
 
         /// <summary>
-        /// Follows the same read pattern. Each entry is handed to LoadFromNode.
+        /// Follows the same read pattern. Each entry is handed to FromJson.
         /// </summary>
         public void LoadFromNode(JSONNode node)
         {
@@ -171,7 +171,7 @@ namespace Launcher.Core
         }
 
         /// <summary>
-        /// Builds the tree with BuildJson and renders it in compact mode, with no line breaks or
+        /// Builds the tree with AsGenericProperty and renders it in compact mode, with no line breaks or
         /// indentation.
         /// </summary>
         public string ToJsonString4()
@@ -195,7 +195,7 @@ namespace Launcher.Core
         }
 
         /// <summary>
-        /// Writes each entry through its ToJsonTree method. The output shape depends on the entry's
+        /// Writes each entry through its ToJson method. The output shape depends on the entry's
         /// implementation of that method.
         /// </summary>
         public JSONNode ToJsonNode4()
@@ -245,7 +245,7 @@ namespace Launcher.Core
         }
 
         /// <summary>
-        /// Each entry is written with ToJsonData. The same rule applies: From, To and Entries must
+        /// Each entry is written with ToJson. The same rule applies: From, To and Entries must
         /// be non-null before this runs.
         /// </summary>
         public JSONNode ToJsonData()

@@ -123,7 +123,7 @@ namespace Launcher.Core
                 {
                     JSONNode entry = entries[i];
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
-                    // Entries are read through the entry's ImportJson, so its key layout governs
+                    // Entries are read through the entry's FromJson, so its key layout governs
                     // what is accepted here.
                     ofEntry.FromJson(entry);
                     Entries.Add(ofEntry);
@@ -188,7 +188,7 @@ namespace Launcher.Core
                 {
                     JSONNode entry = entries[i];
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
-                    // Entries are read through the entry's LoadJson, so its key layout governs
+                    // Entries are read through the entry's FromJson, so its key layout governs
                     // what is accepted here.
                     ofEntry.FromJson(entry);
                     Entries.Add(ofEntry);
@@ -254,7 +254,7 @@ namespace Launcher.Core
                 {
                     JSONNode entry = entries[i];
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
-                    // Entries are read through the entry's ParseNode, so its key layout governs
+                    // Entries are read through the entry's FromJson, so its key layout governs
                     // what is accepted here.
                     ofEntry.FromJson(entry);
                     Entries.Add(ofEntry);
@@ -293,7 +293,7 @@ namespace Launcher.Core
                 {
                     JSONNode entry = entries[i];
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
-                    // Entries are read through the entry's ApplyJson, so its key layout governs
+                    // Entries are read through the entry's FromJson, so its key layout governs
                     // what is accepted here.
                     ofEntry.FromJson(entry);
                     Entries.Add(ofEntry);

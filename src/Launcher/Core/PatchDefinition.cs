@@ -168,7 +168,7 @@ namespace Launcher.Core
         {
             var json = GetSizeJson();
             var sb = new StringBuilder();
-            // Indented text is produced from GetProgressJson. Each nesting level adds the indent
+            // Indented text is produced from GetSizeJson. Each nesting level adds the indent
             // step to the starting indent.
             json.WriteToStringBuilder(sb, 5, 6, JSONTextMode.Indent);
             return sb.ToString();

@@ -73,7 +73,7 @@ namespace Launcher.Core
 		}
 
 		/// <summary>
-		/// Builds the node with CreateJsonNode1 and writes it as indented text. In SimpleJSON the
+		/// Builds the node with ToJsonNode and writes it as indented text. In SimpleJSON the
 		/// two numbers are the starting indent and the step per level, so the text starts 8 spaces
 		/// in and each nested level adds 1 space.
 		/// </summary>
