@@ -105,8 +105,9 @@ namespace Launcher.Tests
         [Fact]
         public void WrongFileIsDownloadedAgainAndFinallyFails()
         {
-            var good = Bytes(2500);
-            var entry = Serve("f.bin", Bytes(2500, 5), good);
+            // One chunk, so that the completed callback comes after the whole file is read.
+            var good = Bytes(800);
+            var entry = Serve("f.bin", Bytes(800, 5), good);
             var completedRetries = new List<int>();
 
             _downloader.Download(new List<DownloadEntry> { entry }, null, null, (e, retries) =>
@@ -118,7 +119,7 @@ namespace Launcher.Tests
             Assert.Equal(new[] { 0, 1 }, completedRetries);
             Assert.Equal(good, File.ReadAllBytes(entry.DestinationFile));
 
-            File.WriteAllBytes(_temp.Combine("remote", "f.bin"), Bytes(2500, 5));
+            File.WriteAllBytes(_temp.Combine("remote", "f.bin"), Bytes(800, 5));
             var startedRetries = new List<int>();
             Assert.Throws<WebException>(() => _downloader.Download(new List<DownloadEntry> { entry }, (e, retries) => startedRetries.Add(retries), null, null));
             Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, startedRetries);
