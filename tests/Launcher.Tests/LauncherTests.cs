@@ -45,10 +45,10 @@ namespace Launcher.Tests
             }
         }
 
-        private bool Run(string remoteUrl, bool launchAnywayOnError, int seconds)
+        private bool Run(string remoteUrl, bool launchAnywayOnError, int seconds, string webhookUrl = null)
         {
             SceneManager.LoadScene(-1);
-            Environment.SetEnvironmentVariable("LAUNCHER_ERROR_WEBHOOK_URL", remoteUrl + "error-report");
+            Environment.SetEnvironmentVariable("LAUNCHER_ERROR_WEBHOOK_URL", webhookUrl ?? remoteUrl + "error-report");
             return LauncherScene.Build(Root, remoteUrl, launchAnywayOnError, 3).Run(TimeSpan.FromSeconds(seconds));
         }
 
@@ -75,18 +75,31 @@ namespace Launcher.Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void ServerNotAnsweringIsLoggedAndTheGameLoadsOnlyWhenLaunchAnywayOnError(bool launchAnywayOnError)
+        public void ServerNotAnsweringIsLoggedReportedAndTheGameLoadsOnlyWhenLaunchAnywayOnError(bool launchAnywayOnError)
         {
             Files(new Dictionary<string, byte[]>());
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint) listener.LocalEndpoint).Port + "/";
-            listener.Stop();
+            string url = FreeLocalUrl();
+            using var webhook = new HttpListener();
+            webhook.Prefixes.Add(FreeLocalUrl());
+            webhook.Start();
+            var report = webhook.GetContextAsync();
 
-            Assert.Equal(launchAnywayOnError, Run(url, launchAnywayOnError, launchAnywayOnError ? 20 : 3));
+            Assert.Equal(launchAnywayOnError, Run(url, launchAnywayOnError, launchAnywayOnError ? 20 : 3, webhook.Prefixes.First()));
 
             Assert.Equal(launchAnywayOnError ? 3 : -1, SceneManager.loadedSceneIndex);
             Assert.Contains("[Launcher updating] process FAILED!", Log);
+            Assert.True(report.Wait(10000));
+            Assert.Contains("process%20FAILED", new StreamReader(report.Result.Request.InputStream).ReadToEnd());
+            report.Result.Response.Close();
+        }
+
+        private static string FreeLocalUrl()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint) listener.LocalEndpoint).Port;
+            listener.Stop();
+            return "http://127.0.0.1:" + port + "/";
         }
 
         [Fact]
