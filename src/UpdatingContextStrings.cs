@@ -413,4 +413,6 @@ internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBas
     public string RemoteServiceUnavailable => "The update service is not available. Please try again later.";
 
     public string NotEnoughPrivileges => "The launcher cannot write into its folder. Please check its permissions.";
+
+    public string NetworkUnavailable => "No network connection. Please check your connection and try again.";
 }

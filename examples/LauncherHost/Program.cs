@@ -6,7 +6,8 @@ namespace LauncherHost
 {
     /// <summary>
     /// Starts the launcher scene: LauncherHost ROOT REMOTE_URL [--launch-anyway] [--timeout SECONDS].
-    /// ROOT is the launcher's root folder, REMOTE_URL the update server (127.0.0.1).
+    /// ROOT is the launcher's root folder, REMOTE_URL the update server (127.0.0.1). With
+    /// --background in place of ROOT it starts the game scene instead (see RunGame).
     /// </summary>
     public static class Program
     {
@@ -25,9 +26,30 @@ namespace LauncherHost
             int timeoutIndex = Array.IndexOf(args, "--timeout");
             double timeout = timeoutIndex > 0 ? double.Parse(args[timeoutIndex + 1]) : 60;
 
+            if (args[0] == "--background")
+            {
+                return RunGame(args, timeout);
+            }
+
             var scene = LauncherScene.Build(args[0], args[1], args.Contains("--launch-anyway"), 1);
             bool ended = scene.Run(TimeSpan.FromSeconds(timeout));
             Console.WriteLine(ended ? "Scene loaded: " + SceneManager.loadedSceneIndex : "The launcher scene stays.");
+            return 0;
+        }
+
+        /// <summary>
+        /// The game scene with the background updater: LauncherHost --background REMOTE_URL
+        /// [--check-every SECONDS] [--confirm | --cancel] [--debug-report] [--timeout SECONDS].
+        /// </summary>
+        private static int RunGame(string[] args, double timeout)
+        {
+            int checkIndex = Array.IndexOf(args, "--check-every");
+            float checkTimeout = checkIndex > 0 ? float.Parse(args[checkIndex + 1]) : 60;
+            bool? confirm = args.Contains("--confirm") ? true : args.Contains("--cancel") ? false : null;
+
+            var scene = LauncherScene.BuildGame(args[1], checkTimeout);
+            bool quit = scene.RunGame(TimeSpan.FromSeconds(timeout), confirm, args.Contains("--debug-report"));
+            Console.WriteLine(quit ? "Application quit." : "The game scene stays.");
             return 0;
         }
     }

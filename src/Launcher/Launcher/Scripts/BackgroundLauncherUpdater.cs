@@ -86,7 +86,7 @@ namespace Launcher.Launcher.Scripts
             _timer = LauncherUpdateCheckTimeout;
             _startCheckingForUpdates = true;
 
-            Data.ProgressBar.gameObject.SetActive(false);
+            Data.progressBar.gameObject.SetActive(false);
         }
 
         protected override void OverrideSettings(LauncherSettings settings)
@@ -108,13 +108,13 @@ namespace Launcher.Launcher.Scripts
 
         protected override void UpdateRestartNeeded(string executableName = "", string args = "")
         {
-            Data.Dispatcher.Invoke(() => Data.Log(Context.Localization.UpdateRestartNeeded));
+            Data.dispatcher.Invoke(() => Data.ShowLogMessage(Context.Localization.UpdateRestartNeeded));
 
             Context.Logger.Info("===> [" + UpdateProcessName + "] process INCOMPLETE: restart is needed! <===");
 
             // Execute rights are set on the main launcher executable even when a safe-mode
             // executable is the one being started.
-            EnsureExecutePrivileges(PathsManager.Combine(Context.Settings.RootPath, Data.LauncherExecutableName));
+            EnsureExecutePrivileges(PathsManager.Combine(Context.Settings.RootPath, Data.executableName));
 
             string filePath;
             if (!string.IsNullOrWhiteSpace(executableName))
@@ -123,23 +123,23 @@ namespace Launcher.Launcher.Scripts
             }
             else
             {
-                filePath = PathsManager.Combine(Context.Settings.RootPath, Data.LauncherExecutableName);
+                filePath = PathsManager.Combine(Context.Settings.RootPath, Data.executableName);
             }
 
-            Data.Dispatcher.Invoke(() =>
+            Data.dispatcher.Invoke(() =>
             {
-                Data.Dialog.ShowDialog("Pending update!", Context.Localization.UpdateRestartNeeded, () =>
+                Data.dialog.ShowDialog("Pending update!", Context.Localization.UpdateRestartNeeded, () =>
                 {
-                    Data.Dialog.CloseDialog();
+                    Data.dialog.CloseDialog();
                 }, () =>
                 {
                     try
                     {
-                        ApplicationStarter.StartApplication(filePath, "");
+                        LauncherRestart.HardRestart(filePath, "");
                         // Quitting is queued through the dispatcher so the new process is launched
                         // before this one exits. If StartApplication throws, no quit is queued and
                         // the failure dialog is shown instead.
-                        Data.Dispatcher.Invoke(Application.Quit);
+                        Data.dispatcher.Invoke(Application.Quit);
                     }
                     catch (Exception e)
                     {
@@ -175,7 +175,7 @@ namespace Launcher.Launcher.Scripts
                 if (_startCheckingForUpdates)
                 {
                     // Runs on a worker thread so the frame is not blocked. Because of that, every
-                    // UI change below goes through Data.Dispatcher.
+                    // UI change below goes through Data.dispatcher.
                     Task.Run(() => StartCheckingForLauncherUpdates());
                 }
 
@@ -190,7 +190,7 @@ namespace Launcher.Launcher.Scripts
             // Copies the debug flag from Data every frame, so the settings always follow the UI
             // toggle. The panel shows only in debug mode while the progress bar is visible.
             Context.Settings.DebugMode = Data.DebugMode;
-            LauncherUpdaterPanel.SetActive(Context.Settings.DebugMode && Data.ProgressBar.gameObject.activeSelf);
+            LauncherUpdaterPanel.SetActive(Context.Settings.DebugMode && Data.progressBar.gameObject.activeSelf);
         }
 
         private void StartCheckingForLauncherUpdates()
@@ -211,17 +211,17 @@ namespace Launcher.Launcher.Scripts
                         // Checks are not turned back on along this path or the remote-service
                         // path, so after either dialog, periodic checking stops until something
                         // else sets the flag.
-                        Data.Dispatcher.Invoke(ShowNetworkUnavailableDialog);
+                        Data.dispatcher.Invoke(ShowNetworkUnavailableDialog);
                         return;
                     }
 
                     if (!CheckForRemoteServiceAvailability())
                     {
-                        Data.Dispatcher.Invoke(() =>
+                        Data.dispatcher.Invoke(() =>
                         {
-                            Data.Dialog.ShowCloseDialog(Context.Localization.RemoteServiceUnavailable, string.Empty, () =>
+                            Data.dialog.ShowCloseDialog(Context.Localization.RemoteServiceUnavailable, string.Empty, () =>
                             {
-                                Data.Dialog.CloseDialog();
+                                Data.dialog.CloseDialog();
                             });
                         });
                         return;
@@ -234,7 +234,7 @@ namespace Launcher.Launcher.Scripts
                         // No newer launcher exists, so the next interval may check again and the
                         // progress bar stays hidden.
                         _startCheckingForUpdates = true;
-                        Data.Dispatcher.Invoke(() => Data.ProgressBar.gameObject.SetActive(false));
+                        Data.dispatcher.Invoke(() => Data.progressBar.gameObject.SetActive(false));
                         return;
                     }
 
@@ -247,17 +247,17 @@ namespace Launcher.Launcher.Scripts
             }
             else
             {
-                Data.Dispatcher.Invoke(() =>
+                Data.dispatcher.Invoke(() =>
                 {
-                    Data.Log(Context.Localization.NotEnoughPrivileges);
-                    Data.Dialog.ShowDialog(Context.Localization.NotEnoughPrivileges, Context.Settings.GetLogsDirectoryPath(), () =>
+                    Data.ShowLogMessage(Context.Localization.NotEnoughPrivileges);
+                    Data.dialog.ShowDialog(Context.Localization.NotEnoughPrivileges, Context.Settings.GetLogsDirectoryPath(), () =>
                     {
-                        Data.Dialog.CloseDialog();
+                        Data.dialog.CloseDialog();
                     }, () =>
                     {
-                        Data.Dialog.CloseDialog();
+                        Data.dialog.CloseDialog();
                     });
-                    Data.ProgressBar.gameObject.SetActive(false);
+                    Data.progressBar.gameObject.SetActive(false);
                 });
 
                 Context.Logger.Error(null, "Updating process FAILED! The Launcher has not enough privileges to write into its folder!");
@@ -269,7 +269,7 @@ namespace Launcher.Launcher.Scripts
         protected override void UpdateStarted()
         {
             _startCheckingForUpdates = false;
-            Data.Dispatcher.Invoke(ResetComponents);
+            Data.dispatcher.Invoke(ResetComponents);
         }
 
         /// <summary>
@@ -277,10 +277,10 @@ namespace Launcher.Launcher.Scripts
         /// </summary>
         protected override void UpdateCompleted()
         {
-            Data.Dispatcher.Invoke(() =>
+            Data.dispatcher.Invoke(() =>
             {
-                Data.ProgressBar.Progress = 1;
-                Data.ProgressPercentage.text = "100%";
+                Data.progressBar.progress = 1;
+                Data.progressText.text = "100%";
             });
 
             var repairer = new Repairer(Context);
@@ -294,7 +294,7 @@ namespace Launcher.Launcher.Scripts
                 return;
             }
 
-            Data.Dispatcher.Invoke(() => Data.Log(Context.Localization.UpdateProcessCompleted));
+            Data.dispatcher.Invoke(() => Data.ShowLogMessage(Context.Localization.UpdateProcessCompleted));
 
             Context.Logger.Info("===> [" + UpdateProcessName + "] process COMPLETED! <===");
 
@@ -307,19 +307,19 @@ namespace Launcher.Launcher.Scripts
         /// <param name="e">Catched exception</param>
         protected override void UpdateFailed(Exception e)
         {
-            Data.Dispatcher.Invoke(() =>
+            Data.dispatcher.Invoke(() =>
             {
-                Data.Log(Context.Localization.UpdateProcessFailed);
+                Data.ShowLogMessage(Context.Localization.UpdateProcessFailed);
 
-                Data.Dialog.ShowDialog(Context.Localization.UpdateProcessFailed, e.Message, () =>
+                Data.dialog.ShowDialog(Context.Localization.UpdateProcessFailed, e.Message, () =>
                 {
-                    Data.Dialog.CloseDialog();
+                    Data.dialog.CloseDialog();
                 }, () =>
                 {
-                    Data.Dialog.CloseDialog();
+                    Data.dialog.CloseDialog();
                 });
 
-                Data.ProgressBar.gameObject.SetActive(false);
+                Data.progressBar.gameObject.SetActive(false);
 
                 Debug.LogException(e);
             });
@@ -337,11 +337,11 @@ namespace Launcher.Launcher.Scripts
             // metrics have no samples yet.
             if (Context.Downloader.Metrics.DownloadSpeed > 0)
             {
-                Data.Dispatcher.Invoke(() => Data.DownloadSpeed.text = Context.Downloader.Metrics.FormattedDownloadSpeed);
+                Data.dispatcher.Invoke(() => Data.downloadSpeedText.text = Context.Downloader.Metrics.FormattedDownloadSpeed);
                 return;
             }
 
-            Data.Dispatcher.Invoke(() => Data.DownloadSpeed.text = string.Empty);
+            Data.dispatcher.Invoke(() => Data.downloadSpeedText.text = string.Empty);
         }
 
         protected override void RefreshInterface()

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading.Tasks;
 using Launcher.Core;
 using UnityEngine;
@@ -28,6 +31,8 @@ namespace Launcher.Launcher.Scripts
             get => Context.ProgressTracker;
             set => Context.ProgressTracker = value;
         }
+
+        protected NetworkChecker NetworkChecker { get; set; }
 
         protected virtual string UpdateProcessName => "Updating";
 
@@ -119,6 +124,86 @@ namespace Launcher.Launcher.Scripts
                 UpdateFailed(e);
                 LauncherErrorReporter.ReportAndRestart(UpdateProcessName, e.Message, Context.Settings.GetLogFilePath(), e);
             }
+        }
+
+        protected bool CheckForNetworkAvailability()
+        {
+            return NetworkChecker.IsNetworkAvailable(Context.Settings.RemoteUrl);
+        }
+
+        /// <summary>
+        /// Asks the update server for the remote updater definition.
+        /// </summary>
+        protected bool CheckForRemoteServiceAvailability()
+        {
+            return NetworkChecker.IsRemoteServiceAvailable(Context.Settings.GetRemoteUpdaterDefinitionUrl(), Context.Proxy, Context.Credentials);
+        }
+
+        protected void ShowNetworkUnavailableDialog()
+        {
+            Data.ShowLogMessage(Context.Localization.NetworkUnavailable);
+            Data.dialog.ShowCloseDialog(Context.Localization.NetworkUnavailable, string.Empty, () =>
+            {
+                Data.dialog.CloseDialog();
+            });
+            Data.progressBar.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// Shows the progress bar again with the screen's values back at zero, as an update starts.
+        /// </summary>
+        protected void ResetComponents()
+        {
+            Data.ResetProgress();
+            Data.progressBar.gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// Writes what the launcher knows of itself (versions, settings, paths, remote URLs and the
+        /// machine) to the file in the logs folder.
+        /// </summary>
+        public void GenerateDebugReport(string fileName)
+        {
+            LauncherSettings settings = Context.Settings;
+            var report = new StringBuilder();
+            report.AppendLine("Debug report, " + DateTime.UtcNow.ToString("u"));
+            report.AppendLine();
+            report.AppendLine("[Versions]");
+            report.AppendLine("Application: " + Application.version);
+            report.AppendLine("Launcher library: " + typeof(LauncherBase).Assembly.GetName().Version);
+            report.AppendLine("Runtime: " + RuntimeInformation.FrameworkDescription);
+            report.AppendLine("Process: " + UpdateProcessName);
+            report.AppendLine();
+            report.AppendLine("[Settings]");
+            foreach (PropertyInfo property in typeof(LauncherSettings).GetProperties())
+            {
+                report.AppendLine(property.Name + ": " + property.GetValue(settings));
+            }
+            report.AppendLine();
+            report.AppendLine("[Paths]");
+            report.AppendLine("Data: " + Application.dataPath);
+            report.AppendLine("Launcher: " + settings.GetLauncherPath());
+            report.AppendLine("Launcher executable: " + Path.Combine(settings.GetLauncherPath(), Data.executableName));
+            report.AppendLine("Logs: " + settings.GetLogsDirectoryPath());
+            report.AppendLine("Log file: " + settings.GetLogFilePath());
+            report.AppendLine("Settings override: " + settings.GetSettingsOverridePath() + (File.Exists(settings.GetSettingsOverridePath()) ? "" : " (none)"));
+            report.AppendLine();
+            report.AppendLine("[Remote]");
+            report.AppendLine("Updater: " + settings.GetRemoteUpdaterUrl());
+            report.AppendLine("Updater definition: " + settings.GetRemoteUpdaterDefinitionUrl());
+            report.AppendLine();
+            report.AppendLine("[Machine]");
+            report.AppendLine("OS: " + RuntimeInformation.OSDescription + " (" + RuntimeInformation.OSArchitecture + ")");
+            report.AppendLine("Process architecture: " + RuntimeInformation.ProcessArchitecture);
+            report.AppendLine("Machine name: " + Environment.MachineName);
+            report.AppendLine("Processors: " + Environment.ProcessorCount);
+            report.AppendLine("Working set: " + Environment.WorkingSet);
+
+            Directory.CreateDirectory(settings.GetLogsDirectoryPath());
+            string path = Path.Combine(settings.GetLogsDirectoryPath(), fileName);
+            File.WriteAllText(path, report.ToString());
+            Context.Logger.Info("Debug report written to " + path);
+            Debug.Log("Debug report written to " + path);
         }
 
         /// <summary>
