@@ -27,6 +27,7 @@ namespace LauncherHost
         public static LauncherScene Build(string rootPath, string remoteServerUrl, bool launchAnywayOnError, int sceneToLoad)
         {
             Application.dataPath = Path.Combine(rootPath, "Launcher", "Launcher_Data");
+            Application.isQuitting = false;
 
             var screen = new GameObject("LauncherScreen");
             var data = screen.AddComponent<LauncherData>();

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace LauncherHost
@@ -27,7 +28,7 @@ namespace LauncherHost
 
             var scene = LauncherScene.Build(args[0], args[1], args.Contains("--launch-anyway"), 1);
             bool ended = scene.Run(TimeSpan.FromSeconds(timeout));
-            Console.WriteLine(ended ? "Scene loaded: " + SceneManager.loadedSceneIndex : "The launcher scene stays.");
+            Console.WriteLine(!ended ? "The launcher scene stays." : Application.isQuitting ? "The launcher quit." : "Scene loaded: " + SceneManager.loadedSceneIndex);
             return 0;
         }
     }

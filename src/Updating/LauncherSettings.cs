@@ -64,5 +64,56 @@ namespace Launcher.Core
         {
             return GetRemoteUpdaterUrl() + relativePath.Replace('\\', '/');
         }
+
+        /// <summary>
+        /// The safe-mode definition, beside the updater definition; its archive lies beside it too.
+        /// </summary>
+        public string GetRemoteUpdaterSafeModeIndexUrl()
+        {
+            return GetRemoteUpdaterUrl() + "safemode.json";
+        }
+
+        public string GetRemoteUpdaterSafeModeArchiveUrl(string archiveName)
+        {
+            return GetRemoteUpdaterUrl() + archiveName;
+        }
+
+        /// <summary>
+        /// Where the safe-mode archive is downloaded before it is unpacked into the root.
+        /// </summary>
+        public string GetUpdaterSafeModeTempPath()
+        {
+            return Path.Combine(RootPath, "UpdaterSafeMode");
+        }
+
+        /// <summary>
+        /// The remote builds index; each build's definition lies in a folder named by its version,
+        /// with the build's files beside it.
+        /// </summary>
+        public string GetRemoteBuildsIndexUrl()
+        {
+            return RemoteUrl.TrimEnd('/') + "/builds/index.json";
+        }
+
+        public string GetRemoteBuildDefinitionUrl(IVersion version)
+        {
+            return RemoteUrl.TrimEnd('/') + "/builds/" + version + "/definition.json";
+        }
+
+        /// <summary>
+        /// The folder of the game's files, checked against the current build's definition.
+        /// </summary>
+        public string GetGamePath()
+        {
+            return Path.Combine(RootPath, "Game");
+        }
+
+        /// <summary>
+        /// The file that holds the version of the installed game build, as text ("1.0").
+        /// </summary>
+        public string GetVersionFilePath()
+        {
+            return Path.Combine(RootPath, "version.txt");
+        }
     }
 }

@@ -1,14 +1,17 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
-using System.Security.Cryptography;
 
 namespace Launcher.Core
 {
     /// <summary>
-    /// The launcher's own update step. Minimal for now (the full step joins with its own issue):
-    /// it reads the remote updater definition, downloads the launcher files whose hash differs
-    /// from the local ones into place, with progress, and marks them as replaced.
+    /// The launcher's own update step. It reads the remote updater definition, downloads the
+    /// launcher files that differ from the local ones (size or hash) into place with their
+    /// attributes and last write time, removes the files the definition deletes, and marks them
+    /// as replaced. In safe mode it unpacks the safe-mode archive into the root instead, and falls
+    /// back on the normal update when the safe-mode files can't be had.
     /// </summary>
     public class PatcherUpdater : IUpdateStep
     {
@@ -19,15 +22,35 @@ namespace Launcher.Core
             _context = context;
         }
 
+        private ChunkedDownloader Downloader => (ChunkedDownloader) _context.Downloader;
+
         public bool IsUpdateAvailable()
         {
-            return GetChangedEntries(DownloadDefinition()).Count > 0;
+            UpdaterDefinition definition = DownloadDefinition();
+            return GetChangedEntries(definition).Count > 0 || GetRemovedEntries(definition).Count > 0;
         }
 
         public void Perform()
         {
-            List<UpdaterDefinitionEntry> changed = GetChangedEntries(DownloadDefinition());
-            _context.Logger.Info("Launcher files to update: " + changed.Count);
+            if (_context.Settings.PatcherUpdaterSafeMode)
+            {
+                _context.Logger.Info("Launcher update SAFE MODE: ENABLED");
+                if (TryPerformSafeMode())
+                {
+                    return;
+                }
+            }
+
+            UpdaterDefinition definition = DownloadDefinition();
+            List<UpdaterDefinitionEntry> changed = GetChangedEntries(definition);
+            List<UpdaterDefinitionEntry> removed = GetRemovedEntries(definition);
+            _context.Logger.Info("Launcher files to update: " + changed.Count + ", to remove: " + removed.Count);
+
+            foreach (UpdaterDefinitionEntry entry in removed)
+            {
+                File.Delete(GetLocalPath(entry));
+                _context.SetDirty(entry.RelativePath, null);
+            }
             if (changed.Count == 0)
             {
                 return;
@@ -36,45 +59,94 @@ namespace Launcher.Core
             var entries = new List<DownloadEntry>();
             foreach (UpdaterDefinitionEntry entry in changed)
             {
-                string destination = Path.Combine(_context.Settings.RootPath, entry.RelativePath);
+                string destination = GetLocalPath(entry);
                 if (File.Exists(destination))
                 {
                     File.Delete(destination);
                 }
-                var definition = new BuildDefinitionEntry { RelativePath = entry.RelativePath, Size = entry.Size, Hash = entry.Hash };
-                entries.Add(new DownloadEntry(_context.Settings.GetRemoteUpdaterFileUrl(entry.RelativePath), entry.RelativePath, null, destination, definition));
+                var definitionEntry = new BuildDefinitionEntry { RelativePath = entry.RelativePath, Size = entry.Size, Hash = entry.Hash };
+                entries.Add(new DownloadEntry(_context.Settings.GetRemoteUpdaterFileUrl(entry.RelativePath), entry.RelativePath, null, destination, definitionEntry));
             }
 
             _context.ProgressTracker?.Start(changed.Sum(e => e.Size), "Downloading launcher files");
-            ((ChunkedDownloader) _context.Downloader).Download(entries, null, bytes => _context.ProgressTracker?.Report(bytes), null);
+            Downloader.Download(entries, null, bytes => _context.ProgressTracker?.Report(bytes), null);
 
             foreach (UpdaterDefinitionEntry entry in changed)
             {
+                string destination = GetLocalPath(entry);
+                if (entry.Attributes != 0)
+                {
+                    File.SetAttributes(destination, entry.Attributes);
+                }
+                if (entry.LastWriting != default(DateTime))
+                {
+                    File.SetLastWriteTime(destination, entry.LastWriting);
+                }
                 _context.SetDirty(entry.RelativePath, null);
             }
+        }
+
+        /// <summary>
+        /// Downloads the safe-mode definition and its archive and unpacks the archive into the root;
+        /// false when either can't be downloaded.
+        /// </summary>
+        private bool TryPerformSafeMode()
+        {
+            UpdaterSafeModeDefinition definition;
+            try
+            {
+                var entry = new DownloadEntry(_context.Settings.GetRemoteUpdaterSafeModeIndexUrl(), null, null, null, null);
+                definition = Downloader.DownloadJson<UpdaterSafeModeDefinition>(entry, null);
+            }
+            catch (Exception e)
+            {
+                _context.Logger.Warning("Cannot download the updater safe mode INDEX. Falling back on normal self-update process. " + e.Message);
+                return false;
+            }
+
+            string tempPath = _context.Settings.GetUpdaterSafeModeTempPath();
+            try
+            {
+                Downloader.Download(_context.Settings.GetRemoteUpdaterSafeModeArchiveUrl(definition.ArchiveName), tempPath);
+            }
+            catch (Exception e)
+            {
+                _context.Logger.Warning("Cannot download the updater safe mode ARCHIVE. Falling back on normal self-update process. " + e.Message);
+                return false;
+            }
+
+            using (ZipArchive archive = ZipFile.OpenRead(Path.Combine(tempPath, Path.GetFileName(definition.ArchiveName))))
+            {
+                archive.ExtractToDirectory(_context.Settings.RootPath, true);
+                foreach (ZipArchiveEntry file in archive.Entries.Where(e => e.Name.Length > 0))
+                {
+                    _context.SetDirty(file.FullName, definition);
+                }
+            }
+            Directory.Delete(tempPath, true);
+            _context.Logger.Info("Launcher update SAFE MODE: COMPLETED");
+            return true;
         }
 
         private UpdaterDefinition DownloadDefinition()
         {
             var entry = new DownloadEntry(_context.Settings.GetRemoteUpdaterDefinitionUrl(), null, null, null, null);
-            return ((ChunkedDownloader) _context.Downloader).DownloadJson<UpdaterDefinition>(entry, null);
+            return Downloader.DownloadJson<UpdaterDefinition>(entry, null);
+        }
+
+        private string GetLocalPath(UpdaterDefinitionEntry entry)
+        {
+            return Path.Combine(_context.Settings.RootPath, entry.RelativePath);
         }
 
         private List<UpdaterDefinitionEntry> GetChangedEntries(UpdaterDefinition definition)
         {
-            return definition.Entries.Where(e => GetLocalHash(Path.Combine(_context.Settings.RootPath, e.RelativePath)) != e.Hash).ToList();
+            return definition.Entries.Where(e => e.Operation != PatchOperation.Delete && FileCheck.Differs(GetLocalPath(e), e.Size, e.Hash)).ToList();
         }
 
-        private static string GetLocalHash(string path)
+        private List<UpdaterDefinitionEntry> GetRemovedEntries(UpdaterDefinition definition)
         {
-            if (!File.Exists(path))
-            {
-                return null;
-            }
-            using (FileStream stream = File.OpenRead(path))
-            {
-                return System.Convert.ToHexString(SHA1.HashData(stream)).ToLowerInvariant();
-            }
+            return definition.Entries.Where(e => e.Operation == PatchOperation.Delete && File.Exists(GetLocalPath(e))).ToList();
         }
     }
 }

@@ -130,7 +130,10 @@ namespace UnityEngine
 
         public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Launcher_Data");
 
-        public static bool isQuitting { get; private set; }
+        /// <summary>
+        /// Set by Quit; a host that starts the application again in the same process clears it.
+        /// </summary>
+        public static bool isQuitting { get; set; }
 
         public static void Quit()
         {

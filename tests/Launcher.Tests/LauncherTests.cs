@@ -26,7 +26,7 @@ namespace Launcher.Tests
 
         /// <summary>
         /// Puts the files in the remote updater folder with their definition, and the given ones
-        /// also in the root.
+        /// also in the root; the server's game build 1.0 (no files) is the root's.
         /// </summary>
         private void Files(Dictionary<string, byte[]> remote, params string[] local)
         {
@@ -35,6 +35,10 @@ namespace Launcher.Tests
             Directory.CreateDirectory(Root);
             var entries = remote.Select(f => $"{{\"RelativePath\":\"{f.Key}\",\"Size\":{f.Value.Length},\"Hash\":\"{Convert.ToHexString(SHA1.HashData(f.Value)).ToLowerInvariant()}\"}}");
             File.WriteAllText(Path.Combine(folder, "updater.json"), "{\"Version\":\"1.0\",\"Entries\":[" + string.Join(",", entries) + "]}");
+            Directory.CreateDirectory(_temp.Combine("remote", "builds", "1.0"));
+            File.WriteAllText(_temp.Combine("remote", "builds", "index.json"), "{\"AvailableBuilds\":[\"1.0\"]}");
+            File.WriteAllText(_temp.Combine("remote", "builds", "1.0", "definition.json"), "{\"Entries\":[]}");
+            File.WriteAllText(Path.Combine(Root, "version.txt"), "1.0");
             foreach (var file in remote)
             {
                 File.WriteAllBytes(Path.Combine(folder, file.Key), file.Value);
