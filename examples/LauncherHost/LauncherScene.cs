@@ -63,6 +63,8 @@ namespace LauncherHost
         /// </summary>
         public static LauncherScene BuildGame(string remoteServerUrl, float checkTimeout)
         {
+            Application.isQuitting = false;
+
             var screen = new GameObject("LauncherScreen");
             var data = screen.AddComponent<LauncherData>();
             data.dispatcher = new GameObject("Dispatcher").AddComponent<Dispatcher>();
