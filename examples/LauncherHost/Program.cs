@@ -17,6 +17,7 @@ namespace LauncherHost
             if (args.Length < 2)
             {
                 Console.Error.WriteLine("usage: LauncherHost ROOT REMOTE_URL [--launch-anyway] [--timeout SECONDS]");
+                Console.Error.WriteLine("       LauncherHost --background REMOTE_URL [--check-every SECONDS] [--confirm | --cancel] [--debug-report] [--timeout SECONDS]");
                 return 2;
             }
             // Error reports go to the update server's host unless another address is given.
