@@ -13,7 +13,7 @@ namespace Launcher.Core
         /// <summary>
         /// Milliseconds the update service has to answer.
         /// </summary>
-        public int Timeout { get; set; } = 10000;
+        private const int Timeout = 10000;
 
         /// <summary>
         /// True when a network interface is up; a service on this machine needs none.
