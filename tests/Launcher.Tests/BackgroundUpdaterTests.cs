@@ -45,7 +45,7 @@ namespace Launcher.Tests
         {
             Environment.SetEnvironmentVariable("LAUNCHER_ERROR_WEBHOOK_URL", url + "error-report");
             using var console = new ConsoleCapture();
-            bool quit = LauncherScene.BuildGame(url, 1).RunGame(TimeSpan.FromSeconds(seconds), confirm, debugReport);
+            bool quit = LauncherScene.BuildGame(url, 0.5f).RunGame(TimeSpan.FromSeconds(seconds), confirm, debugReport);
             return (quit, console.Text);
         }
 
