@@ -31,21 +31,7 @@ namespace LauncherHost
             Application.dataPath = Path.Combine(rootPath, "Launcher", "Launcher_Data");
             Application.isQuitting = false;
 
-            var screen = new GameObject("LauncherScreen");
-            var data = screen.AddComponent<LauncherData>();
-            data.dispatcher = new GameObject("Dispatcher").AddComponent<Dispatcher>();
-            data.progressBar = new GameObject("ProgressBar").AddComponent<ProgressBar>();
-            data.dialog = new GameObject("Dialog").AddComponent<Dialog>();
-            data.dialog.gameObject.SetActive(false);
-            data.progressText = Text("Progress");
-            data.downloadSpeedText = Text("DownloadSpeed");
-            data.timeLeftText = Text("Time");
-            data.downloadedSizeText = Text("DownloadedSize");
-            data.patchNotesText = Text("PatchNotes");
-            data.versionText = Text("Version");
-            data.remoteServerUrl = remoteServerUrl;
-            data.launcherName = "Launcher";
-            data.updaterName = "Updater";
+            var data = BuildScreen(remoteServerUrl);
             data.autoStart = true;
             data.LaunchAnywayOnError = launchAnywayOnError;
 
@@ -65,21 +51,7 @@ namespace LauncherHost
         {
             Application.isQuitting = false;
 
-            var screen = new GameObject("LauncherScreen");
-            var data = screen.AddComponent<LauncherData>();
-            data.dispatcher = new GameObject("Dispatcher").AddComponent<Dispatcher>();
-            data.progressBar = new GameObject("ProgressBar").AddComponent<ProgressBar>();
-            data.dialog = new GameObject("Dialog").AddComponent<Dialog>();
-            data.dialog.gameObject.SetActive(false);
-            data.progressText = Text("Progress");
-            data.downloadSpeedText = Text("DownloadSpeed");
-            data.timeLeftText = Text("Time");
-            data.downloadedSizeText = Text("DownloadedSize");
-            data.patchNotesText = Text("PatchNotes");
-            data.versionText = Text("Version");
-            data.remoteServerUrl = remoteServerUrl;
-            data.launcherName = "Launcher";
-            data.updaterName = "Updater";
+            var data = BuildScreen(remoteServerUrl);
 
             var updater = new GameObject("BackgroundLauncherUpdater").AddComponent<BackgroundLauncherUpdater>();
             updater.launcherData = data;
@@ -146,6 +118,29 @@ namespace LauncherHost
             }
             PlayerLoop.Clear();
             return false;
+        }
+
+        /// <summary>
+        /// The launcher screen both scenes share: its LauncherData with the objects it shows.
+        /// </summary>
+        private static LauncherData BuildScreen(string remoteServerUrl)
+        {
+            var screen = new GameObject("LauncherScreen");
+            var data = screen.AddComponent<LauncherData>();
+            data.dispatcher = new GameObject("Dispatcher").AddComponent<Dispatcher>();
+            data.progressBar = new GameObject("ProgressBar").AddComponent<ProgressBar>();
+            data.dialog = new GameObject("Dialog").AddComponent<Dialog>();
+            data.dialog.gameObject.SetActive(false);
+            data.progressText = Text("Progress");
+            data.downloadSpeedText = Text("DownloadSpeed");
+            data.timeLeftText = Text("Time");
+            data.downloadedSizeText = Text("DownloadedSize");
+            data.patchNotesText = Text("PatchNotes");
+            data.versionText = Text("Version");
+            data.remoteServerUrl = remoteServerUrl;
+            data.launcherName = "Launcher";
+            data.updaterName = "Updater";
+            return data;
         }
 
         private static TextMeshProUGUI Text(string name)
