@@ -44,8 +44,8 @@ namespace LauncherHost
 
         /// <summary>
         /// The game scene: the screen's LauncherData, the updater panel and the background updater,
-        /// which checks every checkTimeout seconds. Its root is the user's documents folder +
-        /// "BravoZo" (on Linux, $HOME/Documents when it exists, else $HOME).
+        /// which checks every checkTimeout seconds. Its root is a folder in the user's documents
+        /// folder (on Linux, $HOME/Documents when it exists, else $HOME).
         /// </summary>
         public static LauncherScene BuildGame(string remoteServerUrl, float checkTimeout)
         {

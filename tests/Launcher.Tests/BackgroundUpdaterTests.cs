@@ -1,8 +1,11 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
+using Launcher.Core;
+using Launcher.Launcher.Scripts;
 using LauncherHost;
 using Xunit;
 
@@ -19,10 +22,13 @@ namespace Launcher.Tests
 
         private readonly TempFolder _temp = new TempFolder();
         private readonly string _home = Environment.GetEnvironmentVariable("HOME");
+        private readonly string _root;
 
         public BackgroundUpdaterTests()
         {
             Environment.SetEnvironmentVariable("HOME", _temp.Combine("home"));
+            Directory.CreateDirectory(_temp.Combine("home", "Documents"));
+            _root = RootOfTheGameScene();
             Directory.CreateDirectory(Path.Combine(Root, "Logs"));
             string updater = _temp.Combine("remote", "updater");
             Directory.CreateDirectory(updater);
@@ -37,7 +43,17 @@ namespace Launcher.Tests
             _temp.Dispose();
         }
 
-        private string Root => _temp.Combine("home", "Documents", "BravoZo");
+        private string Root => _root;
+
+        /// <summary>
+        /// The root the background updater chooses for itself, under the temporary home.
+        /// </summary>
+        private static string RootOfTheGameScene()
+        {
+            var settings = new LauncherSettings();
+            typeof(BackgroundLauncherUpdater).GetMethod("OverrideSettings", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new BackgroundLauncherUpdater(), new object[] { settings });
+            return settings.RootPath;
+        }
 
         private string Log => new StreamReader(new FileStream(Path.Combine(Root, "Logs", "launcher.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)).ReadToEnd();
 
