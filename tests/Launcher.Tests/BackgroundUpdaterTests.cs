@@ -93,6 +93,20 @@ namespace Launcher.Tests
         }
 
         [Fact]
+        public void OverrideFileWithDebugModeTurnsTheLogsLevelsAndCallersOnForTheChecks()
+        {
+            File.Copy(_temp.Combine("remote", "updater", "Launcher.exe"), Path.Combine(Root, "Launcher.exe"));
+            File.WriteAllText(Path.Combine(Root, "settings_override.json"), "{\"DebugMode\":true}");
+            using var server = UpdateServer.Start(_temp.Combine("remote"));
+
+            Run(server.Url, null, 2);
+
+            string[] checks = Log.Split('\n').Where(line => line.Contains("process STARTED!")).ToArray();
+            Assert.True(checks.Length >= 2);
+            Assert.All(checks, line => Assert.Contains("[INF] [BackgroundLauncherUpdater.cs::StartCheckingForLauncherUpdates@", line));
+        }
+
+        [Fact]
         public void ServerDownShowsTheRemoteServiceDialog()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

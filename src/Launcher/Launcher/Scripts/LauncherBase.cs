@@ -45,11 +45,14 @@ namespace Launcher.Launcher.Scripts
                 UpdaterName = Data.updaterName,
                 SafeMode = Data.safeMode,
                 AutoStart = Data.autoStart,
+                DebugMode = Data.DebugMode,
             };
             OverrideSettings(settings);
 
             Context = new UpdatingContext { Settings = settings };
             Initialize(Context);
+            // The screen's debug switch starts as the override left the settings.
+            Data.DebugMode = Context.Settings.DebugMode;
             Context.Initialize();
             if (ProgressTracker != null)
             {
