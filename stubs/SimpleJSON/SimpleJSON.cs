@@ -18,19 +18,16 @@ namespace SimpleJSON
         public virtual JSONNode this[string key]
         {
             get { return JSONNull.Instance; }
-            set { }
         }
 
         public virtual JSONNode this[int index]
         {
             get { return JSONNull.Instance; }
-            set { }
         }
 
         public virtual string Value
         {
             get { return string.Empty; }
-            set { }
         }
 
         public virtual int Count
@@ -405,13 +402,11 @@ namespace SimpleJSON
                 int index = IndexOf(key);
                 return index >= 0 ? _members[index].Value : JSONNull.Instance;
             }
-            set { Add(key, value); }
         }
 
         public override JSONNode this[int index]
         {
             get { return index >= 0 && index < _members.Count ? _members[index].Value : JSONNull.Instance; }
-            set { }
         }
 
         public override bool HasKey(string key)
@@ -489,17 +484,6 @@ namespace SimpleJSON
         public override JSONNode this[int index]
         {
             get { return index >= 0 && index < _items.Count ? _items[index] : JSONNull.Instance; }
-            set
-            {
-                if (index >= 0 && index < _items.Count)
-                {
-                    _items[index] = value ?? JSONNull.Instance;
-                }
-                else
-                {
-                    Add(value);
-                }
-            }
         }
 
         public override void Add(string key, JSONNode value)
@@ -529,7 +513,7 @@ namespace SimpleJSON
 
     public class JSONString : JSONNode
     {
-        private string _value;
+        private readonly string _value;
 
         public JSONString(string value)
         {
@@ -544,7 +528,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return _value; }
-            set { _value = value ?? string.Empty; }
         }
 
         public override void WriteToStringBuilder(StringBuilder builder, int indent, int indentStep, JSONTextMode mode)
@@ -555,7 +538,7 @@ namespace SimpleJSON
 
     public class JSONNumber : JSONNode
     {
-        private string _value;
+        private readonly string _value;
 
         public JSONNumber(double value)
         {
@@ -571,7 +554,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return _value; }
-            set { _value = value; }
         }
 
         public override void WriteToStringBuilder(StringBuilder builder, int indent, int indentStep, JSONTextMode mode)
@@ -582,7 +564,7 @@ namespace SimpleJSON
 
     public class JSONBool : JSONNode
     {
-        private bool _value;
+        private readonly bool _value;
 
         public JSONBool(bool value)
         {
@@ -593,7 +575,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return _value ? "true" : "false"; }
-            set { bool.TryParse(value, out _value); }
         }
 
         public override bool AsBool

@@ -178,18 +178,13 @@ namespace UnityEngine
 
 namespace UnityEngine.Events
 {
+    /// <summary>
+    /// The scene wires no listeners here, so invoking it does nothing.
+    /// </summary>
     public class UnityEvent
     {
-        private Action _listeners;
-
-        public void AddListener(Action call)
-        {
-            _listeners += call;
-        }
-
         public void Invoke()
         {
-            _listeners?.Invoke();
         }
     }
 }
