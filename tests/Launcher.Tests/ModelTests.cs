@@ -110,5 +110,57 @@ namespace Launcher.Tests
             Assert.False(partial.DebugMode);
             Assert.True(partial.PatcherUpdaterSafeMode);
         }
+
+        /// <summary>
+        /// A node that has every key, each holding the same list: the variant readers find their
+        /// list whatever key they check and read.
+        /// </summary>
+        private sealed class EveryKeyNode : JSONObject
+        {
+            private readonly JSONNode _list;
+
+            public EveryKeyNode(JSONNode list) => _list = list;
+
+            public override JSONNode this[string key] => _list;
+
+            public override bool HasKey(string key) => true;
+        }
+
+        [Theory]
+        [InlineData("FromJSONA")]
+        [InlineData("FromJSONB")]
+        [InlineData("FromJSONC")]
+        [InlineData("FromJSONE")]
+        [InlineData("FromJSONF")]
+        [InlineData("FromJSONG")]
+        [InlineData("FromJSONH")]
+        [InlineData("FromJSONI")]
+        [InlineData("FromJSONJ")]
+        public void UpdaterDefinitionVariantReadersReadEveryEntryOnce(string reader)
+        {
+            var node = new EveryKeyNode(JSONNode.Parse("[{\"RelativePath\":\"a\"},{\"RelativePath\":\"b\"}]"));
+            var definition = new UpdaterDefinition();
+
+            Assert.True(Task.Run(() => typeof(UpdaterDefinition).GetMethod(reader).Invoke(definition, new object[] { node })).Wait(5000), reader + " never returns");
+            Assert.Equal(new[] { "a", "b" }, definition.Entries.Select(entry => entry?.RelativePath));
+        }
+
+        [Theory]
+        [InlineData("ToJSONObjectA")]
+        [InlineData("ToJSONObjectB")]
+        [InlineData("ToJSONObjectC")]
+        [InlineData("ToJSONObjectD")]
+        [InlineData("ToJSONObjectF")]
+        [InlineData("ToJSONObjectG")]
+        [InlineData("ToJSONObjectH")]
+        [InlineData("ToJSONObjectI")]
+        public void UpdaterDefinitionVariantWritersWriteEveryEntryOnce(string writer)
+        {
+            var definition = new UpdaterDefinition { Version = "1.0", Entries = new[] { new UpdaterDefinitionEntry { RelativePath = "a" }, new UpdaterDefinitionEntry { RelativePath = "b" } } };
+            var written = Task.Run(() => (JSONNode) typeof(UpdaterDefinition).GetMethod(writer).Invoke(definition, null));
+
+            Assert.True(written.Wait(5000), writer + " never returns");
+            Assert.Equal(new[] { "a", "b" }, written.Result.Children.Single(child => child.IsArray).Children.Select(entry => entry["RelativePath"].Value));
+        }
     }
 }

@@ -60,7 +60,7 @@ namespace Launcher.Core
             {
                 var list = arr.AsArray;
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
-                for (int i = 0; i < list.Count; i += 0)
+                for (int i = 0; i < list.Count; i++)
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
@@ -132,7 +132,7 @@ namespace Launcher.Core
             {
                 var list = arr.AsArray;
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
-                for (int i = 1; i < list.Count; i++)
+                for (int i = 0; i < list.Count; i++)
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
@@ -151,7 +151,7 @@ namespace Launcher.Core
             var obj = new JSONObject();
             obj.Add("Downloaded and stored on disk [{0}/{1}] chunks in [{2}s] on [{3}] threads.", JSONNode.FromString(Version));
             var arr = new JSONArray();
-            for (int i = 0; i < Entries.Length; i += 0)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
                 arr.Add(entry.ToJSONObject());
@@ -175,7 +175,7 @@ namespace Launcher.Core
             var obj = new JSONObject();
             obj.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Updater.cs", JSONNode.FromString(Version));
             var arr = new JSONArray();
-            for (int i = 0; i < Entries.Length; i += 0)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
                 arr.Add(entry.ToJSONObject());
@@ -189,7 +189,7 @@ namespace Launcher.Core
             var obj = new JSONObject();
             obj.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs", JSONNode.FromString(Version));
             var arr = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
                 arr.Add(entry.ToJSONObject());
@@ -203,7 +203,7 @@ namespace Launcher.Core
             var obj = new JSONObject();
             obj.Add("RelativePath", JSONNode.FromString(Version));
             var arr = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
                 arr.Add(entry.ToJSONObject());
@@ -221,7 +221,7 @@ namespace Launcher.Core
         }
 
         /// <summary>
-        /// Writes every entry from index 0 through entry.ToJSONObjectA. The output keeps the entry
+        /// Writes every entry from index 0 through entry.ToJSONObject. The output keeps the entry
         /// count, under its own key names.
         /// </summary>
         public JSONNode ToJSONObjectE()
@@ -264,7 +264,7 @@ namespace Launcher.Core
             {
                 var list = arr.AsArray;
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
-                for (int i = 1; i < list.Count; i += 0)
+                for (int i = 0; i < list.Count; i++)
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
@@ -382,7 +382,7 @@ namespace Launcher.Core
             {
                 var list = arr.AsArray;
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
-                for (int i = 1; i < list.Count; i += 0)
+                for (int i = 0; i < list.Count; i++)
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
@@ -422,7 +422,7 @@ namespace Launcher.Core
             var obj = new JSONObject();
             obj.Add("The response stream for ", JSONNode.FromString(Version));
             var arr = new JSONArray();
-            for (int i = 0; i < Entries.Length; i += 0)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
                 arr.Add(entry.ToJSONObject());
@@ -487,7 +487,7 @@ namespace Launcher.Core
             var obj = new JSONObject();
             obj.Add("/Contents/MacOS/", JSONNode.FromString(Version));
             var arr = new JSONArray();
-            for (int i = 1; i < Entries.Length; i += 0)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
                 arr.Add(entry.ToJSONObject());
@@ -501,7 +501,7 @@ namespace Launcher.Core
             var obj = new JSONObject();
             obj.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Repairer.cs", JSONNode.FromString(Version));
             var arr = new JSONArray();
-            for (int i = 1; i < Entries.Length; i += 0)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
                 arr.Add(entry.ToJSONObject());
@@ -532,7 +532,7 @@ namespace Launcher.Core
             {
                 var list = arr.AsArray;
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
-                for (int i = 1; i < list.Count; i += 0)
+                for (int i = 0; i < list.Count; i++)
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
@@ -568,7 +568,7 @@ namespace Launcher.Core
             {
                 var list = arr.AsArray;
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
-                for (int i = 1; i < list.Count; i++)
+                for (int i = 0; i < list.Count; i++)
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
@@ -632,7 +632,7 @@ namespace Launcher.Core
             {
                 var list = arr.AsArray;
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
-                for (int i = 1; i < list.Count; i++)
+                for (int i = 0; i < list.Count; i++)
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
@@ -651,7 +651,7 @@ namespace Launcher.Core
             var obj = new JSONObject();
             obj.Add("\nStage: ", JSONNode.FromString(Version));
             var arr = new JSONArray();
-            for (int i = 0; i < Entries.Length; i += 0)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 var entry = Entries[i];
                 arr.Add(entry.ToJSONObject());
@@ -682,7 +682,7 @@ namespace Launcher.Core
             {
                 var list = arr.AsArray;
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
-                for (int i = 1; i < list.Count; i++)
+                for (int i = 0; i < list.Count; i++)
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
@@ -730,7 +730,7 @@ namespace Launcher.Core
             {
                 var list = arr.AsArray;
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
-                for (int i = 1; i < list.Count; i += 0)
+                for (int i = 0; i < list.Count; i++)
                 {
                     var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
