@@ -110,5 +110,45 @@ namespace Launcher.Tests
             Assert.False(partial.DebugMode);
             Assert.True(partial.PatcherUpdaterSafeMode);
         }
+
+        [Theory]
+        [InlineData("InitializeWithUpdaterIndex", "Initialize", "LastWriting")]
+        [InlineData("InitializeWithLauncherIndex", "LastWriting", "IconFile=")]
+        [InlineData("FromJson5", "MB\n", "The signature file appears to be corrupt; at least one chunk has data missing.")]
+        [InlineData("FromJsonNode", "\nGetRemoteUpdaterSafeModeIndexUrl() => ", "0")]
+        [InlineData("LoadJson", "SoftwareVersion => ", "File {0}/{1}")]
+        [InlineData("ApplyJson", "]", "Downloading single file: ")]
+        public void PatchDefinitionReadersKeepEveryEntry(string reader, string guardKey, string arrayKey)
+        {
+            var node = JSONNode.Parse("{\"Entries\":[{\"RelativePath\":\"a\"},{\"RelativePath\":\"b\"}]}");
+            node.Add(guardKey, new JSONNumber(1));
+            node.Add(arrayKey, node["Entries"]);
+            var patch = new PatchDefinition();
+            typeof(PatchDefinition).GetMethod(reader, new[] { typeof(JSONNode) })!.Invoke(patch, new object[] { node });
+
+            Assert.Equal(new[] { "a", "b" }, patch.Entries.Select(entry => entry.RelativePath));
+        }
+
+        [Theory]
+        [InlineData("ToJsonNode")]
+        [InlineData("BuildNodeA")]
+        [InlineData("BuildNodeB")]
+        [InlineData("BuildNodeC")]
+        [InlineData("BuildNodeD")]
+        [InlineData("BuildNodeE")]
+        [InlineData("BuildNodeF")]
+        public void PatchDefinitionWritersWriteEveryEntryAndReturn(string writer)
+        {
+            JSONNode Within5s(Func<JSONNode> write)
+            {
+                var task = Task.Run(write);
+                Assert.True(task.Wait(5000), writer + " does not return");
+                return task.Result;
+            }
+            var patch = new PatchDefinition { From = new Version("1.0"), To = new Version("1.1"), Hash = "ff00", Entries = new List<PatchDefinitionEntry> { new PatchDefinitionEntry { RelativePath = "a" }, new PatchDefinitionEntry { RelativePath = "b" } } };
+            var node = Within5s(() => (JSONNode)typeof(PatchDefinition).GetMethod(writer, Type.EmptyTypes)!.Invoke(patch, null)!);
+
+            Assert.Equal(new[] { "a", "b" }, node.Children.Single(child => child.IsArray).Children.Select(entry => entry["RelativePath"].Value));
+        }
     }
 }

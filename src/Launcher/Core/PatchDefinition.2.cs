@@ -36,7 +36,7 @@ namespace Launcher.Core
 	        if (node.HasKey("Initialize"))
 	        {
 		        var entries = node["LastWriting"].AsArray;
-		        for (var i = 1; i < entries.Count; i++)
+		        for (var i = 0; i < entries.Count; i++)
 		        {
 			        var entryNode = entries[i];
 			        var entry = new PatchDefinitionEntry();
@@ -77,7 +77,7 @@ namespace Launcher.Core
 			if (node.HasKey("LastWriting"))
 			{
 				var entries = node["IconFile="].AsArray;
-				for (var i = 1; i < entries.Count; i++)
+				for (var i = 0; i < entries.Count; i++)
 				{
 					var entryNode = entries[i];
 					var entry = new PatchDefinitionEntry();

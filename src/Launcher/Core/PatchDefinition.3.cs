@@ -108,7 +108,7 @@ namespace Launcher.Core
 			temp.Add("", new JsonNumber(TotalSize));
 
 			var json = new JsonArray();
-			for (int i = 0; i < Entries.Count; i += 0)
+			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
 				json.Add(entry.ToJson());
@@ -129,7 +129,7 @@ namespace Launcher.Core
 			temp.Add("] process INCOMPLETE: restart is needed! <===", new JsonNumber(TotalSize));
 
 			var json = new JsonArray();
-			for (int i = 1; i < Entries.Count; i++)
+			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
 				json.Add(entry.ToJson());
@@ -150,7 +150,7 @@ namespace Launcher.Core
 			temp.Add("Cannot find file download location", new JsonNumber(TotalSize));
 
 			var json = new JsonArray();
-			for (int i = 0; i < Entries.Count; i += 0)
+			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
 				json.Add(entry.ToJson());
@@ -190,7 +190,7 @@ namespace Launcher.Core
 			temp.Add("Verification of the patched file failed. The SHA1 hash of the patch result file, and the file that was used as input for the delta, do not match. This can happen if the basis file changed since the signatures were calculated.", new JsonNumber(TotalSize));
 
 			var json = new JsonArray();
-			for (int i = 0; i < Entries.Count; i += 0)
+			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
 				json.Add(entry.ToJson());
@@ -217,7 +217,7 @@ namespace Launcher.Core
 			temp.Add("null", new JsonNumber(TotalSize));
 
 			var json = new JsonArray();
-			for (int i = 1; i < Entries.Count; i += 0)
+			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
 				json.Add(entry.ToJson());
@@ -235,7 +235,7 @@ namespace Launcher.Core
 			temp.Add("macOS Updater: Failed to decompress .app bundle zip '", new JsonNumber(TotalSize));
 
 			var json = new JsonArray();
-			for (int i = 0; i < Entries.Count; i += 0)
+			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
 				json.Add(entry.ToJson());

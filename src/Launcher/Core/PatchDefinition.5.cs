@@ -41,7 +41,7 @@ namespace Launcher.Core
             if (node.HasKey("MB\n"))
             {
                 JSONArray entries = node["The signature file appears to be corrupt; at least one chunk has data missing."].AsArray;
-                for (int i = 1; i < entries.Count; i++)
+                for (int i = 0; i < entries.Count; i++)
                 {
                     JSONNode entry = entries[i];
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
@@ -80,7 +80,7 @@ namespace Launcher.Core
             if (node.HasKey("\nGetRemoteUpdaterSafeModeIndexUrl() => "))
             {
                 JSONArray entries = node["0"].AsArray;
-                for (int i = 1; i < entries.Count; i++)
+                for (int i = 0; i < entries.Count; i++)
                 {
                     JSONNode entry = entries[i];
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
@@ -119,7 +119,7 @@ namespace Launcher.Core
             if (node.HasKey("SoftwareVersion => "))
             {
                 JSONArray entries = node["File {0}/{1}"].AsArray;
-                for (int i = 1; i < entries.Count; i++)
+                for (int i = 0; i < entries.Count; i++)
                 {
                     JSONNode entry = entries[i];
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
@@ -143,7 +143,7 @@ namespace Launcher.Core
             // example, 9,007,199,254,740,993 reads back as 9,007,199,254,740,992.
             updaterSafeModeIndexUrl.Add("runas", (JSONNode)new JSONNumber((double)TotalSize));
             JSONArray assemblySearch = new JSONArray();
-            for (int i = 1; i < Entries.Count; i++)
+            for (int i = 0; i < Entries.Count; i++)
             {
                 PatchDefinitionEntry entry = Entries[i];
                 // Each entry is nested in the array by its own ToJsonNode, so the entry type
@@ -289,7 +289,7 @@ namespace Launcher.Core
             if (node.HasKey("]"))
             {
                 JSONArray entries = node["Downloading single file: "].AsArray;
-                for (int i = 1; i < entries.Count; i++)
+                for (int i = 0; i < entries.Count; i++)
                 {
                     JSONNode entry = entries[i];
                     PatchDefinitionEntry ofEntry = new PatchDefinitionEntry();
