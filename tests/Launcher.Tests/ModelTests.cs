@@ -150,5 +150,22 @@ namespace Launcher.Tests
 
             Assert.Equal(new[] { "a", "b" }, node.Children.Single(child => child.IsArray).Children.Select(entry => entry["RelativePath"].Value));
         }
+
+        [Fact]
+        public void PatchEntryLastWritingReadsBackTheSameInstantInAnyZoneAndCulture()
+        {
+            // The zone shift shows only where the local zone is not UTC: run it with TZ=America/New_York too.
+            var local = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Local);
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
+                Assert.Equal(local.ToUniversalTime(), RoundTrip(new PatchDefinitionEntry { RelativePath = "a", LastWriting = local }).LastWriting.ToUniversalTime());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -20,9 +21,9 @@ namespace Launcher.Core
             node.Add("Operation",    (JSONNode)new JSONNumber((double)(int)Operation));
             node.Add("RelativePath", (JSONNode)new JSONString(RelativePath));
             node.Add("Attributes",   (JSONNode)new JSONNumber((double)(int)Attributes));
-            // The "u" format writes no offset and does not convert to UTC, so the stored value is
-            // the raw wall-clock time of LastWriting.
-            node.Add("LastWriting",  (JSONNode)new JSONString(LastWriting.ToString("u")));
+            // The "u" format marks the text as UTC ("Z") but does not convert, so the time is
+            // turned into UTC first.
+            node.Add("LastWriting",  (JSONNode)new JSONString(LastWriting.ToUniversalTime().ToString("u")));
             // Size passes through a double, so values above 2^53 bytes lose precision.
             node.Add("Size",         (JSONNode)new JSONNumber((double)Size));
 
@@ -49,9 +50,9 @@ namespace Launcher.Core
 
             if (node_.HasKey("LastWriting"))
             {
-                // DateTime.Parse reads back the "u" text as local time, so Kind and the round trip
-                // depend on the machine's culture and zone settings.
-                LastWriting = DateTime.Parse(node_["LastWriting"].Value);
+                // DateTime.Parse reads the "u" text with the invariant calendar, as it was written,
+                // and returns the same instant as local time (Kind Local).
+                LastWriting = DateTime.Parse(node_["LastWriting"].Value, CultureInfo.InvariantCulture);
             }
 
             if (node_.HasKey("Size"))
