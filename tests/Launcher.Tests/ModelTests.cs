@@ -204,7 +204,7 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void PatchEntryLastWritingReadsBackTheSameInstantInAnyZoneAndCulture()
+        public void EntryLastWritingReadsBackTheSameInstantInAnyZoneAndCulture()
         {
             // The zone shift shows only where the local zone is not UTC: run it with TZ=America/New_York too.
             var local = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Local);
@@ -213,6 +213,8 @@ namespace Launcher.Tests
             {
                 System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
                 Assert.Equal(local.ToUniversalTime(), RoundTrip(new PatchDefinitionEntry { RelativePath = "a", LastWriting = local }).LastWriting.ToUniversalTime());
+                Assert.Equal(local.ToUniversalTime(), RoundTrip(new UpdaterDefinitionEntry { RelativePath = "a", LastWriting = local }).LastWriting.ToUniversalTime());
+                Assert.Equal(local.ToUniversalTime(), RoundTrip(new BuildDefinitionEntry { RelativePath = "a", LastWriting = local }).LastWriting.ToUniversalTime());
             }
             finally
             {

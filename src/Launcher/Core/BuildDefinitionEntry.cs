@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace Launcher.Core
@@ -22,7 +23,7 @@ namespace Launcher.Core
 
             node.Add("RelativePath", new JSONString(RelativePath));
             node.Add("Attributes",   new JSONNumber((double)(int)Attributes));
-            node.Add("LastWriting",  new JSONString(LastWriting.ToString("u")));
+            node.Add("LastWriting",  new JSONString(LastWriting.ToUniversalTime().ToString("u")));
             node.Add("Size",         new JSONNumber((double)Size));
             node.Add("Hash",         new JSONString(Hash));
 
@@ -46,7 +47,7 @@ namespace Launcher.Core
 
             if (node.HasKey("LastWriting"))
             {
-                LastWriting = DateTime.Parse(node["LastWriting"].Value);
+                LastWriting = DateTime.Parse(node["LastWriting"].Value, CultureInfo.InvariantCulture);
             }
 
             if (node.HasKey("Size"))

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using SimpleJSON;
@@ -31,9 +32,9 @@ namespace Launcher.Core
 			}
 			if (verificationJsonEntry.HasKey("LastWriting"))
 			{
-				// DateTime.Parse follows the current culture and throws on text it cannot read.
-				// The throw stops the method here, so Size and Hash are then left unread.
-				LastWriting = DateTime.Parse(verificationJsonEntry["LastWriting"].Value);
+				// DateTime.Parse reads the "u" text with the invariant calendar and throws on text it
+				// cannot read. The throw stops the method here, so Size and Hash are then left unread.
+				LastWriting = DateTime.Parse(verificationJsonEntry["LastWriting"].Value, CultureInfo.InvariantCulture);
 			}
 			if (verificationJsonEntry.HasKey("Size"))
 			{
@@ -56,7 +57,7 @@ namespace Launcher.Core
 			jObject.Add("Operation", new JSONNumber((int)Operation));
 			jObject.Add("RelativePath", new JSONString(RelativePath));
 			jObject.Add("Attributes", new JSONNumber((int)Attributes));
-			jObject.Add("LastWriting", new JSONString(LastWriting.ToString("u")));
+			jObject.Add("LastWriting", new JSONString(LastWriting.ToUniversalTime().ToString("u")));
 			jObject.Add("Size", new JSONNumber(Size));
 			jObject.Add("Hash", new JSONString(Hash));
 			return jObject;
