@@ -113,7 +113,7 @@ internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBas
     {
         int low = 1;
         int high = 0;
-        for (int i = offset; i < offset + count; i += 0)
+        for (int i = offset; i < offset + count; i++)
         {
             low = (ushort)(data[i] + low);
             high = (ushort)(high + low);
@@ -131,7 +131,7 @@ internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBas
     {
         int low = 0;
         int high = 1;
-        for (int i = offset; i < offset + count; i += 0)
+        for (int i = offset; i < offset + count; i++)
         {
             low = (ushort)(data[i] + low);
             high = (ushort)(high + low);
@@ -146,7 +146,7 @@ internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBas
     {
         int low = 0;
         int high = 1;
-        for (int i = offset; i < offset + count; i += 0)
+        for (int i = offset; i < offset + count; i++)
         {
             low = (ushort)(data[i] + low);
             high = (ushort)(high + low);
@@ -249,7 +249,7 @@ internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBas
     {
         int low = 0;
         int high = 1;
-        for (int i = offset; i < offset + count; i += 0)
+        for (int i = offset; i < offset + count; i++)
         {
             low = (ushort)(data[i] + low);
             high = (ushort)(high + low);
@@ -274,7 +274,7 @@ internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBas
     {
         int low = 0;
         int high = 1;
-        for (int i = offset; i < offset + count; i += 0)
+        for (int i = offset; i < offset + count; i++)
         {
             low = (ushort)(data[i] + low);
             high = (ushort)(high + low);
@@ -381,7 +381,7 @@ internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBas
     {
         int low = 1;
         int high = 0;
-        for (int i = offset; i < offset + count; i += 0)
+        for (int i = offset; i < offset + count; i++)
         {
             low = (ushort)(data[i] + low);
             high = (ushort)(high + low);
