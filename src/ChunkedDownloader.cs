@@ -22,6 +22,7 @@ public partial class ChunkedDownloader : IDownloader
 
     private Task[] _tasks;
     private bool _isCanceled;
+    private bool _isCancelRequested;
     private bool _isPaused;
 
     private readonly ConcurrentDictionary<string, object> _fileLocks = new ConcurrentDictionary<string, object>();
@@ -74,6 +75,7 @@ public partial class ChunkedDownloader : IDownloader
 
     public void Cancel()
     {
+        _isCancelRequested = true;
         _isCanceled = true;
     }
 
@@ -89,6 +91,7 @@ public partial class ChunkedDownloader : IDownloader
 
     public void Download(List<DownloadEntry> entries, Action<DownloadEntry, int> onEntryStarted, Action<long> onChunkDownloaded, Action<DownloadEntry, int> onEntryCompleted)
     {
+        _isCancelRequested = false;
         DownloadEx(entries, onEntryStarted, onChunkDownloaded, onEntryCompleted, 0);
     }
 
@@ -134,7 +137,8 @@ public partial class ChunkedDownloader : IDownloader
 
     private void DownloadEx(List<DownloadEntry> entries, Action<DownloadEntry, int> onEntryStarted, Action<long> onChunkDownloaded, Action<DownloadEntry, int> onEntryCompleted, int retries)
     {
-        _isCanceled = false;
+        // A retry starts the workers again after a chunk's failure stopped them, but not after Cancel.
+        _isCanceled = _isCancelRequested;
 
         if (entries == null || entries.Count == 0)
         {

@@ -143,16 +143,25 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void CancelStopsTheWorkers()
+        public void CancelStopsTheWorkersAndTheRetriesUntilTheNextDownload()
         {
             var entry = Serve("many.bin", Bytes(30000));
             var calls = 0;
+            long bytes = 0;
 
-            _downloader.Download(new List<DownloadEntry> { entry }, null, b => { if (Interlocked.Increment(ref calls) == 1) _downloader.Cancel(); }, null);
+            Assert.Throws<WebException>(() => _downloader.Download(new List<DownloadEntry> { entry }, null, b =>
+            {
+                Interlocked.Add(ref bytes, b);
+                if (Interlocked.Increment(ref calls) == 1) _downloader.Cancel();
+            }, null));
 
             Assert.Contains("Download canceled.", _context.Lines);
             var firstRound = _context.Lines.First(l => l.StartsWith("Downloaded and stored on disk"));
             Assert.DoesNotContain("[30/30]", firstRound);
+            Assert.True(bytes < 30000, bytes + " bytes downloaded after the cancel");
+
+            _downloader.Download(new List<DownloadEntry> { entry }, null, null, null);
+            Assert.Equal(Bytes(30000), File.ReadAllBytes(entry.DestinationFile));
         }
 
         [Fact]
