@@ -102,7 +102,9 @@ public partial class ChunkedDownloader : IDownloader
 
     public void Download(string remoteUrl, string destinationFolder, Action<long> onChunkDownloaded)
     {
-        var size = DownloaderHelper.GetResponse(DownloaderHelper.CreateRequest(remoteUrl, Proxy, Credentials)).ContentLength;
+        var response = DownloaderHelper.GetResponse(DownloaderHelper.CreateRequest(remoteUrl, Proxy, Credentials));
+        var size = response.ContentLength;
+        response.Close();
         var destination = _context.FileSystem.CombinePath(destinationFolder, _context.FileSystem.GetFileName((FilePath)remoteUrl));
 
         var definition = new BuildDefinitionEntry
