@@ -18,15 +18,15 @@ public static class LauncherRestart
     }
 
     /// <summary>
-    /// Writes a temp batch file that waits delaySeconds, starts the app with the arguments and
-    /// deletes itself.
+    /// Writes a temp batch file that waits delaySeconds (rounded up to whole seconds), starts the app
+    /// with the arguments and deletes itself.
     /// </summary>
     private static void RunAsyncWithDelayFallback(string applicationPath, string arguments, float delaySeconds)
     {
         string restartScriptPath = Path.Combine(Path.GetTempPath(), "launcher_restart.bat");
         string restartScriptContent =
             "@echo off\n" +
-            string.Format("timeout /t {0} /nobreak > nul\n", delaySeconds) +
+            string.Format("timeout /t {0} /nobreak > nul\n", (int)System.Math.Ceiling(delaySeconds)) +
             "start \"\" \"" + applicationPath + "\" " + arguments + "\n" +
             "del \"" + restartScriptPath + "\"\n";
 
