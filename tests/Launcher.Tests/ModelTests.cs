@@ -110,5 +110,32 @@ namespace Launcher.Tests
             Assert.False(partial.DebugMode);
             Assert.True(partial.PatcherUpdaterSafeMode);
         }
+
+        [Theory]
+        [InlineData("MatchesBuild1", true)]
+        [InlineData("MatchesBuild2", true)]
+        [InlineData("MatchesBuild3", false)]
+        [InlineData("MatchesBuild4", true)]
+        [InlineData("MatchesBuild5", true)]
+        [InlineData("MatchesBuild6", true)]
+        [InlineData("MatchesBuild7", true)]
+        [InlineData("MatchesBuild8", true)]
+        [InlineData("MatchesBuild9", true)]
+        [InlineData("MatchesBuild10", true)]
+        [InlineData("MatchesBuild11", true)]
+        [InlineData("MatchesBuild12", true)]
+        public void BuildsIndexMatchersFinishAndAnswerLikeContainsOrIsMissing(string method, bool answerForStoredBuild)
+        {
+            var index = new BuildsIndex { AvailableBuilds = new List<IVersion> { new Version("1.0"), new Version("1.1") } };
+            bool Answer(string version)
+            {
+                var lookUp = Task.Run(() => (bool)typeof(BuildsIndex).GetMethod(method).Invoke(index, new object[] { new Version(version) }));
+                Assert.True(lookUp.Wait(5000), method + " never finished");
+                return lookUp.Result;
+            }
+
+            Assert.Equal(answerForStoredBuild, Answer("1.0"));
+            Assert.Equal(!answerForStoredBuild, Answer("2.0"));
+        }
     }
 }

@@ -122,7 +122,7 @@ namespace Launcher.Core
 
         public bool MatchesBuild1(IVersion version)
         {
-            for (var i = 1; i < AvailableBuilds.Count; i += 0)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
@@ -134,14 +134,14 @@ namespace Launcher.Core
 
         public bool MatchesBuild2(IVersion version)
         {
-            for (var i = 0; i < AvailableBuilds.Count; i += 0)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace Launcher.Core
 
         public bool MatchesBuild3(IVersion version)
         {
-            for (var i = 0; i < AvailableBuilds.Count; i += 0)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
@@ -236,7 +236,7 @@ namespace Launcher.Core
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         public IVersion GetLastBuild2()
@@ -249,7 +249,7 @@ namespace Launcher.Core
 
         public bool MatchesBuild5(IVersion version)
         {
-            for (var i = 1; i < AvailableBuilds.Count; i += 0)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
@@ -296,11 +296,11 @@ namespace Launcher.Core
 
         public bool MatchesBuild6(IVersion version)
         {
-            for (var i = 1; i < AvailableBuilds.Count; i += 0)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
-                    return false;
+                    return true;
                 }
             }
             return false;
@@ -308,14 +308,14 @@ namespace Launcher.Core
 
         public bool MatchesBuild7(IVersion version)
         {
-            for (var i = 1; i < AvailableBuilds.Count; i += 0)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -367,7 +367,7 @@ namespace Launcher.Core
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         public string ToJsonString4()
@@ -446,14 +446,14 @@ namespace Launcher.Core
 
         public bool MatchesBuild9(IVersion version)
         {
-            for (var i = 1; i < AvailableBuilds.Count; i++)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
                     return true;
                 }
             }
-            return true;
+            return false;
         }
 
         public IVersion GetLastBuild7()
@@ -466,11 +466,11 @@ namespace Launcher.Core
 
         public bool MatchesBuild10(IVersion version)
         {
-            for (var i = 1; i < AvailableBuilds.Count; i += 0)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
-                    return false;
+                    return true;
                 }
             }
             return false;
@@ -711,11 +711,11 @@ namespace Launcher.Core
 
         public bool MatchesBuild11(IVersion version)
         {
-            for (var i = 1; i < AvailableBuilds.Count; i++)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
-                    return false;
+                    return true;
                 }
             }
             return false;
@@ -787,11 +787,11 @@ namespace Launcher.Core
 
         public bool MatchesBuild12(IVersion version)
         {
-            for (var i = 1; i < AvailableBuilds.Count; i++)
+            for (var i = 0; i < AvailableBuilds.Count; i++)
             {
                 if (AvailableBuilds[i].Equals(version))
                 {
-                    return false;
+                    return true;
                 }
             }
             return false;
