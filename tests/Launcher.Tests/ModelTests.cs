@@ -111,6 +111,30 @@ namespace Launcher.Tests
             Assert.True(partial.PatcherUpdaterSafeMode);
         }
 
+        [Fact]
+        public void BuildDefinitionVariantsKeepTheFirstEntryAndLeaveNoNullSlot()
+        {
+            var two = new BuildDefinition { Entries = new[] { new BuildDefinitionEntry { RelativePath = "a.txt" }, new BuildDefinitionEntry { RelativePath = "b.txt" } } };
+            foreach (var writer in typeof(BuildDefinition).GetMethods().Where(m => m.ReturnType == typeof(JSONNode) && m.GetParameters().Length == 0))
+            {
+                Assert.True(((JSONNode)writer.Invoke(two, null))[0].Count == 2, writer.Name + " left out an entry");
+            }
+
+            var installed = new BuildDefinition();
+            installed.FromInstalledNode(JSONNode.Parse(two.ToInstalledString()));
+            Assert.Equal(new[] { "a.txt", "b.txt" }, installed.Entries.Select(entry => entry.RelativePath));
+            var sized = new BuildDefinition();
+            sized.FromSizeNode(JSONNode.Parse("{\"Size\":[{\"RelativePath\":\"a.txt\"},{\"RelativePath\":\"b.txt\"}]}"));
+            Assert.Equal(new[] { "a.txt", "b.txt" }, sized.Entries.Select(entry => entry.RelativePath));
+
+            foreach (var reader in typeof(BuildDefinition).GetMethods().Where(m => m.Name.StartsWith("From") && m.GetParameters().Length == 1))
+            {
+                var empty = new BuildDefinition();
+                reader.Invoke(empty, new object[] { JSONNode.Parse("{}") });
+                Assert.True(empty.Entries.Length == 0, reader.Name + " left a null slot for a missing key");
+            }
+        }
+
         [Theory]
         [InlineData("MatchesBuild1", true)]
         [InlineData("MatchesBuild2", true)]

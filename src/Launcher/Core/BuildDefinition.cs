@@ -35,7 +35,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToAttributesNode());
             }
@@ -65,11 +65,11 @@ namespace Launcher.Core
         {
             if (s.HasKey("Size"))
             {
-                var array = s["Tried to download [{0}] for [{1}] times, but failed. Reason: {2} - {3}"].AsArray;
+                var array = s["Size"].AsArray;
                 // The array is sized from the source count before it is filled, so its Length
                 // matches the number of elements read.
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -89,7 +89,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToVersionNode());
             }
@@ -163,7 +163,7 @@ namespace Launcher.Core
             {
                 var array = s["\n\nError Message\n"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -221,7 +221,7 @@ namespace Launcher.Core
             {
                 var array = s["\nRemote URL => "].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -231,7 +231,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -275,7 +275,7 @@ namespace Launcher.Core
             {
                 var array = s["BravoZo"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -285,7 +285,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -316,7 +316,7 @@ namespace Launcher.Core
             {
                 var array = s["{0}.{1}.{2}"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -355,7 +355,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToPlatformNode());
             }
@@ -389,7 +389,7 @@ namespace Launcher.Core
             {
                 var array = s["Installed {0}"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -399,7 +399,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -409,7 +409,7 @@ namespace Launcher.Core
             {
                 var array = s[""].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -465,9 +465,8 @@ namespace Launcher.Core
             }
             else
             {
-                // When the check key is absent, the array has one slot that holds null. Code
-                // reading it must allow for a null element.
-                Entries = new BuildDefinitionEntry[1];
+                // When the check key is absent, the array is empty and holds no null slot.
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -495,7 +494,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -505,7 +504,7 @@ namespace Launcher.Core
             {
                 var array = s["BravoZo Launcher needs to update itself. Please enter your password to continue."].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -539,7 +538,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToChunkNode());
             }
@@ -567,7 +566,7 @@ namespace Launcher.Core
             {
                 var array = s["Context is set to dirty: updater restart required. The files "].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -587,7 +586,7 @@ namespace Launcher.Core
             {
                 var array = s["\n"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -597,7 +596,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -620,7 +619,7 @@ namespace Launcher.Core
             {
                 var array = s["*/*"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -638,7 +637,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToChecksumNode());
             }
@@ -674,7 +673,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -682,7 +681,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToVersionNode());
             }
@@ -738,7 +737,7 @@ namespace Launcher.Core
             {
                 var array = s[""].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -756,7 +755,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToCommandNode());
             }
@@ -771,7 +770,7 @@ namespace Launcher.Core
             {
                 var array = s["BravoZo Launcher needs to update itself. Please enter your password to continue."].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -789,7 +788,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToSeparatorNode());
             }
@@ -862,7 +861,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToHashNode());
             }
@@ -898,7 +897,7 @@ namespace Launcher.Core
             {
                 var array = s["PatcherUpdaterSafeMode"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -908,7 +907,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -918,7 +917,7 @@ namespace Launcher.Core
             {
                 var array = s["No patches index found on the remote server. The Update process will be skipped."].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -928,7 +927,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -970,7 +969,7 @@ namespace Launcher.Core
             {
                 var array = s["\nGetRemoteUpdaterSafeModeIndexUrl() => "].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -980,7 +979,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -996,7 +995,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToJson());
             }
@@ -1024,7 +1023,7 @@ namespace Launcher.Core
             {
                 var array = s["\n"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -1034,7 +1033,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1064,7 +1063,7 @@ namespace Launcher.Core
             {
                 var array = s["Cannot write to the logs file.  The Launcher probably does not have sufficient privileges. Continue anyway?"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -1074,7 +1073,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1107,7 +1106,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1117,7 +1116,7 @@ namespace Launcher.Core
             {
                 var array = s["No update available. The Launcher is up to date."].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -1155,7 +1154,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1175,7 +1174,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1195,7 +1194,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1215,7 +1214,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1240,7 +1239,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToStatusNode());
             }
@@ -1265,7 +1264,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToSizeNode());
             }
@@ -1278,7 +1277,7 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
             var array = new JSONArray();
-            for (int i = 1; i < Entries.Length; i++)
+            for (int i = 0; i < Entries.Length; i++)
             {
                 array.Add(Entries[i].ToDownloadCanceledNode());
             }
@@ -1320,7 +1319,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1398,7 +1397,7 @@ namespace Launcher.Core
             {
                 var array = s["Commandline arguments: "].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -1418,7 +1417,7 @@ namespace Launcher.Core
             {
                 var array = s["*/*"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -1428,7 +1427,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1464,7 +1463,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
@@ -1493,7 +1492,7 @@ namespace Launcher.Core
             {
                 var array = s["GalsaRix Virtual main application"].AsArray;
                 Entries = new BuildDefinitionEntry[array.Count];
-                for (int i = 1; i < array.Count; i++)
+                for (int i = 0; i < array.Count; i++)
                 {
                     var tempvariable = array[i];
                     var tempvalue0 = new BuildDefinitionEntry();
@@ -1503,7 +1502,7 @@ namespace Launcher.Core
             }
             else
             {
-                Entries = new BuildDefinitionEntry[1];
+                Entries = new BuildDefinitionEntry[0];
             }
         }
 
