@@ -112,7 +112,7 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void BuildDefinitionVariantsKeepTheFirstEntryAndLeaveNoNullSlot()
+        public void BuildDefinitionVariantWritersKeepTheFirstEntryAndReadersLeaveNoNullSlot()
         {
             var two = new BuildDefinition { Entries = new[] { new BuildDefinitionEntry { RelativePath = "a.txt" }, new BuildDefinitionEntry { RelativePath = "b.txt" } } };
             foreach (var writer in typeof(BuildDefinition).GetMethods().Where(m => m.ReturnType == typeof(JSONNode) && m.GetParameters().Length == 0))
@@ -120,19 +120,46 @@ namespace Launcher.Tests
                 Assert.True(((JSONNode)writer.Invoke(two, null))[0].Count == 2, writer.Name + " left out an entry");
             }
 
-            var installed = new BuildDefinition();
-            installed.FromInstalledNode(JSONNode.Parse(two.ToInstalledString()));
-            Assert.Equal(new[] { "a.txt", "b.txt" }, installed.Entries.Select(entry => entry.RelativePath));
-            var sized = new BuildDefinition();
-            sized.FromSizeNode(JSONNode.Parse("{\"Size\":[{\"RelativePath\":\"a.txt\"},{\"RelativePath\":\"b.txt\"}]}"));
-            Assert.Equal(new[] { "a.txt", "b.txt" }, sized.Entries.Select(entry => entry.RelativePath));
-
             foreach (var reader in typeof(BuildDefinition).GetMethods().Where(m => m.Name.StartsWith("From") && m.GetParameters().Length == 1))
             {
                 var empty = new BuildDefinition();
                 reader.Invoke(empty, new object[] { JSONNode.Parse("{}") });
                 Assert.True(empty.Entries.Length == 0, reader.Name + " left a null slot for a missing key");
             }
+        }
+
+        [Theory]
+        [InlineData("FromSizeNode", "Size", "Size")]
+        [InlineData("FromErrorMessageNode", "{0}:{1}", "\n\nError Message\n")]
+        [InlineData("FromRemoteUrlNode", "LauncherErrorReporter background send failure: ", "\nRemote URL => ")]
+        [InlineData("FromVirtualNode", "Unchanged file: {0}", "BravoZo")]
+        [InlineData("FromVersionFormatNode", "OnStartLate", "{0}.{1}.{2}")]
+        [InlineData("FromInstalledNode", "Installed {0}", "Installed {0}")]
+        [InlineData("FromUpdateProcessNode", "Update process completed. Applied {0} patches with {1} operations.", "")]
+        [InlineData("FromPasswordPromptNode", "", "BravoZo Launcher needs to update itself. Please enter your password to continue.")]
+        [InlineData("FromDirtyContextNode", @"D:\Projects\GalsaRixVirtual\BravoZo2\Launcher\Assets\CalviTor\Patch\Launcher\Scripts\Core\UpdatingContext.cs", "Context is set to dirty: updater restart required. The files ")]
+        [InlineData("FromNewFileNode", "Adding new file: {0}", "\n")]
+        [InlineData("FromAcceptNode", "To", "*/*")]
+        [InlineData("FromFormFeedNode", "\\f", "")]
+        [InlineData("FromLauncherUpdateNode", "BravoZo", "BravoZo Launcher needs to update itself. Please enter your password to continue.")]
+        [InlineData("FromSafeModeNode", "SetCurrentVersion", "PatcherUpdaterSafeMode")]
+        [InlineData("FromPatchesIndexNode", "Updating process FAILED!  Cannot find file download location", "No patches index found on the remote server. The Update process will be skipped.")]
+        [InlineData("FromSafeModeUrlNode", "\" ", "\nGetRemoteUpdaterSafeModeIndexUrl() => ")]
+        [InlineData("FromDeletedFileNode", "Deleted file: {0}", "\n")]
+        [InlineData("FromLogsFileNode", "ArchiveName", "Cannot write to the logs file.  The Launcher probably does not have sufficient privileges. Continue anyway?")]
+        [InlineData("FromUpdateFailedNode", "Update failed", "No update available. The Launcher is up to date.")]
+        [InlineData("FromCommandlineNode", "Applying update ", "Commandline arguments: ")]
+        [InlineData("FromErrorReportNode", "https://api.reports.example/emailerror", "*/*")]
+        [InlineData("FromMainApplicationNode", "", "GalsaRix Virtual main application")]
+        public void BuildDefinitionVariantReadersKeepTheFirstEntry(string reader, string checkedKey, string listKey)
+        {
+            var node = JSONNode.Parse("{}");
+            node.Add(checkedKey, new JSONNumber(1));
+            node.Add(listKey, JSONNode.Parse("[{\"RelativePath\":\"a.txt\"},{\"RelativePath\":\"b.txt\"}]"));
+            var definition = new BuildDefinition();
+            typeof(BuildDefinition).GetMethod(reader).Invoke(definition, new object[] { node });
+
+            Assert.Equal(new[] { "a.txt", "b.txt" }, definition.Entries.Select(entry => entry?.RelativePath));
         }
 
         [Theory]
