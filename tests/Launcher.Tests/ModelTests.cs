@@ -221,5 +221,81 @@ namespace Launcher.Tests
                 System.Globalization.CultureInfo.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void BuildDefinitionVariantWritersKeepTheFirstEntryAndReadersLeaveNoNullSlot()
+        {
+            var two = new BuildDefinition { Entries = new[] { new BuildDefinitionEntry { RelativePath = "a.txt" }, new BuildDefinitionEntry { RelativePath = "b.txt" } } };
+            foreach (var writer in typeof(BuildDefinition).GetMethods().Where(m => m.ReturnType == typeof(JSONNode) && m.GetParameters().Length == 0))
+            {
+                Assert.True(((JSONNode)writer.Invoke(two, null))[0].Count == 2, writer.Name + " left out an entry");
+            }
+
+            foreach (var reader in typeof(BuildDefinition).GetMethods().Where(m => m.Name.StartsWith("From") && m.GetParameters().Length == 1))
+            {
+                var empty = new BuildDefinition();
+                reader.Invoke(empty, new object[] { JSONNode.Parse("{}") });
+                Assert.True(empty.Entries.Length == 0, reader.Name + " left a null slot for a missing key");
+            }
+        }
+
+        [Theory]
+        [InlineData("FromSizeNode")]
+        [InlineData("FromErrorMessageNode")]
+        [InlineData("FromRemoteUrlNode")]
+        [InlineData("FromVirtualNode")]
+        [InlineData("FromVersionFormatNode")]
+        [InlineData("FromInstalledNode")]
+        [InlineData("FromUpdateProcessNode")]
+        [InlineData("FromPasswordPromptNode")]
+        [InlineData("FromDirtyContextNode")]
+        [InlineData("FromNewFileNode")]
+        [InlineData("FromAcceptNode")]
+        [InlineData("FromFormFeedNode")]
+        [InlineData("FromLauncherUpdateNode")]
+        [InlineData("FromSafeModeNode")]
+        [InlineData("FromPatchesIndexNode")]
+        [InlineData("FromSafeModeUrlNode")]
+        [InlineData("FromDeletedFileNode")]
+        [InlineData("FromLogsFileNode")]
+        [InlineData("FromUpdateFailedNode")]
+        [InlineData("FromCommandlineNode")]
+        [InlineData("FromErrorReportNode")]
+        [InlineData("FromMainApplicationNode")]
+        public void BuildDefinitionVariantReadersKeepTheFirstEntry(string reader)
+        {
+            var node = new EveryKeyNode(JSONNode.Parse("[{\"RelativePath\":\"a.txt\"},{\"RelativePath\":\"b.txt\"}]"));
+            var definition = new BuildDefinition();
+            typeof(BuildDefinition).GetMethod(reader).Invoke(definition, new object[] { node });
+
+            Assert.Equal(new[] { "a.txt", "b.txt" }, definition.Entries.Select(entry => entry?.RelativePath));
+        }
+
+        [Theory]
+        [InlineData("MatchesBuild1", true)]
+        [InlineData("MatchesBuild2", true)]
+        [InlineData("MatchesBuild3", false)]
+        [InlineData("MatchesBuild4", true)]
+        [InlineData("MatchesBuild5", true)]
+        [InlineData("MatchesBuild6", true)]
+        [InlineData("MatchesBuild7", true)]
+        [InlineData("MatchesBuild8", true)]
+        [InlineData("MatchesBuild9", true)]
+        [InlineData("MatchesBuild10", true)]
+        [InlineData("MatchesBuild11", true)]
+        [InlineData("MatchesBuild12", true)]
+        public void BuildsIndexMatchersFinishAndAnswerLikeContainsOrIsMissing(string method, bool answerForStoredBuild)
+        {
+            var index = new BuildsIndex { AvailableBuilds = new List<IVersion> { new Version("1.0"), new Version("1.1") } };
+            bool Answer(string version)
+            {
+                var lookUp = Task.Run(() => (bool)typeof(BuildsIndex).GetMethod(method).Invoke(index, new object[] { new Version(version) }));
+                Assert.True(lookUp.Wait(5000), method + " never finished");
+                return lookUp.Result;
+            }
+
+            Assert.Equal(answerForStoredBuild, Answer("1.0"));
+            Assert.Equal(!answerForStoredBuild, Answer("2.0"));
+        }
     }
 }
