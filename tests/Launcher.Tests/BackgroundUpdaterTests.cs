@@ -107,16 +107,25 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void ServerDownShowsTheRemoteServiceDialog()
+        public void ServerDownShowsTheRemoteServiceDialogAndOnceItIsUpTheCheckComesAgainAndUpdates()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint) listener.LocalEndpoint).Port + "/";
+            int port = ((IPEndPoint) listener.LocalEndpoint).Port;
             listener.Stop();
+            var server = Task.Delay(1500).ContinueWith(_ => UpdateServer.Start(_temp.Combine("remote"), port));
+            try
+            {
+                var (quit, screen) = Run("http://127.0.0.1:" + port + "/", true, 20);
 
-            var (_, screen) = Run(url, null, 2);
-
-            Assert.Contains("[Dialog] The update service is not available.", screen);
+                Assert.Contains("[Dialog] The update service is not available.", screen);
+                Assert.True(quit);
+                Assert.Contains("[Dialog] Pending update!", screen);
+            }
+            finally
+            {
+                server.Result.Dispose();
+            }
         }
 
         /// <summary>

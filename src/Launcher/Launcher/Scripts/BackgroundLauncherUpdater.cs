@@ -208,10 +208,10 @@ namespace Launcher.Launcher.Scripts
 
                     if (!CheckForNetworkAvailability())
                     {
-                        // Checks are not turned back on along this path or the remote-service
-                        // path, so after either dialog, periodic checking stops until something
-                        // else sets the flag.
+                        // Checks are turned back on along this path and the remote-service path,
+                        // so after either dialog a short outage is checked again next interval.
                         Data.dispatcher.Invoke(ShowNetworkUnavailableDialog);
+                        _startCheckingForUpdates = true;
                         return;
                     }
 
@@ -224,6 +224,7 @@ namespace Launcher.Launcher.Scripts
                                 Data.dialog.CloseDialog();
                             });
                         });
+                        _startCheckingForUpdates = true;
                         return;
                     }
 
