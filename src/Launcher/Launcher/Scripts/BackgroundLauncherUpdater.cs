@@ -112,10 +112,6 @@ namespace Launcher.Launcher.Scripts
 
             Context.Logger.Info("===> [" + UpdateProcessName + "] process INCOMPLETE: restart is needed! <===");
 
-            // Execute rights are set on the main launcher executable even when a safe-mode
-            // executable is the one being started.
-            EnsureExecutePrivileges(PathsManager.Combine(Context.Settings.RootPath, Data.executableName));
-
             string filePath;
             if (!string.IsNullOrWhiteSpace(executableName))
             {
@@ -125,6 +121,9 @@ namespace Launcher.Launcher.Scripts
             {
                 filePath = PathsManager.Combine(Context.Settings.RootPath, Data.executableName);
             }
+
+            // Execute rights go to the executable being started, the safe-mode one when given.
+            EnsureExecutePrivileges(filePath);
 
             Data.dispatcher.Invoke(() =>
             {
