@@ -123,7 +123,7 @@ namespace LauncherHost
         /// <summary>
         /// The launcher screen both scenes share: its LauncherData with the objects it shows.
         /// </summary>
-        private static LauncherData BuildScreen(string remoteServerUrl)
+        public static LauncherData BuildScreen(string remoteServerUrl)
         {
             var screen = new GameObject("LauncherScreen");
             var data = screen.AddComponent<LauncherData>();

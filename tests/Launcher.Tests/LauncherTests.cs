@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using LauncherHost;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -126,6 +127,28 @@ namespace Launcher.Tests
             Assert.Contains("[Time] 00:01", screen);
             Assert.EndsWith("[Progress] 100%", Regex.Matches(screen, @"\[Progress\] \d+%").Last().Value);
             Assert.Contains("Launcher.dll have been replaced", Log);
+        }
+
+        [Fact]
+        public void EachElapsedTimerTicksEverySecond()
+        {
+            var data = LauncherScene.BuildScreen("http://127.0.0.1/");
+            try
+            {
+                foreach (var start in new Action<Action>[] { data.StartDownloadTimer, data.WaitForPatchExecution, data.StartBackupTimer, data.StartPatchTimer, data.WaitUntilDecompress, data.StartDecompressTimer, data.StartVerificationTimer, data.ExecuteUpdaterResidueDataBackupScenario, data.StartSafeModeTimer, data.StartRollbackTimer, data.LoadNewApplicationDataForPatching })
+                {
+                    int ticks = 0;
+                    start(() => ticks++);
+                    Assert.True(Wait.Until(() => { data.dispatcher.SendMessage("Update"); return ticks == 2; }, 3000), start.Method.Name);
+                    data.DisposeTimer();
+                }
+                // The count carries over from timer to timer: eleven timers of two ticks each.
+                Assert.Equal("00:22", data.timeLeftText.text);
+            }
+            finally
+            {
+                PlayerLoop.Clear();
+            }
         }
 
         [Fact]

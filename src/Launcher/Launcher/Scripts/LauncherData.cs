@@ -86,7 +86,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(377));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace Launcher.Launcher.Scripts
 
         public void WaitForPatchExecution(Action updateDownloadSpeed)
         {
-            // Same tick logic as StartDownloadTimer. Only the period differs, and the assignment
+            // Same tick logic and one-second period as StartDownloadTimer. The assignment
             // replaces whatever timer the field held before.
             updateTimer = new Timer(state =>
             {
@@ -170,7 +170,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(160));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void StartBackupTimer(Action updateDownloadSpeed)
@@ -186,7 +186,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1756));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void ShowPatchNotes(string message)
@@ -225,7 +225,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1633));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void ShowUpdateStartedInfo()
@@ -284,7 +284,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1751));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void OnUpdaterOutput(object sender, EventArgs e)
@@ -336,7 +336,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1013));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void StartVerificationTimer(Action updateDownloadSpeed)
@@ -352,7 +352,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(703));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void UpdateCopyProgress(ProgressState progress)
@@ -383,7 +383,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1836));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void StartSafeModeTimer(Action updateDownloadSpeed)
@@ -399,7 +399,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1322));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void StopDownloadTimer()
@@ -441,7 +441,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(121));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void LoadNewApplicationDataForPatching(Action updateDownloadSpeed)
@@ -457,7 +457,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1241));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void OnScriptOutput(object sender, EventArgs e)
