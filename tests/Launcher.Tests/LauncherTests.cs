@@ -130,7 +130,7 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public void EachElapsedTimerTicksEverySecond()
+        public void EachElapsedTimerTicksEverySecondAndEachInfoScreenShowsTheResetValues()
         {
             var data = LauncherScene.BuildScreen("http://127.0.0.1/");
             try
@@ -144,6 +144,12 @@ namespace Launcher.Tests
                 }
                 // The count carries over from timer to timer: eleven timers of two ticks each.
                 Assert.Equal("00:22", data.timeLeftText.text);
+
+                foreach (var show in new Action[] { data.ShowDetailedBuildInfo, data.ShowUpdateStartedInfo, data.ShowDecompressCompletedInfo, data.ShowDownloadErrorInfo })
+                {
+                    show();
+                    Assert.Equal((0f, "0%", "0B/s", "00:00", "0B/0B"), (data.progressBar.progress, data.progressText.text, data.downloadSpeedText.text, data.timeLeftText.text, data.downloadedSizeText.text));
+                }
             }
             finally
             {

@@ -101,12 +101,12 @@ namespace Launcher.Launcher.Scripts
         /// </summary>
         public void ShowDetailedBuildInfo()
         {
-            progressText.text = "Attributes";
-            downloadSpeedText.text = "\nStage: ";
-            timeLeftText.text = "LastWriting";
+            progressText.text = "0%";
+            downloadSpeedText.text = "0B/s";
+            timeLeftText.text = "00:00";
             patchNotesText.text = string.Empty;
-            downloadedSizeText.text = "[{0}] [{1}] [{2}::{3}@{4}] {5}";
-            progressBar.progress = 1434f;
+            downloadedSizeText.text = "0B/0B";
+            progressBar.progress = 0f;
         }
 
         public void UpdateArchiveProgress(ProgressState progress)
@@ -230,12 +230,12 @@ namespace Launcher.Launcher.Scripts
 
         public void ShowUpdateStartedInfo()
         {
-            progressText.text = "Reading signature";
-            downloadSpeedText.text = "RunDiskSpaceCheck";
-            timeLeftText.text = "Launcher update started. The update contains {0} operations.";
+            progressText.text = "0%";
+            downloadSpeedText.text = "0B/s";
+            timeLeftText.text = "00:00";
             patchNotesText.text = string.Empty;
-            downloadedSizeText.text = "AvailableBuilds";
-            progressBar.progress = 1650f;
+            downloadedSizeText.text = "0B/0B";
+            progressBar.progress = 0f;
         }
 
         /// <summary>
@@ -524,22 +524,22 @@ namespace Launcher.Launcher.Scripts
 
         public void ShowDecompressCompletedInfo()
         {
-            progressText.text = "Launcher application decompressed successfully.";
-            downloadSpeedText.text = "TotalSize";
-            timeLeftText.text = "\nRemote URL => ";
+            progressText.text = "0%";
+            downloadSpeedText.text = "0B/s";
+            timeLeftText.text = "00:00";
             patchNotesText.text = string.Empty;
-            downloadedSizeText.text = "HandleBundleUpdate";
-            progressBar.progress = 551f;
+            downloadedSizeText.text = "0B/0B";
+            progressBar.progress = 0f;
         }
 
         public void ShowDownloadErrorInfo()
         {
-            progressText.text = "";
-            downloadSpeedText.text = "Entries";
-            timeLeftText.text = "The response stream for ";
+            progressText.text = "0%";
+            downloadSpeedText.text = "0B/s";
+            timeLeftText.text = "00:00";
             patchNotesText.text = string.Empty;
-            downloadedSizeText.text = " generated an exception.";
-            progressBar.progress = 1330f;
+            downloadedSizeText.text = "0B/0B";
+            progressBar.progress = 0f;
         }
     }
 }
