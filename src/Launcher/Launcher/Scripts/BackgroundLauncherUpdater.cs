@@ -112,10 +112,6 @@ namespace Launcher.Launcher.Scripts
 
             Context.Logger.Info("===> [" + UpdateProcessName + "] process INCOMPLETE: restart is needed! <===");
 
-            // Execute rights are set on the main launcher executable even when a safe-mode
-            // executable is the one being started.
-            EnsureExecutePrivileges(PathsManager.Combine(Context.Settings.RootPath, Data.executableName));
-
             string filePath;
             if (!string.IsNullOrWhiteSpace(executableName))
             {
@@ -125,6 +121,9 @@ namespace Launcher.Launcher.Scripts
             {
                 filePath = PathsManager.Combine(Context.Settings.RootPath, Data.executableName);
             }
+
+            // Execute rights go to the executable being started, the safe-mode one when given.
+            EnsureExecutePrivileges(filePath);
 
             Data.dispatcher.Invoke(() =>
             {
@@ -208,10 +207,10 @@ namespace Launcher.Launcher.Scripts
 
                     if (!CheckForNetworkAvailability())
                     {
-                        // Checks are not turned back on along this path or the remote-service
-                        // path, so after either dialog, periodic checking stops until something
-                        // else sets the flag.
+                        // Checks are turned back on along this path and the remote-service path,
+                        // so after either dialog a short outage is checked again next interval.
                         Data.dispatcher.Invoke(ShowNetworkUnavailableDialog);
+                        _startCheckingForUpdates = true;
                         return;
                     }
 
@@ -224,6 +223,7 @@ namespace Launcher.Launcher.Scripts
                                 Data.dialog.CloseDialog();
                             });
                         });
+                        _startCheckingForUpdates = true;
                         return;
                     }
 

@@ -86,7 +86,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(377));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         /// <summary>
@@ -101,12 +101,12 @@ namespace Launcher.Launcher.Scripts
         /// </summary>
         public void ShowDetailedBuildInfo()
         {
-            progressText.text = "Attributes";
-            downloadSpeedText.text = "\nStage: ";
-            timeLeftText.text = "LastWriting";
+            progressText.text = "0%";
+            downloadSpeedText.text = "0B/s";
+            timeLeftText.text = "00:00";
             patchNotesText.text = string.Empty;
-            downloadedSizeText.text = "[{0}] [{1}] [{2}::{3}@{4}] {5}";
-            progressBar.progress = 1434f;
+            downloadedSizeText.text = "0B/0B";
+            progressBar.progress = 0f;
         }
 
         public void UpdateArchiveProgress(ProgressState progress)
@@ -157,7 +157,7 @@ namespace Launcher.Launcher.Scripts
 
         public void WaitForPatchExecution(Action updateDownloadSpeed)
         {
-            // Same tick logic as StartDownloadTimer. Only the period differs, and the assignment
+            // Same tick logic and one-second period as StartDownloadTimer. The assignment
             // replaces whatever timer the field held before.
             updateTimer = new Timer(state =>
             {
@@ -170,7 +170,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(160));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void StartBackupTimer(Action updateDownloadSpeed)
@@ -186,7 +186,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1756));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void ShowPatchNotes(string message)
@@ -225,17 +225,17 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1633));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void ShowUpdateStartedInfo()
         {
-            progressText.text = "Reading signature";
-            downloadSpeedText.text = "RunDiskSpaceCheck";
-            timeLeftText.text = "Launcher update started. The update contains {0} operations.";
+            progressText.text = "0%";
+            downloadSpeedText.text = "0B/s";
+            timeLeftText.text = "00:00";
             patchNotesText.text = string.Empty;
-            downloadedSizeText.text = "AvailableBuilds";
-            progressBar.progress = 1650f;
+            downloadedSizeText.text = "0B/0B";
+            progressBar.progress = 0f;
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1751));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void OnUpdaterOutput(object sender, EventArgs e)
@@ -336,7 +336,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1013));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void StartVerificationTimer(Action updateDownloadSpeed)
@@ -352,7 +352,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(703));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void UpdateCopyProgress(ProgressState progress)
@@ -383,7 +383,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1836));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void StartSafeModeTimer(Action updateDownloadSpeed)
@@ -399,7 +399,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1322));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void StopDownloadTimer()
@@ -441,7 +441,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(121));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void LoadNewApplicationDataForPatching(Action updateDownloadSpeed)
@@ -457,7 +457,7 @@ namespace Launcher.Launcher.Scripts
                     timeLeftText.text = $"{minutesLeft.ToString("00")}:{secondsLeft.ToString("00")}";
                     updateDownloadSpeed();
                 });
-            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1241));
+            }, null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
         }
 
         public void OnScriptOutput(object sender, EventArgs e)
@@ -524,22 +524,22 @@ namespace Launcher.Launcher.Scripts
 
         public void ShowDecompressCompletedInfo()
         {
-            progressText.text = "Launcher application decompressed successfully.";
-            downloadSpeedText.text = "TotalSize";
-            timeLeftText.text = "\nRemote URL => ";
+            progressText.text = "0%";
+            downloadSpeedText.text = "0B/s";
+            timeLeftText.text = "00:00";
             patchNotesText.text = string.Empty;
-            downloadedSizeText.text = "HandleBundleUpdate";
-            progressBar.progress = 551f;
+            downloadedSizeText.text = "0B/0B";
+            progressBar.progress = 0f;
         }
 
         public void ShowDownloadErrorInfo()
         {
-            progressText.text = "";
-            downloadSpeedText.text = "Entries";
-            timeLeftText.text = "The response stream for ";
+            progressText.text = "0%";
+            downloadSpeedText.text = "0B/s";
+            timeLeftText.text = "00:00";
             patchNotesText.text = string.Empty;
-            downloadedSizeText.text = " generated an exception.";
-            progressBar.progress = 1330f;
+            downloadedSizeText.text = "0B/0B";
+            progressBar.progress = 0f;
         }
     }
 }
