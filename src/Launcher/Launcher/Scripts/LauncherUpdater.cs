@@ -99,10 +99,6 @@ namespace Launcher.Launcher.Scripts
             Data.ShowLogMessage(Context.Localization.UpdateRestartNeeded);
             Context.Logger.Info($"===> [{UpdateProcessName}] process INCOMPLETE: restart is needed! <===");
 
-            // This is always the launcher executable, even when a safe-mode executable is the one
-            // being started.
-            EnsureExecutePrivileges(PathsManager.Combine(Context.Settings.RootPath, Data.executableName));
-
             string executablePath;
             if (!string.IsNullOrWhiteSpace(executableName))
             {
@@ -112,6 +108,9 @@ namespace Launcher.Launcher.Scripts
             {
                 executablePath = PathsManager.Combine(Context.Settings.RootPath, Data.executableName);
             }
+
+            // Execute rights go to the executable being started, the safe-mode one when given.
+            EnsureExecutePrivileges(executablePath);
 
             try
             {
