@@ -141,7 +141,7 @@ namespace Launcher.Tests
             var node = new EveryKeyNode(JSONNode.Parse("[{\"RelativePath\":\"a\"},{\"RelativePath\":\"b\"}]"));
             var definition = new UpdaterDefinition();
 
-            Assert.True(Task.Run(() => typeof(UpdaterDefinition).GetMethod(reader).Invoke(definition, new object[] { node })).Wait(5000), reader + " never returns");
+            Wait.Returns(() => typeof(UpdaterDefinition).GetMethod(reader).Invoke(definition, new object[] { node }), reader);
             Assert.Equal(new[] { "a", "b" }, definition.Entries.Select(entry => entry?.RelativePath));
         }
 
@@ -157,10 +157,9 @@ namespace Launcher.Tests
         public void UpdaterDefinitionVariantWritersWriteEveryEntryOnce(string writer)
         {
             var definition = new UpdaterDefinition { Version = "1.0", Entries = new[] { new UpdaterDefinitionEntry { RelativePath = "a" }, new UpdaterDefinitionEntry { RelativePath = "b" } } };
-            var written = Task.Run(() => (JSONNode) typeof(UpdaterDefinition).GetMethod(writer).Invoke(definition, null));
+            var written = Wait.Returns(() => (JSONNode) typeof(UpdaterDefinition).GetMethod(writer).Invoke(definition, null), writer);
 
-            Assert.True(written.Wait(5000), writer + " never returns");
-            Assert.Equal(new[] { "a", "b" }, written.Result.Children.Single(child => child.IsArray).Children.Select(entry => entry["RelativePath"].Value));
+            Assert.Equal(new[] { "a", "b" }, written.Children.Single(child => child.IsArray).Children.Select(entry => entry["RelativePath"].Value));
         }
 
         [Theory]
@@ -191,14 +190,8 @@ namespace Launcher.Tests
         [InlineData("BuildNodeF")]
         public void PatchDefinitionWritersWriteEveryEntryAndReturn(string writer)
         {
-            JSONNode Within5s(Func<JSONNode> write)
-            {
-                var task = Task.Run(write);
-                Assert.True(task.Wait(5000), writer + " does not return");
-                return task.Result;
-            }
             var patch = new PatchDefinition { From = new Version("1.0"), To = new Version("1.1"), Hash = "ff00", Entries = new List<PatchDefinitionEntry> { new PatchDefinitionEntry { RelativePath = "a" }, new PatchDefinitionEntry { RelativePath = "b" } } };
-            var node = Within5s(() => (JSONNode)typeof(PatchDefinition).GetMethod(writer, Type.EmptyTypes)!.Invoke(patch, null)!);
+            var node = Wait.Returns(() => (JSONNode)typeof(PatchDefinition).GetMethod(writer, Type.EmptyTypes)!.Invoke(patch, null)!, writer);
 
             Assert.Equal(new[] { "a", "b" }, node.Children.Single(child => child.IsArray).Children.Select(entry => entry["RelativePath"].Value));
         }
@@ -287,12 +280,7 @@ namespace Launcher.Tests
         public void BuildsIndexMatchersFinishAndAnswerLikeContainsOrIsMissing(string method, bool answerForStoredBuild)
         {
             var index = new BuildsIndex { AvailableBuilds = new List<IVersion> { new Version("1.0"), new Version("1.1") } };
-            bool Answer(string version)
-            {
-                var lookUp = Task.Run(() => (bool)typeof(BuildsIndex).GetMethod(method).Invoke(index, new object[] { new Version(version) }));
-                Assert.True(lookUp.Wait(5000), method + " never finished");
-                return lookUp.Result;
-            }
+            bool Answer(string version) => Wait.Returns(() => (bool)typeof(BuildsIndex).GetMethod(method).Invoke(index, new object[] { new Version(version) }), method);
 
             Assert.Equal(answerForStoredBuild, Answer("1.0"));
             Assert.Equal(!answerForStoredBuild, Answer("2.0"));

@@ -90,10 +90,9 @@ namespace Launcher.Tests
         {
             var s = new UpdatingContextStrings();
             byte[] data = { 9, 1, 2 };
-            var sums = Task.Run(() => new[] { s.Checksum4(data, 1, 2), s.Checksum5(data, 1, 2), s.Checksum6(data, 1, 2), s.Checksum10(data, 1, 2), s.Checksum11(data, 1, 2), s.Checksum14(data, 1, 2) });
+            var sums = Wait.Returns(() => new[] { s.Checksum4(data, 1, 2), s.Checksum5(data, 1, 2), s.Checksum6(data, 1, 2), s.Checksum10(data, 1, 2), s.Checksum11(data, 1, 2), s.Checksum14(data, 1, 2) }, "Checksum");
 
-            Assert.True(sums.Wait(5000));
-            Assert.Equal(new uint[] { 4, 5 << 7 | 3, 5 << 12 | 3, 5 << 24 | 3, 5 << 7 | 3, 6 << 28 | 4 }, sums.Result);
+            Assert.Equal(new uint[] { 4, 5 << 7 | 3, 5 << 12 | 3, 5 << 24 | 3, 5 << 7 | 3, 6 << 28 | 4 }, sums);
         }
 
         [Theory]

@@ -69,5 +69,16 @@ namespace Launcher.Tests
             }
             return condition();
         }
+
+        /// <summary>
+        /// The call's result, failing the test when the call does not return within five seconds
+        /// (a loop that never ends keeps running on its task, but the test goes on).
+        /// </summary>
+        public static T Returns<T>(Func<T> call, string name)
+        {
+            var task = Task.Run(call);
+            Assert.True(task.Wait(5000), name + " never returns");
+            return task.Result;
+        }
     }
 }
