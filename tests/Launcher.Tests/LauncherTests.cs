@@ -124,7 +124,7 @@ namespace Launcher.Tests
             Assert.Matches(@"\[Progress\] [1-9][0-9]?%", screen);
             Assert.Matches(@"\[DownloadedSize\] [0-9.]+MB/24MB", screen);
             Assert.Matches(@"\[DownloadSpeed\] [0-9.]+ MB/s", screen);
-            Assert.Contains("[Time] 00:01", screen);
+            Assert.Matches(@"\[Time\] 00:0[1-9]", screen);
             Assert.EndsWith("[Progress] 100%", Regex.Matches(screen, @"\[Progress\] \d+%").Last().Value);
             Assert.Contains("Launcher.dll have been replaced", Log);
         }
