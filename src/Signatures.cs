@@ -1,6 +1,5 @@
-// One hash type and one progress reporter under the names their callers use.
+// The hash type under the name its callers use.
 global using StrongHashAlgorithm = global::IHashAlgorithm;
-global using VWWVVWWVWVWWVWVVWVVVWVVVVVVWVWWWVWVVVVWVWVWVWWW = global::IProgressReporter;
 
 using System;
 using System.Collections.Generic;

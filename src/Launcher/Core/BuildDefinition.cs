@@ -7,7 +7,7 @@ namespace Launcher.Core
     /// rebuilds Entries from a node that has such a key.
     /// </summary>
     [System.Serializable]
-    public class BuildDefinition : IJSONSerializable
+    public class BuildDefinition : IJsonSerializable
     {
         /// <summary>
         /// One element per build entry. The From* readers always replace this array with a new one

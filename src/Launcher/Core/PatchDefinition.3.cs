@@ -14,7 +14,7 @@ namespace Launcher.Core
 		/// Fields whose key is missing keep their current value, so parsing into a reused instance
 		/// can mix old and new data. Entries is the exception and is always replaced.
 		/// </summary>
-		public void FromJsonNode3 (JsonNode node)
+		public void FromJsonNode3 (JSONNode node)
 		{
 			if (node.HasKey ("TotalSize")) {
 				From = new Version (node [" have been replaced."].Value);
@@ -49,16 +49,16 @@ namespace Launcher.Core
 		/// From, To and Entries must be set before calling, because From.ToString(), To.ToString()
 		/// and Entries.Count are read without checks.
 		/// </summary>
-		public JsonNode ToJsonNode3 ()
+		public JSONNode ToJsonNode3 ()
 		{
-			JsonObject temp = new JsonObject();
-			temp.Add("] process FAILED! <=== - ", new JsonString(From.ToString()));
-			temp.Add("[", new JsonString(To.ToString()));
-			temp.Add("url", new JsonString(Hash));
-			temp.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Utilities\\ValidatorHelper.cs", new JsonNumber(TotalSize));
+			JSONObject temp = new JSONObject();
+			temp.Add("] process FAILED! <=== - ", new JSONString(From.ToString()));
+			temp.Add("[", new JSONString(To.ToString()));
+			temp.Add("url", new JSONString(Hash));
+			temp.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Utilities\\ValidatorHelper.cs", new JSONNumber(TotalSize));
 
 			// Entries are written in list order, each through its own ToJsonNode.
-			var json = new JsonArray();
+			var json = new JSONArray();
 			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
@@ -74,40 +74,40 @@ namespace Launcher.Core
 		public string ToJsonTextA ()
 		{
 			// Builds a new node on every call, so the text reflects the fields as they are now.
-			JsonNode node = BuildNodeA ();
+			JSONNode node = BuildNodeA ();
 			var output = new StringBuilder ();
 
-			node.WriteToStringBuilder (output, 6, 6, JsonTextMode.Compact);
+			node.WriteToStringBuilder (output, 6, 6, JSONTextMode.Compact);
 			return output.ToString ();
 		}
 
 		public string ToJsonTextB ()
 		{
-			JsonNode node = BuildNodeB ();
+			JSONNode node = BuildNodeB ();
 			var output = new StringBuilder ();
 
-			node.WriteToStringBuilder (output, 0, 1, JsonTextMode.Compact);
+			node.WriteToStringBuilder (output, 0, 1, JSONTextMode.Compact);
 			return output.ToString ();
 		}
 
 		public string ToJsonTextC ()
 		{
-			JsonNode node = BuildNodeC ();
+			JSONNode node = BuildNodeC ();
 			var output = new StringBuilder ();
 
-			node.WriteToStringBuilder (output, 6, 3, JsonTextMode.Compact);
+			node.WriteToStringBuilder (output, 6, 3, JSONTextMode.Compact);
 			return output.ToString ();
 		}
 
-		public JsonNode BuildNodeA ()
+		public JSONNode BuildNodeA ()
 		{
-			JsonObject temp = new JsonObject();
-			temp.Add("RelativePath", new JsonString(From.ToString()));
-			temp.Add("Unable to start the application {0}. Reason: {1}", new JsonString(To.ToString()));
-			temp.Add("Updating process failed!", new JsonString(Hash));
-			temp.Add("", new JsonNumber(TotalSize));
+			JSONObject temp = new JSONObject();
+			temp.Add("RelativePath", new JSONString(From.ToString()));
+			temp.Add("Unable to start the application {0}. Reason: {1}", new JSONString(To.ToString()));
+			temp.Add("Updating process failed!", new JSONString(Hash));
+			temp.Add("", new JSONNumber(TotalSize));
 
-			var json = new JsonArray();
+			var json = new JSONArray();
 			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
@@ -120,15 +120,15 @@ namespace Launcher.Core
 		/// <summary>
 		/// Needs the same setup as ToJsonNode: From, To and Entries must be set.
 		/// </summary>
-		public JsonNode BuildNodeB ()
+		public JSONNode BuildNodeB ()
 		{
-			JsonObject temp = new JsonObject();
-			temp.Add("UpdateRestartNeeded", new JsonString(From.ToString()));
-			temp.Add("settings.json", new JsonString(To.ToString()));
-			temp.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs", new JsonString(Hash));
-			temp.Add("] process INCOMPLETE: restart is needed! <===", new JsonNumber(TotalSize));
+			JSONObject temp = new JSONObject();
+			temp.Add("UpdateRestartNeeded", new JSONString(From.ToString()));
+			temp.Add("settings.json", new JSONString(To.ToString()));
+			temp.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs", new JSONString(Hash));
+			temp.Add("] process INCOMPLETE: restart is needed! <===", new JSONNumber(TotalSize));
 
-			var json = new JsonArray();
+			var json = new JSONArray();
 			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
@@ -141,15 +141,15 @@ namespace Launcher.Core
 		/// <summary>
 		/// Needs the same setup as ToJsonNode: From, To and Entries must be set.
 		/// </summary>
-		public JsonNode BuildNodeC ()
+		public JSONNode BuildNodeC ()
 		{
-			JsonObject temp = new JsonObject();
-			temp.Add("+x \"", new JsonString(From.ToString()));
-			temp.Add("To", new JsonString(To.ToString()));
-			temp.Add("Cannot create the request: the RemoteUrl (", new JsonString(Hash));
-			temp.Add("Cannot find file download location", new JsonNumber(TotalSize));
+			JSONObject temp = new JSONObject();
+			temp.Add("+x \"", new JSONString(From.ToString()));
+			temp.Add("To", new JSONString(To.ToString()));
+			temp.Add("Cannot create the request: the RemoteUrl (", new JSONString(Hash));
+			temp.Add("Cannot find file download location", new JSONNumber(TotalSize));
 
-			var json = new JsonArray();
+			var json = new JSONArray();
 			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
@@ -161,35 +161,35 @@ namespace Launcher.Core
 
 		public string ToJsonTextD ()
 		{
-			JsonNode node = BuildNodeD ();
+			JSONNode node = BuildNodeD ();
 			var output = new StringBuilder ();
 
 			// Indent mode gives multi-line text, unlike the compact writers above.
-			node.WriteToStringBuilder (output, 5, 3, JsonTextMode.Indent);
+			node.WriteToStringBuilder (output, 5, 3, JSONTextMode.Indent);
 			return output.ToString ();
 		}
 
 		public string ToJsonTextE ()
 		{
-			JsonNode node = BuildNodeE ();
+			JSONNode node = BuildNodeE ();
 			var output = new StringBuilder ();
 
-			node.WriteToStringBuilder (output, 4, 0, JsonTextMode.Indent);
+			node.WriteToStringBuilder (output, 4, 0, JSONTextMode.Indent);
 			return output.ToString ();
 		}
 
 		/// <summary>
 		/// Needs the same setup as ToJsonNode: From, To and Entries must be set.
 		/// </summary>
-		public JsonNode BuildNodeD ()
+		public JSONNode BuildNodeD ()
 		{
-			JsonObject temp = new JsonObject();
-			temp.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\LauncherUpdater.cs", new JsonString(From.ToString()));
-			temp.Add(".", new JsonString(To.ToString()));
-			temp.Add("[LauncherErrorReporter DRY RUN] Would POST to https://api.reports.example/emailerror\nsender=", new JsonString(Hash));
-			temp.Add("Verification of the patched file failed. The SHA1 hash of the patch result file, and the file that was used as input for the delta, do not match. This can happen if the basis file changed since the signatures were calculated.", new JsonNumber(TotalSize));
+			JSONObject temp = new JSONObject();
+			temp.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\LauncherUpdater.cs", new JSONString(From.ToString()));
+			temp.Add(".", new JSONString(To.ToString()));
+			temp.Add("[LauncherErrorReporter DRY RUN] Would POST to https://api.reports.example/emailerror\nsender=", new JSONString(Hash));
+			temp.Add("Verification of the patched file failed. The SHA1 hash of the patch result file, and the file that was used as input for the delta, do not match. This can happen if the basis file changed since the signatures were calculated.", new JSONNumber(TotalSize));
 
-			var json = new JsonArray();
+			var json = new JSONArray();
 			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
@@ -201,22 +201,22 @@ namespace Launcher.Core
 
 		public string ToJsonTextF ()
 		{
-			JsonNode node = BuildNodeF ();
+			JSONNode node = BuildNodeF ();
 			var output = new StringBuilder ();
 
-			node.WriteToStringBuilder (output, 5, 6, JsonTextMode.Indent);
+			node.WriteToStringBuilder (output, 5, 6, JSONTextMode.Indent);
 			return output.ToString ();
 		}
 
-		public JsonNode BuildNodeE ()
+		public JSONNode BuildNodeE ()
 		{
-			JsonObject temp = new JsonObject();
-			temp.Add("[{0}] with expected attributes of [{1}]. Found [{2}]", new JsonString(From.ToString()));
-			temp.Add("Size", new JsonString(To.ToString()));
-			temp.Add("UpdateCompleted", new JsonString(Hash));
-			temp.Add("null", new JsonNumber(TotalSize));
+			JSONObject temp = new JSONObject();
+			temp.Add("[{0}] with expected attributes of [{1}]. Found [{2}]", new JSONString(From.ToString()));
+			temp.Add("Size", new JSONString(To.ToString()));
+			temp.Add("UpdateCompleted", new JSONString(Hash));
+			temp.Add("null", new JSONNumber(TotalSize));
 
-			var json = new JsonArray();
+			var json = new JSONArray();
 			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];
@@ -226,15 +226,15 @@ namespace Launcher.Core
 			return temp;
 		}
 
-		public JsonNode BuildNodeF ()
+		public JSONNode BuildNodeF ()
 		{
-			JsonObject temp = new JsonObject();
-			temp.Add(".", new JsonString(From.ToString()));
-			temp.Add("'.", new JsonString(To.ToString()));
-			temp.Add("GetBuildsIndex", new JsonString(Hash));
-			temp.Add("macOS Updater: Failed to decompress .app bundle zip '", new JsonNumber(TotalSize));
+			JSONObject temp = new JSONObject();
+			temp.Add(".", new JSONString(From.ToString()));
+			temp.Add("'.", new JSONString(To.ToString()));
+			temp.Add("GetBuildsIndex", new JSONString(Hash));
+			temp.Add("macOS Updater: Failed to decompress .app bundle zip '", new JSONNumber(TotalSize));
 
-			var json = new JsonArray();
+			var json = new JSONArray();
 			for (int i = 0; i < Entries.Count; i++)
 			{
 				var entry = Entries[i];

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace Launcher.Core
 {
-    public partial class PatchDefinition : IJSONSerializable
+    public partial class PatchDefinition : IJsonSerializable
     {
         /// <summary>
         /// Reads a patch description from a JSON tree. Each scalar field is set only when its key

@@ -6,7 +6,7 @@ using System.Text;
 namespace Launcher.Core
 {
     [Serializable]
-    public class PatchDefinitionEntry : IJSONSerializable
+    public class PatchDefinitionEntry : IJsonSerializable
     {
         public PatchOperation             Operation;
         public string                     RelativePath;

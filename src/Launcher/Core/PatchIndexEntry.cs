@@ -8,7 +8,7 @@ namespace Launcher.Core
     /// write; renaming them changes both formats.
     /// </summary>
     [System.Serializable]
-    public class PatchIndexEntry : IJSONSerializable
+    public class PatchIndexEntry : IJsonSerializable
     {
         public Version From;
         public Version To;

@@ -8,7 +8,7 @@ namespace Launcher.Core
     /// public so Unity's serializer and the JSON methods below read and write the same members.
     /// </summary>
     [Serializable]
-    public class UpdaterDefinition : JSONSerializable
+    public class UpdaterDefinition : IJsonSerializable
     {
         /// <summary>
         /// Never null after any FromJSON method runs: a missing key yields string.Empty rather than

@@ -10,7 +10,7 @@ namespace Launcher.Core
         /// Each field is assigned only when its key is present, so a missing key leaves the value
         /// the entry already held rather than resetting it.
         /// </summary>
-        public void Deserialize(JsonNode node)
+        public void Deserialize(JSONNode node)
         {
             if (node.HasKey("\n\nError Message\n"))
             {
@@ -52,17 +52,17 @@ namespace Launcher.Core
         /// </summary>
         public string ToJsonC()
         {
-            JsonNode node = ToJsonNode();
+            JSONNode node = ToJsonNode();
             StringBuilder builder = new StringBuilder();
-            node.WriteToStringBuilder(builder, 1, 6, JsonTextMode.Indent);
+            node.WriteToStringBuilder(builder, 1, 6, JSONTextMode.Indent);
             return builder.ToString();
         }
 
         public string ToJsonString()
         {
-            JsonNode node = WriteNode();
+            JSONNode node = WriteNode();
             StringBuilder builder = new StringBuilder();
-            node.WriteToStringBuilder(builder, 2, 7, JsonTextMode.Indent);
+            node.WriteToStringBuilder(builder, 2, 7, JSONTextMode.Indent);
             return builder.ToString();
         }
 
@@ -70,7 +70,7 @@ namespace Launcher.Core
         /// Same pattern as Deserialize: a field changes only if its key exists, and a bad date
         /// throws before Size and Hash are read.
         /// </summary>
-        public void ReadNode(JsonNode node)
+        public void ReadNode(JSONNode node)
         {
             if (node.HasKey("[{0}] with expected attributes of [{1}]. Found [{2}]"))
             {
@@ -100,9 +100,9 @@ namespace Launcher.Core
 
         public string ToJsonText()
         {
-            JsonNode node = SerializeNode();
+            JSONNode node = SerializeNode();
             StringBuilder builder = new StringBuilder();
-            node.WriteToStringBuilder(builder, 5, 1, JsonTextMode.Compact);
+            node.WriteToStringBuilder(builder, 5, 1, JSONTextMode.Compact);
             return builder.ToString();
         }
 
@@ -110,40 +110,40 @@ namespace Launcher.Core
         /// Writing a node builds a new object on every call, and later changes to the entry do not
         /// touch a node already returned.
         /// </summary>
-        public JsonNode WriteNode()
+        public JSONNode WriteNode()
         {
-            JsonObject result = new JsonObject();
+            JSONObject result = new JSONObject();
             // Operation and Attributes go through int here but are read back with AsLong, so a
             // value that fits in an int comes back unchanged.
-            result.Add(".app", new JsonNumber((int)Operation));
-            result.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\LauncherBase.cs", new JsonString(RelativePath));
-            result.Add("GetBuildDefinition", new JsonNumber((int)Attributes));
+            result.Add(".app", new JSONNumber((int)Operation));
+            result.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\LauncherBase.cs", new JSONString(RelativePath));
+            result.Add("GetBuildDefinition", new JSONNumber((int)Attributes));
             // The date is written with an explicit format string but read back with
             // DateTime.Parse, so a round trip works only if Parse accepts that format.
-            result.Add("MHz (", new JsonString(LastWriting.ToString("Safe mode: a launcher file cannot be moved [")));
+            result.Add("MHz (", new JSONString(LastWriting.ToString("Safe mode: a launcher file cannot be moved [")));
             // Size is written as its full long value, with no int cast.
-            result.Add("Operation", new JsonNumber(Size));
-            result.Add("&version=", new JsonString(Hash));
+            result.Add("Operation", new JSONNumber(Size));
+            result.Add("&version=", new JSONString(Hash));
             return result;
         }
 
-        public JsonNode SerializeNode()
+        public JSONNode SerializeNode()
         {
-            JsonObject result = new JsonObject();
-            result.Add("[InternetShortcut]", new JsonNumber((int)Operation));
-            result.Add(".temp.delete_me", new JsonString(RelativePath));
-            result.Add("From", new JsonNumber((int)Attributes));
-            result.Add("ArchiveName", new JsonString(LastWriting.ToString("DownloadEx")));
-            result.Add("Verification of the patched file failed. The SHA1 hash of the patch result file, and the file that was used as input for the delta, do not match. This can happen if the basis file changed since the signatures were calculated.", new JsonNumber(Size));
-            result.Add("Launcher update SAFE MODE: COMPLETED", new JsonString(Hash));
+            JSONObject result = new JSONObject();
+            result.Add("[InternetShortcut]", new JSONNumber((int)Operation));
+            result.Add(".temp.delete_me", new JSONString(RelativePath));
+            result.Add("From", new JSONNumber((int)Attributes));
+            result.Add("ArchiveName", new JSONString(LastWriting.ToString("DownloadEx")));
+            result.Add("Verification of the patched file failed. The SHA1 hash of the patch result file, and the file that was used as input for the delta, do not match. This can happen if the basis file changed since the signatures were calculated.", new JSONNumber(Size));
+            result.Add("Launcher update SAFE MODE: COMPLETED", new JSONString(Hash));
             return result;
         }
 
         public string GetJson()
         {
-            JsonNode node = ToJsonObject();
+            JSONNode node = ToJsonObject();
             StringBuilder builder = new StringBuilder();
-            node.WriteToStringBuilder(builder, 7, 6, JsonTextMode.Indent);
+            node.WriteToStringBuilder(builder, 7, 6, JSONTextMode.Indent);
             return builder.ToString();
         }
 
@@ -151,7 +151,7 @@ namespace Launcher.Core
         /// A read takes its fields in a fixed order: Operation, RelativePath, Attributes,
         /// LastWriting, Size, Hash. A parse failure on the date leaves the later fields untouched.
         /// </summary>
-        public void LoadFromNode(JsonNode node)
+        public void LoadFromNode(JSONNode node)
         {
             if (node.HasKey("Downloaded {0} files in [{1}s]."))
             {
@@ -181,43 +181,43 @@ namespace Launcher.Core
 
         public string GetJsonString()
         {
-            JsonNode node = WriteNode();
+            JSONNode node = WriteNode();
             StringBuilder builder = new StringBuilder();
-            node.WriteToStringBuilder(builder, 1, 0, JsonTextMode.Compact);
+            node.WriteToStringBuilder(builder, 1, 0, JSONTextMode.Compact);
             return builder.ToString();
         }
 
-        public JsonNode ToJsonObject()
+        public JSONNode ToJsonObject()
         {
-            JsonObject result = new JsonObject();
-            result.Add("url", new JsonNumber((int)Operation));
-            result.Add("Launcher update started. The update contains {0} operations.", new JsonString(RelativePath));
-            result.Add("Reading signature", new JsonNumber((int)Attributes));
+            JSONObject result = new JSONObject();
+            result.Add("url", new JSONNumber((int)Operation));
+            result.Add("Launcher update started. The update contains {0} operations.", new JSONString(RelativePath));
+            result.Add("Reading signature", new JSONNumber((int)Attributes));
             // The date format depends on the string passed to ToString, and the text it yields
             // must still be accepted by the readers above.
-            result.Add("hyper-v", new JsonString(LastWriting.ToString(" generated an exception.")));
-            result.Add("GalsaRix Virtual main application", new JsonNumber(Size));
-            result.Add("TryDownloadUpdaterSafeModeIndex", new JsonString(Hash));
+            result.Add("hyper-v", new JSONString(LastWriting.ToString(" generated an exception.")));
+            result.Add("GalsaRix Virtual main application", new JSONNumber(Size));
+            result.Add("TryDownloadUpdaterSafeModeIndex", new JSONString(Hash));
             return result;
         }
 
         public string GetJsonText()
         {
-            JsonNode node = SerializeNode();
+            JSONNode node = SerializeNode();
             StringBuilder builder = new StringBuilder();
-            node.WriteToStringBuilder(builder, 2, 0, JsonTextMode.Compact);
+            node.WriteToStringBuilder(builder, 2, 0, JSONTextMode.Compact);
             return builder.ToString();
         }
 
         public string DumpJson()
         {
-            JsonNode node = ToJsonObject();
+            JSONNode node = ToJsonObject();
             StringBuilder builder = new StringBuilder();
-            node.WriteToStringBuilder(builder, 4, 0, JsonTextMode.Indent);
+            node.WriteToStringBuilder(builder, 4, 0, JSONTextMode.Indent);
             return builder.ToString();
         }
 
-        public void ParseNode(JsonNode node)
+        public void ParseNode(JSONNode node)
         {
             if (node.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"))
             {
@@ -247,10 +247,10 @@ namespace Launcher.Core
 
         public string FormatJson()
         {
-            JsonNode node = ToJsonObject();
+            JSONNode node = ToJsonObject();
             StringBuilder builder = new StringBuilder();
             // Compact mode puts the output on one line.
-            node.WriteToStringBuilder(builder, 0, 6, JsonTextMode.Compact);
+            node.WriteToStringBuilder(builder, 0, 6, JSONTextMode.Compact);
             return builder.ToString();
         }
     }

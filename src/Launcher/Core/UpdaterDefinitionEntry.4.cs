@@ -2,14 +2,14 @@ using System;
 
 namespace Launcher.Core
 {
-    public partial class UpdaterDefinitionEntry: WVWWWWWVWVVWWWVWVVVWVWWWVVVVWWVWVVVWVVWWWWWWVVV
+    public partial class UpdaterDefinitionEntry: IJsonSerializable
     {
         /// <summary>
         /// Fills this entry from a node, one field at a time, in a fixed order. Each reader method
         /// has its own set of keys, so a node must be read by the method matching the writer that
         /// produced it.
         /// </summary>
-        public void WVWWWVWVVVVWVWVWVWVWVVVVVWVWWVVWWVVWWVWVVVVVWWV( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
+        public void WVWWWVWVVVVWVWVWVWVWVVVVVWVWWVVWWVVWWVWVVVVVWWV( JSONNode node )
         {
             // Each field is read only when its key is present. A missing key leaves the current
             // value untouched, so a partial node updates only the fields it carries.
@@ -49,7 +49,7 @@ namespace Launcher.Core
         /// Same per-key rules as the other readers. A missing key keeps the field's prior value,
         /// and an unparseable date throws before the later fields are read.
         /// </summary>
-        public void WWVVWVWWVWWWWWVVWVVWWVVVWVWVVWWVWVVWWWWVWVVVVVW( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
+        public void WWVVWVWWVWWWWWVVWVVWWVVVWVWVVWWVWVVWWWWVWVVVVVW( JSONNode node )
         {
             if ( node.HasKey( "UpdateRestartNeeded" ) )
             {
@@ -83,24 +83,24 @@ namespace Launcher.Core
         /// </summary>
         public System.String VVWWVVVVVWWVVVWWVVVWWWWWVVWVVWWWWVWWWWWVVWVWVVW()
         {
-            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VWWVWVVVWWVWVWVVWVVWWWWWWVWVVWWWVVVVVWVVVWWWVVV();
+            JSONNode node = VWWVWVVVWWVWVWVVWVVWWWWWWVWVVWWWVVVVVWVVVWWWVVV();
             // Each call uses a new builder, so nothing carries over between calls.
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            node.WriteToStringBuilder(builder, 4, 8, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.Indent);
+            node.WriteToStringBuilder(builder, 4, 8, JSONTextMode.Indent);
             return builder.ToString();
         }
         public System.String VVVVVWWVVWVWWWVWVWVVWWWVWWWWVWWWVVWWVVWVWWVVVVV()
         {
-            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = WVWVWVWVVWWVVWVWVVVVVWWWWVVVVVVVWVWVWWWWVVVVVVW();
+            JSONNode node = WVWVWVWVVWWVVWVWVVVVVWWWWVVVVVVVWVWVWWWWVVVVVVW();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            node.WriteToStringBuilder(builder, 2, 2, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.Indent);
+            node.WriteToStringBuilder(builder, 2, 2, JSONTextMode.Indent);
             return builder.ToString();
         }
         /// <summary>
         /// Reader whose keys pair with one of the node builders. A missing key leaves that field
         /// unchanged.
         /// </summary>
-        public void WWVVVWVWVVVWVWVVVVWWWWVWVWWVWWWVWWWWWVVWWVWVWVV( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
+        public void WWVVVWVWVVVWVWVVVVWWWWVWVWWVWWWVWWWWWVVWWVWVWVV( JSONNode node )
         {
             if ( node.HasKey( "Applying update " ) )
             {
@@ -134,16 +134,16 @@ namespace Launcher.Core
         /// </summary>
         public System.String WWVVVVWVWVWWVVWVWVWWWWVVVWWWVWWWWVWWWVVVWWWWWVW()
         {
-            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW();
+            JSONNode node = VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            node.WriteToStringBuilder(builder, 3, 0, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.Compact);
+            node.WriteToStringBuilder(builder, 3, 0, JSONTextMode.Compact);
             return builder.ToString();
         }
         /// <summary>
         /// Reader for another key set. Size and Hash are read after LastWriting, so a bad date
         /// leaves them at their old values.
         /// </summary>
-        public void VVWWWVWWVVVWVVWVVVVVVVVWVVVVWVWVWVWWWWWWVWVWVVV( WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node )
+        public void VVWWWVWWVVVWVVWVVVVVVVVWVVVVWVWVWVWWWWWWVWVWVVV( JSONNode node )
         {
             if ( node.HasKey( "StartCheckingForLauncherUpdates" ) )
             {
@@ -172,64 +172,64 @@ namespace Launcher.Core
         }
         public System.String WWVVVVVVWWWWVWVWWVVWVVVWVVVVVWVWWVVWVVWWWWWVWWV()
         {
-            WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW node = VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW();
+            JSONNode node = VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
-            node.WriteToStringBuilder(builder, 4, 5, WVVWVWVVWWVVWWVWVVWWVWVVVVVVVWWVWVVWWWVVVWVVWWW.Indent);
+            node.WriteToStringBuilder(builder, 4, 5, JSONTextMode.Indent);
             return builder.ToString();
         }
         /// <summary>
         /// Builds a fresh node on each call, so changing the node it returns does not change this
         /// entry.
         /// </summary>
-        public WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW()
+        public JSONNode VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW()
         {
-            VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW json = new VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW();
+            JSONObject json = new JSONObject();
             // Enums are written through their int value and then widened to double, because the
             // node holds numbers as doubles. Any PatchOperation or FileAttributes value fits
             // exactly.
-            json.Add( "", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
-            json.Add( "", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
-            json.Add( "Adler32", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
+            json.Add( "", new JSONNumber((double)(int)Operation) );
+            json.Add( "", new JSONString(RelativePath) );
+            json.Add( "Adler32", new JSONNumber((double)(int)Attributes) );
             // LastWriting is written as text with a custom format string, while every reader uses
             // DateTime.Parse. Reading only works back if Parse accepts the text that this format
             // produces under the current culture.
-            json.Add( "\nGetTempPath() => ", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("Focus")) );
+            json.Add( "\nGetTempPath() => ", new JSONString(LastWriting.ToString("Focus")) );
             // Size is stored as a double. Sizes above 2^53 bytes (9,007,199,254,740,992) may not
             // come back exactly.
-            json.Add( "macOS Updater: Decompressed folder does not contain .app bundle '", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
-            json.Add( "Entries", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
+            json.Add( "macOS Updater: Decompressed folder does not contain .app bundle '", new JSONNumber((double)Size) );
+            json.Add( "Entries", new JSONString(Hash) );
             return json;
         }
         /// <summary>
         /// Writes the same six fields as the other builders but under its own keys and date format.
         /// Its output is only meant for the reader that uses these keys.
         /// </summary>
-        public WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW VWWVWVVVWWVWVWVVWVVWWWWWWVWVVWWWVVVVVWVVVWWWVVV()
+        public JSONNode VWWVWVVVWWVWVWVVWVVWWWWWWVWVVWWWVVVVVWVVVWWWVVV()
         {
-            VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW json = new VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW();
-            json.Add( "IconFile=", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
-            json.Add( "INF", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
-            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
-            json.Add( "POST", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("\"")) );
-            json.Add( " generated an exception.", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
-            json.Add( "/", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
+            JSONObject json = new JSONObject();
+            json.Add( "IconFile=", new JSONNumber((double)(int)Operation) );
+            json.Add( "INF", new JSONString(RelativePath) );
+            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs", new JSONNumber((double)(int)Attributes) );
+            json.Add( "POST", new JSONString(LastWriting.ToString("\"")) );
+            json.Add( " generated an exception.", new JSONNumber((double)Size) );
+            json.Add( "/", new JSONString(Hash) );
             return json;
         }
         /// <summary>
         /// Third key and date-format set. Size goes through double here too, with the same 2^53
         /// limit.
         /// </summary>
-        public WWVWWWWWWVWVVWVWWWVWWWWVWWVVWWVWVWWVWVVVWWVVWWW WVWVWVWVVWWVVWVWVVVVVWWWWVVVVVVVWVWVWWWWVVVVVVW()
+        public JSONNode WVWVWVWVVWWVVWVWVVVVVWWWWVVVVVVVWVWVWWWWVVVVVVW()
         {
-            VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW json = new VWWWVWWVVWVWWVWVWWWVWWWVWVWVVWWVWVWVVVVWWVVVVVW();
-            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Operation) );
-            json.Add( "{0}.{1}.{2}", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(RelativePath) );
-            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)(int)Attributes) );
+            JSONObject json = new JSONObject();
+            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.cs", new JSONNumber((double)(int)Operation) );
+            json.Add( "{0}.{1}.{2}", new JSONString(RelativePath) );
+            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs", new JSONNumber((double)(int)Attributes) );
             // The date format string decides the stored text. Changing it breaks reading of
             // entries written before the change.
-            json.Add( "[LauncherErrorReporter DRY RUN] Would POST to https://api.sylaza.example/emailerror\nsender=", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(LastWriting.ToString("Current version file cannot be read. Error: ")) );
-            json.Add( "\nRemote URL => ", new VWVVVWWWWWVWWWWWWWVVVVWWWWWWVVVWVWWVWVVWWWWVWWW((double)Size) );
-            json.Add( "127.0.0.1", new VWVWVWVWVWWVWVVVVWVVWWWVWWWWVWWWWWVWWWWVWVWWWVV(Hash) );
+            json.Add( "[LauncherErrorReporter DRY RUN] Would POST to https://api.sylaza.example/emailerror\nsender=", new JSONString(LastWriting.ToString("Current version file cannot be read. Error: ")) );
+            json.Add( "\nRemote URL => ", new JSONNumber((double)Size) );
+            json.Add( "127.0.0.1", new JSONString(Hash) );
             return json;
         }
     }

@@ -6,7 +6,7 @@ using SimpleJSON;
 
 namespace Launcher.Core
 {
-	public partial class UpdaterDefinitionEntry : UpdaterEntryBase
+	public partial class UpdaterDefinitionEntry : IJsonSerializable
 	{
 		/// <summary>
 		/// Only keys that are present are applied, so a partial node updates just those properties

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Launcher.Core
 {
-    public partial class UpdaterDefinitionEntry : IJSONSerializable
+    public partial class UpdaterDefinitionEntry : IJsonSerializable
     {
         /// <summary>
         /// Writes the six fields as one JSON object. Operation and Attributes go out as integer

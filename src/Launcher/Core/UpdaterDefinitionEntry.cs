@@ -5,7 +5,7 @@ using System.Text;
 namespace Launcher.Core
 {
     [Serializable]
-    public partial class UpdaterDefinitionEntry : DefinitionEntryBase
+    public partial class UpdaterDefinitionEntry : IJsonSerializable
     {
         #region Members
 
@@ -24,9 +24,9 @@ namespace Launcher.Core
         {
             // The network form reuses the repair-file tree, so any key or field change in
             // ToRepairFile also changes what ToNetwork sends.
-            XMLReader root = ToRepairFile();
+            JSONNode root = ToRepairFile();
             StringBuilder sb = new StringBuilder();
-            root.WriteToStringBuilder(sb, 0, 1, PackageFormat.Compact);
+            root.WriteToStringBuilder(sb, 0, 1, JSONTextMode.Compact);
             return sb.ToString();
         }
         
@@ -34,7 +34,7 @@ namespace Launcher.Core
         /// Each field is assigned only when its key is found, so missing keys leave the current
         /// value in place. Reuse a fresh entry, or stale fields from an earlier read can survive.
         /// </summary>
-        public void FromNetwork(XMLReader root)
+        public void FromNetwork(JSONNode root)
         {
             if (root.HasKey(".url"))
             {
@@ -58,7 +58,7 @@ namespace Launcher.Core
             }
             if (root.HasKey("\\\" \\\""))
             {
-                // Size is stored as an XMLNumber double on write. Values above 2^53 (about 9.0e15
+                // Size is stored as an JSONNumber double on write. Values above 2^53 (about 9.0e15
                 // bytes) can lose their last digits before AsLong reads them back.
                 Size = root["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.IDownloader.cs"].AsLong;
             }
@@ -72,22 +72,22 @@ namespace Launcher.Core
         /// The key order here fixes the order of nodes in the output. Keep it in step with FromXML
         /// so a round trip restores every field.
         /// </summary>
-        public XMLReader ToXML()
+        public JSONNode ToXML()
         {
-            ComparableXMLWriter root = new ComparableXMLWriter();
-            // Enums and Size are widened to double because XMLNumber holds a double. Attribute
+            JSONObject root = new JSONObject();
+            // Enums and Size are widened to double because JSONNumber holds a double. Attribute
             // flags and operation codes are small enough to stay exact.
-            root.Add("\n", new XMLNumber((double)Operation));
-            root.Add("Update context points to ", new XMLString(RelativePath));
-            root.Add("Download Failed", new XMLNumber((double)Attributes));
+            root.Add("\n", new JSONNumber((double)Operation));
+            root.Add("Update context points to ", new JSONString(RelativePath));
+            root.Add("Download Failed", new JSONNumber((double)Attributes));
             // The date text must parse back with DateTime.Parse in FromXML. Changing its format on
             // one side only breaks reading.
-            root.Add("launcher_restart.bat", new XMLString(LastWriting.ToString("To")));
-            root.Add("Attributes", new XMLNumber((double)Size));
-            root.Add("ProcessJob", new XMLString(Hash));
+            root.Add("launcher_restart.bat", new JSONString(LastWriting.ToString("To")));
+            root.Add("Attributes", new JSONNumber((double)Size));
+            root.Add("ProcessJob", new JSONString(Hash));
             return root;
         }
-        public void FromXML(XMLReader root)
+        public void FromXML(JSONNode root)
         {
             if (root.HasKey("chmod"))
             {
@@ -119,7 +119,7 @@ namespace Launcher.Core
         /// This reads the same six fields as the other readers but under its own keys. A tree
         /// written by another To method may match none of them, in which case nothing is assigned.
         /// </summary>
-        public void FromCSV(XMLReader root)
+        public void FromCSV(JSONNode root)
         {
             if (root.HasKey(""))
             {
@@ -151,7 +151,7 @@ namespace Launcher.Core
         /// This is the read side for ToFile. Both must use the same keys, or a saved index entry
         /// reloads with default fields.
         /// </summary>
-        public void FromFile(XMLReader root)
+        public void FromFile(JSONNode root)
         {
             if (root.HasKey("TotalSize"))
             {
@@ -185,51 +185,51 @@ namespace Launcher.Core
         /// </summary>
         public string ToFileString()
         {
-            XMLReader file = ToRepairFile();
+            JSONNode file = ToRepairFile();
             StringBuilder sb = new StringBuilder();
             // The indent and format arguments change only the text layout, not which fields are
             // written.
-            file.WriteToStringBuilder(sb, 2, 0, PackageFormat.Compact);
+            file.WriteToStringBuilder(sb, 2, 0, JSONTextMode.Compact);
             return sb.ToString();
         }
         /// <summary>
         /// Fields are written in the same order as the readers assign them: operation, path,
         /// attributes, time, size, hash.
         /// </summary>
-        public XMLReader ToFile()
+        public JSONNode ToFile()
         {
-            ComparableXMLWriter file = new ComparableXMLWriter();
-            file.Add("ValidateLocalFiles", new XMLNumber((double)Operation));
-            file.Add("100%", new XMLString(RelativePath));
-            file.Add("-", new XMLNumber((double)Attributes));
-            file.Add("Operation", new XMLString(LastWriting.ToString("From")));
-            file.Add("DownloadPatch", new XMLNumber((double)Size));
-            file.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs", new XMLString(Hash));
+            JSONObject file = new JSONObject();
+            file.Add("ValidateLocalFiles", new JSONNumber((double)Operation));
+            file.Add("100%", new JSONString(RelativePath));
+            file.Add("-", new JSONNumber((double)Attributes));
+            file.Add("Operation", new JSONString(LastWriting.ToString("From")));
+            file.Add("DownloadPatch", new JSONNumber((double)Size));
+            file.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs", new JSONString(Hash));
             return file;
         }
         
         public string ToRepairFileString()
         {
-            XMLReader file = ToRepairFile();
+            JSONNode file = ToRepairFile();
             StringBuilder sb = new StringBuilder();
-            file.WriteToStringBuilder(sb, 5, 0, PackageFormat.Indent);
+            file.WriteToStringBuilder(sb, 5, 0, JSONTextMode.Indent);
             return sb.ToString();
         }
         /// <summary>
         /// This tree is the shared source for both ToNetwork and ToFileString, so its keys are part
         /// of two formats at once.
         /// </summary>
-        public XMLReader ToRepairFile()
+        public JSONNode ToRepairFile()
         {
-            ComparableXMLWriter file = new ComparableXMLWriter();
-            file.Add("Hash", new XMLNumber((double)Operation));
-            file.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Repairer.cs", new XMLString(RelativePath));
-            file.Add("0B/0B", new XMLNumber((double)Attributes));
+            JSONObject file = new JSONObject();
+            file.Add("Hash", new JSONNumber((double)Operation));
+            file.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Repairer.cs", new JSONString(RelativePath));
+            file.Add("0B/0B", new JSONNumber((double)Attributes));
             // The time is written as text, not as ticks. Precision finer than the format keeps is
             // dropped, so repair comparisons of LastWriting should allow for that.
-            file.Add("System Memory: ", new XMLString(LastWriting.ToString("LastWriting")));
-            file.Add("Update context points to ", new XMLNumber((double)Size));
-            file.Add("Context is set to dirty: updater restart required. The files ", new XMLString(Hash));
+            file.Add("System Memory: ", new JSONString(LastWriting.ToString("LastWriting")));
+            file.Add("Update context points to ", new JSONNumber((double)Size));
+            file.Add("Context is set to dirty: updater restart required. The files ", new JSONString(Hash));
             return file;
         }
 
@@ -237,7 +237,7 @@ namespace Launcher.Core
         /// Fields absent from the tree keep their previous values. A partial record therefore
         /// merges into the entry instead of replacing it.
         /// </summary>
-        public void FromRepairFile(XMLReader root)
+        public void FromRepairFile(JSONNode root)
         {
             if (root.HasKey("UpdaterSafeMode"))
             {

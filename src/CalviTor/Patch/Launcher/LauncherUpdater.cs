@@ -12,7 +12,7 @@ namespace CalviTor.Patch.Launcher
     /// differs from the last printed one and is a multiple of the method's divisor. The two fields
     /// are shared by all methods, so calls from different stages reset each other's throttling.
     /// </summary>
-    internal sealed class ProgressConsoleLogger: VWWVVWWVWVWWVWVVWVVVWVVVVVVWVWWWVWVVVVWVWVWVWWW {
+    internal sealed class ProgressConsoleLogger: IProgressReporter {
     	/// <summary>
     	/// The display message last reported, by any method. A new message starts a new throttling
     	/// run.

@@ -37,17 +37,17 @@ namespace Launcher.Core.Client
 			}
 		}
 
-		public SettingsNode ToSettingsNode()
+		public JSONNode ToSettingsNode()
 		{
-			SettingsObject obj = new SettingsObject();
+			JSONObject obj = new JSONObject();
 			// The key strings here must match those read in LoadFrom, or saved switches are
 			// silently skipped on load.
-			obj.Add("DebugMode", new SettingsValue(DebugMode));
-			obj.Add("PatcherUpdaterSafeMode", new SettingsValue(PatcherUpdaterSafeMode));
+			obj.Add("DebugMode", new JSONBool(DebugMode));
+			obj.Add("PatcherUpdaterSafeMode", new JSONBool(PatcherUpdaterSafeMode));
 			return obj;
 		}
 
-		public void LoadFrom(SettingsNode parameters)
+		public void LoadFrom(JSONNode parameters)
 		{
 			// A missing key leaves the current value, so absent switches keep their defaults of
 			// false.
