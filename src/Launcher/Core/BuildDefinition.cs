@@ -71,10 +71,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromStatusNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromStatusNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -141,12 +140,11 @@ namespace Launcher.Core
                 // Every index from 0 is filled, so no slot stays null once the loop ends.
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
                     // Each element gets its own new entry object, so entries never share state
                     // with one another or with a previous load.
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromJson(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromJson(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -165,10 +163,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromVersionNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromVersionNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -223,10 +220,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromPasswordPromptNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromPasswordPromptNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -257,10 +253,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromPlatformNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromPlatformNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -277,10 +272,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromArchiveNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromArchiveNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -318,10 +312,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromDownloadErrorNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromDownloadErrorNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -391,10 +384,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromChecksumNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromChecksumNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -411,10 +403,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromSizeNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromSizeNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -457,10 +448,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromSilentNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromSilentNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -486,10 +476,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromArchiveNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromArchiveNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -506,10 +495,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromSizeInfoNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromSizeInfoNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -568,10 +556,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromArchiveNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromArchiveNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -588,10 +575,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromJson(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromJson(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -621,10 +607,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromSizeInfoNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromSizeInfoNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -665,10 +650,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromPathNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromPathNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -739,10 +723,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromSilentNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromSilentNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -772,10 +755,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromClosingBracketNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromClosingBracketNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -899,10 +881,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromDownloadErrorNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromDownloadErrorNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -919,10 +900,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromStatusNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromStatusNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -971,10 +951,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromErrorMessageNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromErrorMessageNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1025,10 +1004,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromJson(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromJson(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1045,10 +1023,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromLogsFileNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromLogsFileNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1065,10 +1042,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromLogsFileNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromLogsFileNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1098,10 +1074,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromErrorMessageNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromErrorMessageNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1118,10 +1093,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromSizeInfoNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromSizeInfoNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1146,10 +1120,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromErrorMessageNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromErrorMessageNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1166,10 +1139,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromFileNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromFileNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1186,10 +1158,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromErrorMessageNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromErrorMessageNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1206,10 +1177,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromHashNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromHashNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1311,10 +1281,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromErrorMessageNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromErrorMessageNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1331,10 +1300,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromCommandNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromCommandNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1368,10 +1336,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromCommandNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromCommandNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1399,10 +1366,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromLogsFileNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromLogsFileNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1419,10 +1385,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromChecksumNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromChecksumNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1455,10 +1420,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromChecksumNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromChecksumNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1494,10 +1458,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromErrorMessageNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromErrorMessageNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1514,10 +1477,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromFileNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromFileNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
@@ -1534,10 +1496,9 @@ namespace Launcher.Core
                 Entries = new BuildDefinitionEntry[array.Count];
                 for (int i = 0; i < array.Count; i++)
                 {
-                    var tempvariable = array[i];
-                    var tempvalue0 = new BuildDefinitionEntry();
-                    tempvalue0.FromArchiveNode(tempvariable);
-                    Entries[i] = tempvalue0;
+                    var entry = new BuildDefinitionEntry();
+                    entry.FromArchiveNode(array[i]);
+                    Entries[i] = entry;
                 }
             }
             else
