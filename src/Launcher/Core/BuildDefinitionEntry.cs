@@ -22,9 +22,9 @@ namespace Launcher.Core
             var node = new JSONObject();
 
             node.Add("RelativePath", new JSONString(RelativePath));
-            node.Add("Attributes",   new JSONNumber((double)(int)Attributes));
+            node.Add("Attributes",   new JSONNumber((int)Attributes));
             node.Add("LastWriting",  new JSONString(LastWriting.ToUniversalTime().ToString("u")));
-            node.Add("Size",         new JSONNumber((double)Size));
+            node.Add("Size",         new JSONNumber(Size));
             node.Add("Hash",         new JSONString(Hash));
 
             return node;
