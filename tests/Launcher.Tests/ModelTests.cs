@@ -267,7 +267,7 @@ namespace Launcher.Tests
         [Theory]
         [InlineData("MatchesBuild1", true)]
         [InlineData("MatchesBuild2", true)]
-        [InlineData("MatchesBuild3", false)]
+        [InlineData("IsMissing3", false)]
         [InlineData("MatchesBuild4", true)]
         [InlineData("MatchesBuild5", true)]
         [InlineData("MatchesBuild6", true)]

@@ -190,7 +190,7 @@ namespace Launcher.Core
             return AvailableBuilds.Last();
         }
 
-        public bool MatchesBuild3(IVersion version)
+        public bool IsMissing3(IVersion version)
         {
             for (var i = 0; i < AvailableBuilds.Count; i++)
             {
