@@ -63,7 +63,7 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 		ReportReadingSignature();
 		// The hash algorithm has to be created before any record is read, because its HashLength
 		// sets how many hash bytes each record holds.
-		StrongHashAlgorithm hashAlgorithm = AlgorithmRegistry.StrongHashes.Create(hashName);
+		IHashAlgorithm hashAlgorithm = AlgorithmRegistry.StrongHashes.Create(hashName);
 		Signature signature = new Signature(hashAlgorithm,
 			AlgorithmRegistry.RollingChecksums.Create(checksumName));
 		var hashLength = hashAlgorithm.HashLength;
@@ -139,7 +139,7 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 		}
 
 		ReportReadingSignature();
-		StrongHashAlgorithm hashAlgorithm = AlgorithmRegistry.StrongHashes.Create(hashName);
+		IHashAlgorithm hashAlgorithm = AlgorithmRegistry.StrongHashes.Create(hashName);
 		Signature signature = new Signature(hashAlgorithm,
 			AlgorithmRegistry.RollingChecksums.Create(checksumName));
 		var hashLength = hashAlgorithm.HashLength;
@@ -194,7 +194,7 @@ internal sealed partial class SignatureFileReader: SignatureReaderBase {
 		}
 
 		ReportReadingSignature();
-		StrongHashAlgorithm hashAlgorithm = AlgorithmRegistry.StrongHashes.Create(hashName);
+		IHashAlgorithm hashAlgorithm = AlgorithmRegistry.StrongHashes.Create(hashName);
 		Signature signature = new Signature(hashAlgorithm,
 			AlgorithmRegistry.RollingChecksums.Create(checksumName));
 		var hashLength = hashAlgorithm.HashLength;

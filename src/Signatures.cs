@@ -1,6 +1,3 @@
-// The hash type under the name its callers use.
-global using StrongHashAlgorithm = global::IHashAlgorithm;
-
 using System;
 using System.Collections.Generic;
 using System.IO;
