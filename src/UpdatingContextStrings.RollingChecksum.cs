@@ -4,7 +4,7 @@
 /// </summary>
 internal sealed partial class UpdatingContextStrings : IRollingChecksum
 {
-    string IRollingChecksum.Name => HashAlgorithmName;
+    string IRollingChecksum.Name => RollingChecksumName;
 
     uint IRollingChecksum.Calculate(byte[] block, int offset, int count)
     {

@@ -206,7 +206,7 @@ internal sealed partial class UpdatingContextStrings : UpdatingContextStringsBas
         low = (ushort)(low - subtract + add);
         return (uint)(ushort)(high - factor * subtract + low - 0) << 9 | low;
     }
-    public string HashAlgorithmName
+    public string RollingChecksumName
     {
         get
         {
