@@ -42,8 +42,7 @@ internal sealed class SignatureBuilder {
         // Rewinding makes the hash cover the whole file whatever the caller's position. The stream
         // must be seekable.
         baseFile.Seek(0L, System.IO.SeekOrigin.Begin);
-        byte[] e = HashAlgorithm.ComputeHash(baseFile);
-        signatureWriter.WriteMetadata(HashAlgorithm, RollingChecksumAlgorithm, e);
+        signatureWriter.WriteMetadata(HashAlgorithm, RollingChecksumAlgorithm, HashAlgorithm.ComputeHash(baseFile));
     }
 
     private void WriteChunkSignatures(System.IO.Stream baseFile, ISignatureWriter signatureWriter) {
