@@ -22,7 +22,7 @@ public static class LauncherErrorReporter
     private static readonly object LauncherErrorDedupeGate = new object();
     private static readonly HashSet<string> DeduplicatedLauncherErrorFingerprints = new HashSet<string>();
 
-    public static void ReportAndRestart(string stage, string errorText, string launcherLogPath, System.Exception exception = null, bool isFatal = false, string sender = "Launcher")
+    public static void ReportAndRestart(string stage, string errorText, string launcherLogPath, Exception exception = null, bool isFatal = false, string sender = "Launcher")
     {
         try
         {
@@ -164,7 +164,7 @@ public static class LauncherErrorReporter
                 lastReadFailure = ioEx;
                 System.Threading.Thread.Sleep((readAttempt + 1) * 30);
             }
-            catch (System.UnauthorizedAccessException accEx)
+            catch (UnauthorizedAccessException accEx)
             {
                 lastReadFailure = accEx;
                 System.Threading.Thread.Sleep((readAttempt + 1) * 30);
