@@ -12,7 +12,7 @@ using Xunit;
 namespace Launcher.Tests
 {
     /// <summary>
-    /// The game scene's background launcher updater (J2) and its debug report (J3), run as the host
+    /// The game scene's background launcher updater and its debug report, run as the host
     /// builds the scene, with the root in a temporary home's Documents folder.
     /// </summary>
     public class BackgroundUpdaterTests : IDisposable

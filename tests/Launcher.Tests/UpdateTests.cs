@@ -8,7 +8,7 @@ using Xunit;
 namespace Launcher.Tests
 {
     /// <summary>
-    /// The launcher's update paths (J1) run from the scene as the host builds it: the server has
+    /// The launcher's update paths run from the scene as the host builds it: the server has
     /// launcher files 1.1 and game builds 1.0 and 1.1; the root has game build 1.1 and launcher
     /// files that differ (one changed, one new, one the definition removes).
     /// </summary>
