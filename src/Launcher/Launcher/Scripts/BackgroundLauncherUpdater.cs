@@ -70,10 +70,9 @@ namespace Launcher.Launcher.Scripts
                     // Only the first extra context is checked. When it is an
                     // UpdaterSafeModeDefinition, its executable is the one offered for restart;
                     // otherwise the launcher executable is used.
-                    if (extraContexts.Count > 0 && extraContexts[0] is UpdaterSafeModeDefinition)
+                    if (extraContexts.Count > 0 && extraContexts[0] is UpdaterSafeModeDefinition safeModeDefinition)
                     {
-                        UpdaterSafeModeDefinition safeModeTmp = (UpdaterSafeModeDefinition)extraContexts[0];
-                        UpdateRestartNeeded(safeModeTmp.ExecutableToRun, "");
+                        UpdateRestartNeeded(safeModeDefinition.ExecutableToRun, "");
                         return;
                     }
 
@@ -136,7 +135,7 @@ namespace Launcher.Launcher.Scripts
                     {
                         LauncherRestart.HardRestart(filePath, "");
                         // Quitting is queued through the dispatcher so the new process is launched
-                        // before this one exits. If StartApplication throws, no quit is queued and
+                        // before this one exits. If HardRestart throws, no quit is queued and
                         // the failure dialog is shown instead.
                         Data.dispatcher.Invoke(Application.Quit);
                     }
