@@ -66,9 +66,8 @@ namespace Launcher.Launcher.Scripts
 
         protected override void OverrideSettings(LauncherSettings settings)
         {
-            string rootPath = string.Empty;
             // Goes two levels above the data folder, so "<root>/Game/Game_Data" gives "<root>".
-            rootPath = Directory.GetParent(Directory.GetParent(Application.dataPath).FullName).FullName;
+            string rootPath = Directory.GetParent(Directory.GetParent(Application.dataPath).FullName).FullName;
             settings.RootPath = FilesManager.SanitizePath(rootPath);
         }
 
