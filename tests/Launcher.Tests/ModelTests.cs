@@ -163,8 +163,8 @@ namespace Launcher.Tests
         }
 
         [Theory]
-        [InlineData("InitializeWithUpdaterIndex", "Initialize", "LastWriting")]
-        [InlineData("InitializeWithLauncherIndex", "LastWriting", "IconFile=")]
+        [InlineData("InitializeFromJsonA", "Initialize", "LastWriting")]
+        [InlineData("InitializeFromJsonB", "LastWriting", "IconFile=")]
         [InlineData("FromJson5", "MB\n", "The signature file appears to be corrupt; at least one chunk has data missing.")]
         [InlineData("FromJsonNode", "\nGetRemoteUpdaterSafeModeIndexUrl() => ", "0")]
         [InlineData("LoadJson", "SoftwareVersion => ", "File {0}/{1}")]

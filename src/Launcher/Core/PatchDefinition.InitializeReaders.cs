@@ -8,10 +8,10 @@ namespace Launcher.Core
 	public partial class PatchDefinition : IJsonSerializable
 	{
         /// <summary>
-        /// Reads a definition from the updater index layout. Each field is assigned only when its
+        /// Reads a definition from its own key layout. Each field is assigned only when its
         /// key is present, so a missing key leaves whatever value the field already held.
         /// </summary>
-        public void InitializeWithUpdaterIndex(JSONNode node)
+        public void InitializeFromJsonA(JSONNode node)
         {
             if (node.HasKey("D:\\Projects\\SampleRide\\SampleRide2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.cs"))
             {
@@ -40,10 +40,9 @@ namespace Launcher.Core
 		        {
 			        var entryNode = entries[i];
 			        var entry = new PatchDefinitionEntry();
-			        // Each entry is read with the launcher-index entry layout, not the updater
-			        // one. Every Initialize method pairs with a different PatchDefinitionEntry
-			        // initializer, so changing one pairing changes which entry format that index
-			        // accepts.
+			        // Each entry is read with PatchDefinitionEntry.FromJson, as in every
+			        // Initialize method, so the entries use the entry's own keys whatever the
+			        // keys at this level.
 			        entry.FromJson(entryNode);
 			        Entries.Add(entry);
 		        }
@@ -51,10 +50,10 @@ namespace Launcher.Core
         }
 
 		/// <summary>
-		/// Reads from the launcher index layout. It follows the same pattern: optional scalar
+		/// Reads from its own key layout. It follows the same pattern: optional scalar
 		/// fields, then a rebuilt entry list.
 		/// </summary>
-		public void InitializeWithLauncherIndex(JSONNode node)
+		public void InitializeFromJsonB(JSONNode node)
 		{
 			if (node.HasKey("ExecutableToRun"))
 			{
@@ -81,7 +80,7 @@ namespace Launcher.Core
 				{
 					var entryNode = entries[i];
 					var entry = new PatchDefinitionEntry();
-					// Entries in this layout are parsed with the codebase-index entry reader.
+					// Entries in this layout are parsed with the entry's FromJson.
 					entry.FromJson(entryNode);
 					Entries.Add(entry);
 				}
@@ -102,9 +101,9 @@ namespace Launcher.Core
 		}
 
 		/// <summary>
-		/// Reads from the patcher index layout. Entries here use the launcher-updater entry reader.
+		/// Reads from its own key layout. Entries here use the entry's FromJson.
 		/// </summary>
-		public void InitializeWithPatcherIndex(JSONNode node)
+		public void InitializeFromJsonC(JSONNode node)
 		{
 			if (node.HasKey("No updater definition found on remote server. The Launcher update will be skipped. Problem reference: "))
 			{
@@ -138,10 +137,9 @@ namespace Launcher.Core
 		}
 
 		/// <summary>
-		/// Reads from the patcher updater index layout. Entries use the matching patcher-updater
-		/// entry reader.
+		/// Reads from its own key layout. Entries use the entry's FromJson.
 		/// </summary>
-		public void InitializeWithPatcherUpdaterIndex(JSONNode node)
+		public void InitializeFromJsonD(JSONNode node)
 		{
 			if (node.HasKey("LastWriting"))
 			{
@@ -175,10 +173,9 @@ namespace Launcher.Core
 		}
 
 		/// <summary>
-		/// Reads from the launcher updater index layout. Entries are parsed with the build-index
-		/// entry reader.
+		/// Reads from its own key layout. Entries are parsed with the entry's FromJson.
 		/// </summary>
-		public void InitializeWithLauncherUpdaterIndex(JSONNode node)
+		public void InitializeFromJsonE(JSONNode node)
 		{
 			if (node.HasKey(", "))
 			{
@@ -238,10 +235,10 @@ namespace Launcher.Core
 		}
 
 		/// <summary>
-		/// Reads from the safe-mode index layout. Entries use the safe-mode entry reader, and the
+		/// Reads from its own key layout. Entries use the entry's FromJson, and the
 		/// list is rebuilt on every call.
 		/// </summary>
-		public void InitializeWithSafeModeIndex(JSONNode node)
+		public void InitializeFromJsonF(JSONNode node)
 		{
 			if (node.HasKey("]. Found ["))
 			{
