@@ -85,10 +85,10 @@ namespace Launcher.Core
             }
         }
 
-        public void LoadFromSafeModeJson(JSONNode src)
+        public void LoadFromJsonB(JSONNode src)
         {
-            // The safe-mode layout uses its own key set. Entries are read with
-            // LoadFromSafeModeJson so both levels follow the same layout.
+            // This layout uses its own key set. Entries are read with the entry's
+            // FromJson, as in the other loaders.
             if (src.HasKey("Failed to download [{0}] files after [{1}] retries")) From = new Version(src["Applying delta"].Value);
             if (src.HasKey("macOS Updater: UpdaterDefinition does not contain a valid .zip entry.")) To = new Version(src["macOS Updater: Failed to download .app bundle zip from "].Value);
             if (src.HasKey("+x \"")) Hash = src["HandleBundleUpdate"].Value;
@@ -152,7 +152,7 @@ namespace Launcher.Core
             }
         }
 
-        public string GetFormattedSize()
+        public string ToUpdateJsonString()
         {
             // The compact text is built from the update layout, not from ToJson. A change to
             // ToUpdateJson changes this output too.
@@ -164,17 +164,17 @@ namespace Launcher.Core
             return sb.ToString();
         }
 
-        public string GetFormattedMessage()
+        public string ToJsonStringB()
         {
-            var json = GetSizeJson();
+            var json = ToJsonB();
             var sb = new StringBuilder();
-            // Indented text is produced from GetSizeJson. Each nesting level adds the indent
+            // Indented text is produced from ToJsonB. Each nesting level adds the indent
             // step to the starting indent.
             json.WriteToStringBuilder(sb, 5, 6, JSONTextMode.Indent);
             return sb.ToString();
         }
 
-        public JSONNode GetSizeJson()
+        public JSONNode ToJsonB()
         {
             var jsonPatch = new JSONObject();
             jsonPatch.Add("-d com.apple.quarantine \"", new JSONString(From.ToString()));
@@ -186,7 +186,7 @@ namespace Launcher.Core
             for (var i = 0; i < Entries.Count; i++)
             {
                 var entry = Entries[i];
-                // Each file entry contributes its progress form, not its plain JSON form.
+                // Each file entry contributes its own ToJson form.
                 fileEntries.Add(entry.ToJson());
             }
 
@@ -194,7 +194,7 @@ namespace Launcher.Core
             return jsonPatch;
         }
 
-        public JSONNode GetLogMessageJson()
+        public JSONNode ToJsonC()
         {
             var jsonPatch = new JSONObject();
             jsonPatch.Add("Updating file: {0}", new JSONString(From.ToString()));
@@ -214,10 +214,9 @@ namespace Launcher.Core
         }
 
         /// <summary>
-        /// Entries here are read through LoadFromJsonSize, pairing this loader with the size
-        /// layout.
+        /// Entries here are read through the entry's FromJson, as in the other loaders.
         /// </summary>
-        public void LoadFormattedSize(JSONNode src)
+        public void LoadFromJsonC(JSONNode src)
         {
             if (src.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs")) From = new Version(src["Launcher.UpdateFailed"].Value);
             if (src.HasKey("Could not parse the URL \"{0}\" - it's either malformed or is an unknown protocol.")) To = new Version(src["Starting GalsaRix Virtual"].Value);
