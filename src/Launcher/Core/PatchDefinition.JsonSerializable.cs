@@ -32,7 +32,7 @@ namespace Launcher.Core
             return properties;
         }
 
-        public string GetSignature()
+        public string ToLegacyJson()
         {
             var node = ToLegacyNode();
             var sb = new StringBuilder();
@@ -42,7 +42,7 @@ namespace Launcher.Core
             return sb.ToString();
         }
 
-        public string GetBriefSignature()
+        public string ToAttributesJson()
         {
             var node = ToAttributesNode();
             var sb = new StringBuilder();
@@ -95,7 +95,7 @@ namespace Launcher.Core
             }
         }
 
-        public string DiffEntriesSignature()
+        public string ToInternalJson2()
         {
             var node = GetInternalProperties();
             var sb = new StringBuilder();
@@ -103,7 +103,7 @@ namespace Launcher.Core
             return sb.ToString();
         }
 
-        public string ToSignature()
+        public string ToGenericJson()
         {
             var node = AsGenericProperty();
             var sb = new StringBuilder();
@@ -111,7 +111,7 @@ namespace Launcher.Core
             return sb.ToString();
         }
 
-        public string ToJsonSignature()
+        public string ToJsonString6()
         {
             var node = ToJsonNode();
             var sb = new StringBuilder();
@@ -119,7 +119,7 @@ namespace Launcher.Core
             return sb.ToString();
         }
 
-        public string ToPrettyJson()
+        public string ToGenericJson2()
         {
             var node = AsGenericProperty();
             var sb = new StringBuilder();
