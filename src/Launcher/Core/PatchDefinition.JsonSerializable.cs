@@ -19,16 +19,16 @@ namespace Launcher.Core
             properties.Add("Building signatures", new JSONString(Hash));
             // TotalSize is stored as a double, so sizes above 2^53 lose precision;
             // 9007199254740993 is written as 9007199254740992.
-            properties.Add("Not enough disk space for the update. Required space [{0}], available space [{1}]", new JSONNumber((double)TotalSize));
-            var cloneEntries = new JSONArray();
+            properties.Add("Not enough disk space for the update. Required space [{0}], available space [{1}]", new JSONNumber(TotalSize));
+            var entriesJson = new JSONArray();
             // Each entry writes its own debug form; with no entries the array is written empty,
             // never left out.
             for (var i = 0; i < Entries.Count; i++)
             {
                 var currentEntry = Entries[i];
-                cloneEntries.Add(currentEntry.ToJson());
+                entriesJson.Add(currentEntry.ToJson());
             }
-            properties.Add("Error downloading \"{0}\": {1}", cloneEntries);
+            properties.Add("Error downloading \"{0}\": {1}", entriesJson);
             return properties;
         }
 
@@ -85,11 +85,11 @@ namespace Launcher.Core
                 var entriesJson = myJson["Entries"].AsArray;
                 for (var i = 0; i < entriesJson.Count; i++)
                 {
-                    var currentEntryAsJsonParserJsonNode = entriesJson[i];
+                    var entryNode = entriesJson[i];
                     var currentEntry = new PatchDefinitionEntry();
                     // Each entry is filled by the same-named reader, so the whole tree is read by
                     // one scheme.
-                    currentEntry.FromJson(currentEntryAsJsonParserJsonNode);
+                    currentEntry.FromJson(entryNode);
                     Entries.Add(currentEntry);
                 }
             }
@@ -134,14 +134,14 @@ namespace Launcher.Core
             properties.Add("UpdateFailed", new JSONString(From.ToString()));
             properties.Add("No updater definition found on remote server. The Launcher update will be skipped. Problem reference: ", new JSONString(To.ToString()));
             properties.Add("LauncherNonFatal", new JSONString(Hash));
-            properties.Add("Size", new JSONNumber((double)TotalSize));
-            var cloneEntries = new JSONArray();
+            properties.Add("Size", new JSONNumber(TotalSize));
+            var entriesJson = new JSONArray();
             for(var i = 0; i < Entries.Count; i++)
             {
                 var currentEntry = Entries[i];
-                cloneEntries.Add(currentEntry.ToJson());
+                entriesJson.Add(currentEntry.ToJson());
             }
-            properties.Add("Debug Mode => {0}\n", cloneEntries);
+            properties.Add("Debug Mode => {0}\n", entriesJson);
             return properties;
         }
 
@@ -151,21 +151,21 @@ namespace Launcher.Core
         /// </summary>
         public JSONNode AsGenericProperty()
         {
-            var clone = new JSONObject();
-            clone.Add("From", new JSONString(From.ToString()));
-            clone.Add("To", new JSONString(To.ToString()));
-            clone.Add("Hash", new JSONString(Hash));
+            var properties = new JSONObject();
+            properties.Add("From", new JSONString(From.ToString()));
+            properties.Add("To", new JSONString(To.ToString()));
+            properties.Add("Hash", new JSONString(Hash));
             // TotalSize goes out as a double and comes back through AsLong, so the round trip is
             // exact only up to 2^53.
-            clone.Add("TotalSize", new JSONNumber((double)TotalSize));
-            var cloneEntries = new JSONArray();
+            properties.Add("TotalSize", new JSONNumber(TotalSize));
+            var entriesJson = new JSONArray();
             for(var i = 0; i < Entries.Count; i++)
             {
                 var currentEntry = Entries[i];
-                cloneEntries.Add(currentEntry.ToJson());
+                entriesJson.Add(currentEntry.ToJson());
             }
-            clone.Add("Entries", cloneEntries);
-            return clone;
+            properties.Add("Entries", entriesJson);
+            return properties;
         }
 
         public string ToCompactJson()
@@ -207,9 +207,9 @@ namespace Launcher.Core
                 var entriesJson = myJson["Entries"].AsArray;
                 for (var i = 0; i < entriesJson.Count; i++)
                 {
-                    var currentEntryAsJsonParserJsonNode = entriesJson[i];
+                    var entryNode = entriesJson[i];
                     var currentEntry = new PatchDefinitionEntry();
-                    currentEntry.FromJson(currentEntryAsJsonParserJsonNode);
+                    currentEntry.FromJson(entryNode);
                     Entries.Add(currentEntry);
                 }
             }
@@ -245,9 +245,9 @@ namespace Launcher.Core
                 var entriesJson = myJson["Entries"].AsArray;
                 for (var i = 0; i < entriesJson.Count; i++)
                 {
-                    var currentEntryAsJsonParserJsonNode = entriesJson[i];
+                    var entryNode = entriesJson[i];
                     var currentEntry = new PatchDefinitionEntry();
-                    currentEntry.FromJson(currentEntryAsJsonParserJsonNode);
+                    currentEntry.FromJson(entryNode);
                     Entries.Add(currentEntry);
                 }
             }
@@ -271,14 +271,14 @@ namespace Launcher.Core
             properties.Add("Attributes", new JSONString(From.ToString()));
             properties.Add("Update context completed initialization.", new JSONString(To.ToString()));
             properties.Add("] process INCOMPLETE: restart is needed! <===", new JSONString(Hash));
-            properties.Add("Building signatures", new JSONNumber((double)TotalSize));
-            var cloneEntries = new JSONArray();
+            properties.Add("Building signatures", new JSONNumber(TotalSize));
+            var entriesJson = new JSONArray();
             for (var i = 0; i < Entries.Count; i++)
             {
                 var currentEntry = Entries[i];
-                cloneEntries.Add(currentEntry.ToJson());
+                entriesJson.Add(currentEntry.ToJson());
             }
-            properties.Add("Cannot decompress the SAFE MODE archive.", cloneEntries);
+            properties.Add("Cannot decompress the SAFE MODE archive.", entriesJson);
             return properties;
         }
 

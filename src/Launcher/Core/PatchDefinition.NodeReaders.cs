@@ -133,26 +133,26 @@ namespace Launcher.Core
 
         public JSONNode ToJsonNode()
         {
-            JSONObject updaterSafeModeIndexUrl = new JSONObject();
+            JSONObject json = new JSONObject();
             // From and To must be set before this call, because ToString is invoked on them
             // directly.
-            updaterSafeModeIndexUrl.Add("\nGetRemoteUpdaterSafeModeIndexUrl() => ", (JSONNode)new JSONString(From.ToString()));
-            updaterSafeModeIndexUrl.Add("JSON Parse: Too many closing brackets", (JSONNode)new JSONString(To.ToString()));
-            updaterSafeModeIndexUrl.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs", (JSONNode)new JSONString(Hash));
+            json.Add("\nGetRemoteUpdaterSafeModeIndexUrl() => ", new JSONString(From.ToString()));
+            json.Add("JSON Parse: Too many closing brackets", new JSONString(To.ToString()));
+            json.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs", new JSONString(Hash));
             // TotalSize is stored as a double, so sizes above 2^53 bytes can lose precision. For
             // example, 9,007,199,254,740,993 reads back as 9,007,199,254,740,992.
-            updaterSafeModeIndexUrl.Add("runas", (JSONNode)new JSONNumber((double)TotalSize));
-            JSONArray assemblySearch = new JSONArray();
+            json.Add("runas", new JSONNumber(TotalSize));
+            JSONArray entriesJson = new JSONArray();
             for (int i = 0; i < Entries.Count; i++)
             {
                 PatchDefinitionEntry entry = Entries[i];
                 // Each entry is nested in the array by its own ToJsonNode, so the entry type
                 // controls its output shape.
-                assemblySearch.Add(entry.ToJson());
+                entriesJson.Add(entry.ToJson());
             }
             
-            updaterSafeModeIndexUrl.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs", (JSONNode)assemblySearch); 
-            return updaterSafeModeIndexUrl;
+            json.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Launcher.cs", entriesJson); 
+            return json;
         }
 
         public void ReadNode(JSONNode node)

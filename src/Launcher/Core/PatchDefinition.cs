@@ -75,12 +75,12 @@ namespace Launcher.Core
                 var loadedEntries = src["Entries"].AsArray;
                 for (var i = 0; i < loadedEntries.Count; i++)
                 {
-                    var t_src = loadedEntries[i];
-                    var t_dst = new PatchDefinitionEntry();
+                    var entryNode = loadedEntries[i];
+                    var entry = new PatchDefinitionEntry();
                     // Each element is loaded with the entry loader that matches this layout.
                     // Mixing an entry loader from another layout would read the wrong keys.
-                    t_dst.FromJson(t_src);
-                    Entries.Add(t_dst);
+                    entry.FromJson(entryNode);
+                    Entries.Add(entry);
                 }
             }
         }
@@ -100,10 +100,10 @@ namespace Launcher.Core
                 var loadedEntries = src["Chunk size cannot be exceed {0}"].AsArray;
                 for (var i = 0; i < loadedEntries.Count; i++)
                 {
-                    var t_src = loadedEntries[i];
-                    var t_dst = new PatchDefinitionEntry();
-                    t_dst.FromJson(t_src);
-                    Entries.Add(t_dst);
+                    var entryNode = loadedEntries[i];
+                    var entry = new PatchDefinitionEntry();
+                    entry.FromJson(entryNode);
+                    Entries.Add(entry);
                 }
             }
         }
@@ -144,10 +144,10 @@ namespace Launcher.Core
                 var loadedEntries = src["url"].AsArray;
                 for (var i = 0; i < loadedEntries.Count; i++)
                 {
-                    var t_src = loadedEntries[i];
-                    var t_dst = new PatchDefinitionEntry();
-                    t_dst.FromJson(t_src);
-                    Entries.Add(t_dst);
+                    var entryNode = loadedEntries[i];
+                    var entry = new PatchDefinitionEntry();
+                    entry.FromJson(entryNode);
+                    Entries.Add(entry);
                 }
             }
         }
@@ -229,10 +229,10 @@ namespace Launcher.Core
                 var loadedEntries = src["|"].AsArray;
                 for (var i = 0; i < loadedEntries.Count; i++)
                 {
-                    var t_src = loadedEntries[i];
-                    var t_dst = new PatchDefinitionEntry();
-                    t_dst.FromJson(t_src);
-                    Entries.Add(t_dst);
+                    var entryNode = loadedEntries[i];
+                    var entry = new PatchDefinitionEntry();
+                    entry.FromJson(entryNode);
+                    Entries.Add(entry);
                 }
             }
         }

@@ -18,14 +18,14 @@ namespace Launcher.Core
         {
             var node = new JSONObject();
 
-            node.Add("Operation",    (JSONNode)new JSONNumber((double)(int)Operation));
-            node.Add("RelativePath", (JSONNode)new JSONString(RelativePath));
-            node.Add("Attributes",   (JSONNode)new JSONNumber((double)(int)Attributes));
+            node.Add("Operation",    new JSONNumber((int)Operation));
+            node.Add("RelativePath", new JSONString(RelativePath));
+            node.Add("Attributes",   new JSONNumber((int)Attributes));
             // The "u" format marks the text as UTC ("Z") but does not convert, so the time is
             // turned into UTC first.
-            node.Add("LastWriting",  (JSONNode)new JSONString(LastWriting.ToUniversalTime().ToString("u")));
+            node.Add("LastWriting",  new JSONString(LastWriting.ToUniversalTime().ToString("u")));
             // Size passes through a double, so values above 2^53 bytes lose precision.
-            node.Add("Size",         (JSONNode)new JSONNumber((double)Size));
+            node.Add("Size",         new JSONNumber(Size));
 
             return node;
         }
