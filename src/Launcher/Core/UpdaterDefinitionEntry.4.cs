@@ -9,7 +9,7 @@ namespace Launcher.Core
         /// has its own set of keys, so a node must be read by the method matching the writer that
         /// produced it.
         /// </summary>
-        public void WVWWWVWVVVVWVWVWVWVWVVVVVWVWWVVWWVVWWVWVVVVVWWV( JSONNode node )
+        public void FromJsonC( JSONNode node )
         {
             // Each field is read only when its key is present. A missing key leaves the current
             // value untouched, so a partial node updates only the fields it carries.
@@ -49,7 +49,7 @@ namespace Launcher.Core
         /// Same per-key rules as the other readers. A missing key keeps the field's prior value,
         /// and an unparseable date throws before the later fields are read.
         /// </summary>
-        public void WWVVWVWWVWWWWWVVWVVWWVVVWVWVVWWVWVVWWWWVWVVVVVW( JSONNode node )
+        public void FromJsonD( JSONNode node )
         {
             if ( node.HasKey( "UpdateRestartNeeded" ) )
             {
@@ -81,17 +81,17 @@ namespace Launcher.Core
         /// enum member passed to the writer choose the output layout, so the text must be parsed
         /// back with a matching reader.
         /// </summary>
-        public System.String VVWWVVVVVWWVVVWWVVVWWWWWVVWVVWWWWVWWWWWVVWVWVVW()
+        public string ToJsonStringC()
         {
-            JSONNode node = VWWVWVVVWWVWVWVVWVVWWWWWWVWVVWWWVVVVVWVVVWWWVVV();
+            JSONNode node = ToJsonNodeB();
             // Each call uses a new builder, so nothing carries over between calls.
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
             node.WriteToStringBuilder(builder, 4, 8, JSONTextMode.Indent);
             return builder.ToString();
         }
-        public System.String VVVVVWWVVWVWWWVWVWVVWWWVWWWWVWWWVVWWVVWVWWVVVVV()
+        public string ToJsonStringD()
         {
-            JSONNode node = WVWVWVWVVWWVVWVWVVVVVWWWWVVVVVVVWVWVWWWWVVVVVVW();
+            JSONNode node = ToJsonNodeC();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
             node.WriteToStringBuilder(builder, 2, 2, JSONTextMode.Indent);
             return builder.ToString();
@@ -100,7 +100,7 @@ namespace Launcher.Core
         /// Reader whose keys pair with one of the node builders. A missing key leaves that field
         /// unchanged.
         /// </summary>
-        public void WWVVVWVWVVVWVWVVVVWWWWVWVWWVWWWVWWWWWVVWWVWVWVV( JSONNode node )
+        public void FromJsonE( JSONNode node )
         {
             if ( node.HasKey( "Applying update " ) )
             {
@@ -132,9 +132,9 @@ namespace Launcher.Core
         /// output may therefore differ in form from the other text methods, and not only in
         /// spacing.
         /// </summary>
-        public System.String WWVVVVWVWVWWVVWVWVWWWWVVVWWWVWWWWVWWWVVVWWWWWVW()
+        public string ToJsonStringE()
         {
-            JSONNode node = VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW();
+            JSONNode node = ToJsonNodeA();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
             node.WriteToStringBuilder(builder, 3, 0, JSONTextMode.Compact);
             return builder.ToString();
@@ -143,7 +143,7 @@ namespace Launcher.Core
         /// Reader for another key set. Size and Hash are read after LastWriting, so a bad date
         /// leaves them at their old values.
         /// </summary>
-        public void VVWWWVWWVVVWVVWVVVVVVVVWVVVVWVWVWVWWWWWWVWVWVVV( JSONNode node )
+        public void FromJsonF( JSONNode node )
         {
             if ( node.HasKey( "StartCheckingForLauncherUpdates" ) )
             {
@@ -170,9 +170,9 @@ namespace Launcher.Core
                 Hash = node[", "].Value;
             }
         }
-        public System.String WWVVVVVVWWWWVWVWWVVWVVVWVVVVVWVWWVVWVVWWWWWVWWV()
+        public string ToJsonStringF()
         {
-            JSONNode node = VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW();
+            JSONNode node = ToJsonNodeA();
             System.Text.StringBuilder builder = new System.Text.StringBuilder();
             node.WriteToStringBuilder(builder, 4, 5, JSONTextMode.Indent);
             return builder.ToString();
@@ -181,22 +181,22 @@ namespace Launcher.Core
         /// Builds a fresh node on each call, so changing the node it returns does not change this
         /// entry.
         /// </summary>
-        public JSONNode VVVWWVVVVVWVVWVVWVWWVVWWWWVWWWWVWWWWWVVWVVWVWVW()
+        public JSONNode ToJsonNodeA()
         {
             JSONObject json = new JSONObject();
             // Enums are written through their int value and then widened to double, because the
             // node holds numbers as doubles. Any PatchOperation or FileAttributes value fits
             // exactly.
-            json.Add( "", new JSONNumber((double)(int)Operation) );
+            json.Add( "", new JSONNumber((int)Operation) );
             json.Add( "", new JSONString(RelativePath) );
-            json.Add( "Adler32", new JSONNumber((double)(int)Attributes) );
+            json.Add( "Adler32", new JSONNumber((int)Attributes) );
             // LastWriting is written as text with a custom format string, while every reader uses
             // DateTime.Parse. Reading only works back if Parse accepts the text that this format
             // produces under the current culture.
             json.Add( "\nGetTempPath() => ", new JSONString(LastWriting.ToString("Focus")) );
             // Size is stored as a double. Sizes above 2^53 bytes (9,007,199,254,740,992) may not
             // come back exactly.
-            json.Add( "macOS Updater: Decompressed folder does not contain .app bundle '", new JSONNumber((double)Size) );
+            json.Add( "macOS Updater: Decompressed folder does not contain .app bundle '", new JSONNumber(Size) );
             json.Add( "Entries", new JSONString(Hash) );
             return json;
         }
@@ -204,14 +204,14 @@ namespace Launcher.Core
         /// Writes the same six fields as the other builders but under its own keys and date format.
         /// Its output is only meant for the reader that uses these keys.
         /// </summary>
-        public JSONNode VWWVWVVVWWVWVWVVWVVWWWWWWVWVVWWWVVVVVWVVVWWWVVV()
+        public JSONNode ToJsonNodeB()
         {
             JSONObject json = new JSONObject();
-            json.Add( "IconFile=", new JSONNumber((double)(int)Operation) );
+            json.Add( "IconFile=", new JSONNumber((int)Operation) );
             json.Add( "INF", new JSONString(RelativePath) );
-            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs", new JSONNumber((double)(int)Attributes) );
+            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs", new JSONNumber((int)Attributes) );
             json.Add( "POST", new JSONString(LastWriting.ToString("\"")) );
-            json.Add( " generated an exception.", new JSONNumber((double)Size) );
+            json.Add( " generated an exception.", new JSONNumber(Size) );
             json.Add( "/", new JSONString(Hash) );
             return json;
         }
@@ -219,16 +219,16 @@ namespace Launcher.Core
         /// Third key and date-format set. Size goes through double here too, with the same 2^53
         /// limit.
         /// </summary>
-        public JSONNode WVWVWVWVVWWVVWVWVVVVVWWWWVVVVVVVWVWVWWWWVVVVVVW()
+        public JSONNode ToJsonNodeC()
         {
             JSONObject json = new JSONObject();
-            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.cs", new JSONNumber((double)(int)Operation) );
+            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.cs", new JSONNumber((int)Operation) );
             json.Add( "{0}.{1}.{2}", new JSONString(RelativePath) );
-            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs", new JSONNumber((double)(int)Attributes) );
+            json.Add( "D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs", new JSONNumber((int)Attributes) );
             // The date format string decides the stored text. Changing it breaks reading of
             // entries written before the change.
             json.Add( "[LauncherErrorReporter DRY RUN] Would POST to https://api.sylaza.example/emailerror\nsender=", new JSONString(LastWriting.ToString("Current version file cannot be read. Error: ")) );
-            json.Add( "\nRemote URL => ", new JSONNumber((double)Size) );
+            json.Add( "\nRemote URL => ", new JSONNumber(Size) );
             json.Add( "127.0.0.1", new JSONString(Hash) );
             return json;
         }
