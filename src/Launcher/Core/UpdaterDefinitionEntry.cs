@@ -20,11 +20,11 @@ namespace Launcher.Core
         
         #region Public Methods
 
-        public string ToNetwork()
+        public string ToJsonStringG()
         {
-            // The network form reuses the repair-file tree, so any key or field change in
-            // ToRepairFile also changes what ToNetwork sends.
-            JSONNode root = ToRepairFile();
+            // This string reuses the ToJsonNodeK tree, so any key or field change in
+            // ToJsonNodeK also changes what ToJsonStringG returns.
+            JSONNode root = ToJsonNodeK();
             StringBuilder sb = new StringBuilder();
             root.WriteToStringBuilder(sb, 0, 1, JSONTextMode.Compact);
             return sb.ToString();
@@ -34,7 +34,7 @@ namespace Launcher.Core
         /// Each field is assigned only when its key is found, so missing keys leave the current
         /// value in place. Reuse a fresh entry, or stale fields from an earlier read can survive.
         /// </summary>
-        public void FromNetwork(JSONNode root)
+        public void FromJsonG(JSONNode root)
         {
             if (root.HasKey(".url"))
             {
@@ -69,10 +69,10 @@ namespace Launcher.Core
         }
 
         /// <summary>
-        /// The key order here fixes the order of nodes in the output. Keep it in step with FromXML
-        /// so a round trip restores every field.
+        /// The key order here fixes the order of nodes in the output. Keep it in step with
+        /// FromJsonH so a round trip restores every field.
         /// </summary>
-        public JSONNode ToXML()
+        public JSONNode ToJsonNodeH()
         {
             JSONObject root = new JSONObject();
             // Enums and Size are widened to double because JSONNumber holds a double. Attribute
@@ -80,14 +80,14 @@ namespace Launcher.Core
             root.Add("\n", new JSONNumber((double)Operation));
             root.Add("Update context points to ", new JSONString(RelativePath));
             root.Add("Download Failed", new JSONNumber((double)Attributes));
-            // The date text must parse back with DateTime.Parse in FromXML. Changing its format on
-            // one side only breaks reading.
+            // The date text must parse back with DateTime.Parse in FromJsonH. Changing its format
+            // on one side only breaks reading.
             root.Add("launcher_restart.bat", new JSONString(LastWriting.ToString("To")));
-            root.Add("Attributes", new JSONNumber((double)Size));
+            root.Add("Attributes", new JSONNumber(Size));
             root.Add("ProcessJob", new JSONString(Hash));
             return root;
         }
-        public void FromXML(JSONNode root)
+        public void FromJsonH(JSONNode root)
         {
             if (root.HasKey("chmod"))
             {
@@ -119,7 +119,7 @@ namespace Launcher.Core
         /// This reads the same six fields as the other readers but under its own keys. A tree
         /// written by another To method may match none of them, in which case nothing is assigned.
         /// </summary>
-        public void FromCSV(JSONNode root)
+        public void FromJsonI(JSONNode root)
         {
             if (root.HasKey(""))
             {
@@ -148,10 +148,10 @@ namespace Launcher.Core
         }  
         
         /// <summary>
-        /// This is the read side for ToFile. Both must use the same keys, or a saved index entry
-        /// reloads with default fields.
+        /// This is the read side for ToJsonNodeJ. Both must use the same keys, or a saved index
+        /// entry reloads with default fields.
         /// </summary>
-        public void FromFile(JSONNode root)
+        public void FromJsonJ(JSONNode root)
         {
             if (root.HasKey("TotalSize"))
             {
@@ -180,64 +180,64 @@ namespace Launcher.Core
         }
 
         /// <summary>
-        /// The string is built from the repair-file tree, not from ToFile, so FromFile may not find
-        /// its keys in this text.
+        /// The string is built from the ToJsonNodeK tree, not from ToJsonNodeJ, so FromJsonJ may
+        /// not find its keys in this text.
         /// </summary>
-        public string ToFileString()
+        public string ToJsonStringJ()
         {
-            JSONNode file = ToRepairFile();
+            JSONNode root = ToJsonNodeK();
             StringBuilder sb = new StringBuilder();
             // The indent and format arguments change only the text layout, not which fields are
             // written.
-            file.WriteToStringBuilder(sb, 2, 0, JSONTextMode.Compact);
+            root.WriteToStringBuilder(sb, 2, 0, JSONTextMode.Compact);
             return sb.ToString();
         }
         /// <summary>
         /// Fields are written in the same order as the readers assign them: operation, path,
         /// attributes, time, size, hash.
         /// </summary>
-        public JSONNode ToFile()
+        public JSONNode ToJsonNodeJ()
         {
-            JSONObject file = new JSONObject();
-            file.Add("ValidateLocalFiles", new JSONNumber((double)Operation));
-            file.Add("100%", new JSONString(RelativePath));
-            file.Add("-", new JSONNumber((double)Attributes));
-            file.Add("Operation", new JSONString(LastWriting.ToString("From")));
-            file.Add("DownloadPatch", new JSONNumber((double)Size));
-            file.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs", new JSONString(Hash));
-            return file;
+            JSONObject root = new JSONObject();
+            root.Add("ValidateLocalFiles", new JSONNumber((double)Operation));
+            root.Add("100%", new JSONString(RelativePath));
+            root.Add("-", new JSONNumber((double)Attributes));
+            root.Add("Operation", new JSONString(LastWriting.ToString("From")));
+            root.Add("DownloadPatch", new JSONNumber(Size));
+            root.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs", new JSONString(Hash));
+            return root;
         }
         
-        public string ToRepairFileString()
+        public string ToJsonStringK()
         {
-            JSONNode file = ToRepairFile();
+            JSONNode root = ToJsonNodeK();
             StringBuilder sb = new StringBuilder();
-            file.WriteToStringBuilder(sb, 5, 0, JSONTextMode.Indent);
+            root.WriteToStringBuilder(sb, 5, 0, JSONTextMode.Indent);
             return sb.ToString();
         }
         /// <summary>
-        /// This tree is the shared source for both ToNetwork and ToFileString, so its keys are part
-        /// of two formats at once.
+        /// This tree is the shared source for both ToJsonStringG and ToJsonStringJ, so its keys are
+        /// part of two formats at once.
         /// </summary>
-        public JSONNode ToRepairFile()
+        public JSONNode ToJsonNodeK()
         {
-            JSONObject file = new JSONObject();
-            file.Add("Hash", new JSONNumber((double)Operation));
-            file.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Repairer.cs", new JSONString(RelativePath));
-            file.Add("0B/0B", new JSONNumber((double)Attributes));
+            JSONObject root = new JSONObject();
+            root.Add("Hash", new JSONNumber((double)Operation));
+            root.Add("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Repairer.cs", new JSONString(RelativePath));
+            root.Add("0B/0B", new JSONNumber((double)Attributes));
             // The time is written as text, not as ticks. Precision finer than the format keeps is
             // dropped, so repair comparisons of LastWriting should allow for that.
-            file.Add("System Memory: ", new JSONString(LastWriting.ToString("LastWriting")));
-            file.Add("Update context points to ", new JSONNumber((double)Size));
-            file.Add("Context is set to dirty: updater restart required. The files ", new JSONString(Hash));
-            return file;
+            root.Add("System Memory: ", new JSONString(LastWriting.ToString("LastWriting")));
+            root.Add("Update context points to ", new JSONNumber(Size));
+            root.Add("Context is set to dirty: updater restart required. The files ", new JSONString(Hash));
+            return root;
         }
 
         /// <summary>
         /// Fields absent from the tree keep their previous values. A partial record therefore
         /// merges into the entry instead of replacing it.
         /// </summary>
-        public void FromRepairFile(JSONNode root)
+        public void FromJsonK(JSONNode root)
         {
             if (root.HasKey("UpdaterSafeMode"))
             {
