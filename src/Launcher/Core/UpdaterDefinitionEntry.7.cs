@@ -99,24 +99,24 @@ namespace Launcher.Core
         /// <summary>
         /// Builds a JSON node and renders it as single-line compact text.
         /// </summary>
-        public string ToCsv()
+        public string ToEntryJsonString()
         {
-            var toCsv = ToEntryJson();
+            var node = ToEntryJson();
             StringBuilder sb = new StringBuilder();
             
             // In compact mode the indent arguments do not add line breaks, so the output stays on
             // one line.
-            toCsv.WriteToStringBuilder(sb, 8, 6, JSONTextMode.Compact);
+            node.WriteToStringBuilder(sb, 8, 6, JSONTextMode.Compact);
             
             return sb.ToString();
         }
         
-        public string ToCsvPatch()
+        public string ToPatchJsonString()
         {
-            var toCsv = ToPatchJson();
+            var node = ToPatchJson();
             StringBuilder sb = new StringBuilder();
             
-            toCsv.WriteToStringBuilder(sb, 8, 5, JSONTextMode.Compact);
+            node.WriteToStringBuilder(sb, 8, 5, JSONTextMode.Compact);
             
             return sb.ToString();
         }
@@ -127,21 +127,21 @@ namespace Launcher.Core
         /// </summary>
         public string ToString()
         {
-            var toCsv = ToJson();
+            var node = ToJson();
             StringBuilder sb = new StringBuilder();
             
-            toCsv.WriteToStringBuilder(sb, 4, 4, JSONTextMode.Compact);
+            node.WriteToStringBuilder(sb, 4, 4, JSONTextMode.Compact);
             
             return sb.ToString();
         }
         
         public string ToStringPatch()
         {
-            var toCsv = Clone();
+            var node = ToEntryJsonB();
             StringBuilder sb = new StringBuilder();
             
             // This is the only writer that uses indented mode, so its output spans several lines.
-            toCsv.WriteToStringBuilder(sb, 4, 7, JSONTextMode.Indent);
+            node.WriteToStringBuilder(sb, 4, 7, JSONTextMode.Indent);
             
             return sb.ToString();
         }
@@ -150,24 +150,24 @@ namespace Launcher.Core
         /// Builds a new JSON object from the current field values. Later changes to the entry do
         /// not alter the returned node.
         /// </summary>
-        public JSONNode Clone()
+        public JSONNode ToEntryJsonB()
         {
-            JSONObject clonedJson = new JSONObject();
+            JSONObject json = new JSONObject();
             
-            clonedJson.Add("D:\\Projects\\SyviVio\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.IDownloader.cs", new JSONNumber((int) Operation));
-            clonedJson.Add("", new JSONString(RelativePath));
-            clonedJson.Add("desktop.ini", new JSONNumber((int) Attributes));
-            clonedJson.Add("Attributes", new JSONString(LastWriting.ToString("===> [")));
-            clonedJson.Add("{0}:{1}", new JSONNumber(Size));
-            clonedJson.Add("] process COMPLETED! <===", new JSONString(Hash));
-            return clonedJson;
+            json.Add("D:\\Projects\\SyviVio\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.IDownloader.cs", new JSONNumber((int) Operation));
+            json.Add("", new JSONString(RelativePath));
+            json.Add("desktop.ini", new JSONNumber((int) Attributes));
+            json.Add("Attributes", new JSONString(LastWriting.ToString("===> [")));
+            json.Add("{0}:{1}", new JSONNumber(Size));
+            json.Add("] process COMPLETED! <===", new JSONString(Hash));
+            return json;
         }
 
         /// <summary>
         /// Uses the same per-key pattern as InitializeFromJson: each field changes only when its
         /// key is present.
         /// </summary>
-        public void HandleDecompressedSafeModeArchive(JSONNode obj)
+        public void InitializeFromJsonB(JSONNode obj)
         {
             if (obj.HasKey("Initialize"))
             {
@@ -200,7 +200,7 @@ namespace Launcher.Core
         /// <summary>
         /// Uses the same per-key pattern. An absent key keeps the previous value of its field.
         /// </summary>
-        public void HandleDecompressedAndPatchedDyldExecutable(JSONNode obj)
+        public void InitializeFromJsonC(JSONNode obj)
         {
             if (obj.HasKey("D:\\Projects\\SyviVio\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\Repairer.cs"))
             {
