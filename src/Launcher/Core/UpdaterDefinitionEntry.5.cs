@@ -12,38 +12,38 @@ namespace Launcher.Core
 		/// Only keys that are present are applied, so a partial node updates just those properties
 		/// and leaves the rest as they were.
 		/// </summary>
-		public void ReadJson(JSONNode verificationJsonEntry)
+		public void ReadJson(JSONNode updaterDefinitionJsonEntry)
 		{
-			if (verificationJsonEntry.HasKey("Operation"))
+			if (updaterDefinitionJsonEntry.HasKey("Operation"))
 			{
 				// The cast does not check the number against the defined PatchOperation values, so
 				// an unknown number is stored as is.
-				Operation = (PatchOperation)verificationJsonEntry["Operation"].AsLong;
+				Operation = (PatchOperation)updaterDefinitionJsonEntry["Operation"].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("RelativePath"))
+			if (updaterDefinitionJsonEntry.HasKey("RelativePath"))
 			{
-				RelativePath = verificationJsonEntry["RelativePath"].Value;
+				RelativePath = updaterDefinitionJsonEntry["RelativePath"].Value;
 			}
-			if (verificationJsonEntry.HasKey("Attributes"))
+			if (updaterDefinitionJsonEntry.HasKey("Attributes"))
 			{
 				// The FileAttributes flags arrive as one combined number, and any bit pattern is
 				// accepted without checks.
-				Attributes = (FileAttributes)verificationJsonEntry["Attributes"].AsLong;
+				Attributes = (FileAttributes)updaterDefinitionJsonEntry["Attributes"].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("LastWriting"))
+			if (updaterDefinitionJsonEntry.HasKey("LastWriting"))
 			{
 				// DateTime.Parse reads the "u" text with the invariant calendar and throws on text it
 				// cannot read. The throw stops the method here, so Size and Hash are then left unread.
-				LastWriting = DateTime.Parse(verificationJsonEntry["LastWriting"].Value, CultureInfo.InvariantCulture);
+				LastWriting = DateTime.Parse(updaterDefinitionJsonEntry["LastWriting"].Value, CultureInfo.InvariantCulture);
 			}
-			if (verificationJsonEntry.HasKey("Size"))
+			if (updaterDefinitionJsonEntry.HasKey("Size"))
 			{
 				// Size is read as a long, so files larger than int range keep their full value.
-				Size = verificationJsonEntry["Size"].AsLong;
+				Size = updaterDefinitionJsonEntry["Size"].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("Hash"))
+			if (updaterDefinitionJsonEntry.HasKey("Hash"))
 			{
-				Hash = verificationJsonEntry["Hash"].Value;
+				Hash = updaterDefinitionJsonEntry["Hash"].Value;
 			}
 		}
 
@@ -142,31 +142,31 @@ namespace Launcher.Core
 		/// <summary>
 		/// Same pattern as the other readers: a missing checked key leaves that property unchanged.
 		/// </summary>
-		public void ReadJsonVariant2(JSONNode verificationJsonEntry)
+		public void ReadJsonVariant2(JSONNode updaterDefinitionJsonEntry)
 		{
-			if (verificationJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\LauncherBase.cs"))
+			if (updaterDefinitionJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\LauncherBase.cs"))
 			{
-				Operation = (PatchOperation)verificationJsonEntry["/"].AsLong;
+				Operation = (PatchOperation)updaterDefinitionJsonEntry["/"].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("CleanAfterSafeModeUpdate"))
+			if (updaterDefinitionJsonEntry.HasKey("CleanAfterSafeModeUpdate"))
 			{
-				RelativePath = verificationJsonEntry["From"].Value;
+				RelativePath = updaterDefinitionJsonEntry["From"].Value;
 			}
-			if (verificationJsonEntry.HasKey("Found running "))
+			if (updaterDefinitionJsonEntry.HasKey("Found running "))
 			{
-				Attributes = (FileAttributes)verificationJsonEntry["[{0}] with expected attributes of [{1}]. Found [{2}]"].AsLong;
+				Attributes = (FileAttributes)updaterDefinitionJsonEntry["[{0}] with expected attributes of [{1}]. Found [{2}]"].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs"))
+			if (updaterDefinitionJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\PatcherUpdater.cs"))
 			{
-				LastWriting = DateTime.Parse(verificationJsonEntry["Update process failed due to a download error"].Value);
+				LastWriting = DateTime.Parse(updaterDefinitionJsonEntry["Update process failed due to a download error"].Value);
 			}
-			if (verificationJsonEntry.HasKey("*"))
+			if (updaterDefinitionJsonEntry.HasKey("*"))
 			{
-				Size = verificationJsonEntry["https://api.sylaza.example/emailerror"].AsLong;
+				Size = updaterDefinitionJsonEntry["https://api.sylaza.example/emailerror"].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.IDownloader.cs"))
+			if (updaterDefinitionJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\IO\\Advanced\\Chunked\\ChunkedDownloader.IDownloader.cs"))
 			{
-				Hash = verificationJsonEntry["*"].Value;
+				Hash = updaterDefinitionJsonEntry["*"].Value;
 			}
 		}
 
@@ -185,31 +185,31 @@ namespace Launcher.Core
 		/// A missing checked key leaves that property unchanged. A present key only triggers the
 		/// read of the key named on the next line.
 		/// </summary>
-		public void ReadJsonVariant3(JSONNode verificationJsonEntry)
+		public void ReadJsonVariant3(JSONNode updaterDefinitionJsonEntry)
 		{
-			if (verificationJsonEntry.HasKey("Cleaning up old files for "))
+			if (updaterDefinitionJsonEntry.HasKey("Cleaning up old files for "))
 			{
-				Operation = (PatchOperation)verificationJsonEntry["Deleting old file: "].AsLong;
+				Operation = (PatchOperation)updaterDefinitionJsonEntry["Deleting old file: "].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"))
+			if (updaterDefinitionJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"))
 			{
-				RelativePath = verificationJsonEntry["UpdateRestartNeeded"].Value;
+				RelativePath = updaterDefinitionJsonEntry["UpdateRestartNeeded"].Value;
 			}
-			if (verificationJsonEntry.HasKey("ERR"))
+			if (updaterDefinitionJsonEntry.HasKey("ERR"))
 			{
-				Attributes = (FileAttributes)verificationJsonEntry["debug_report_pregame.txt"].AsLong;
+				Attributes = (FileAttributes)updaterDefinitionJsonEntry["debug_report_pregame.txt"].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("\\r"))
+			if (updaterDefinitionJsonEntry.HasKey("\\r"))
 			{
-				LastWriting = DateTime.Parse(verificationJsonEntry[".bak"].Value);
+				LastWriting = DateTime.Parse(updaterDefinitionJsonEntry[".bak"].Value);
 			}
-			if (verificationJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"))
+			if (updaterDefinitionJsonEntry.HasKey("D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\Core\\UpdatingContext.cs"))
 			{
-				Size = verificationJsonEntry["Downloading file: "].AsLong;
+				Size = updaterDefinitionJsonEntry["Downloading file: "].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("RelativePath"))
+			if (updaterDefinitionJsonEntry.HasKey("RelativePath"))
 			{
-				Hash = verificationJsonEntry["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs"].Value;
+				Hash = updaterDefinitionJsonEntry["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\BackgroundLauncherUpdater.cs"].Value;
 			}
 		}
 
@@ -217,31 +217,31 @@ namespace Launcher.Core
 		/// DateTime.Parse in this reader throws on bad text, which skips the Size and Hash steps
 		/// after it.
 		/// </summary>
-		public void ReadJsonVariant4(JSONNode verificationJsonEntry)
+		public void ReadJsonVariant4(JSONNode updaterDefinitionJsonEntry)
 		{
-			if (verificationJsonEntry.HasKey("[{0}] with expected size of [{1}]. Found [{2}]"))
+			if (updaterDefinitionJsonEntry.HasKey("[{0}] with expected size of [{1}]. Found [{2}]"))
 			{
-				Operation = (PatchOperation)verificationJsonEntry["Unknown read error"].AsLong;
+				Operation = (PatchOperation)updaterDefinitionJsonEntry["Unknown read error"].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("Attributes"))
+			if (updaterDefinitionJsonEntry.HasKey("Attributes"))
 			{
-				RelativePath = verificationJsonEntry["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\LauncherBase.cs"].Value;
+				RelativePath = updaterDefinitionJsonEntry["D:\\Projects\\GalsaRixVirtual\\BravoZo2\\Launcher\\Assets\\CalviTor\\Patch\\Launcher\\Scripts\\LauncherBase.cs"].Value;
 			}
-			if (verificationJsonEntry.HasKey("Cannot download the updater safe mode INDEX. Falling back on normal self-update process."))
+			if (updaterDefinitionJsonEntry.HasKey("Cannot download the updater safe mode INDEX. Falling back on normal self-update process."))
 			{
-				Attributes = (FileAttributes)verificationJsonEntry["The available disk space is -1, which is an invalid value. Probably this feature is not supported by your OS. Proceeding anyway..."].AsLong;
+				Attributes = (FileAttributes)updaterDefinitionJsonEntry["The available disk space is -1, which is an invalid value. Probably this feature is not supported by your OS. Proceeding anyway..."].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("Cannot create the request: the RemoteUrl ("))
+			if (updaterDefinitionJsonEntry.HasKey("Cannot create the request: the RemoteUrl ("))
 			{
-				LastWriting = DateTime.Parse(verificationJsonEntry["\\\" \" with prompt \""].Value);
+				LastWriting = DateTime.Parse(updaterDefinitionJsonEntry["\\\" \" with prompt \""].Value);
 			}
-			if (verificationJsonEntry.HasKey("'\r\n\r\n            log() {\r\n                echo \"$(date): $1\" >> \"$LOG_PATH\"\r\n            }\r\n\r\n            log \"Starting launcher update helper script...\"\r\n\r\n            log \"Waiting for original app to quit...\"\r\n            attempts=0\r\n            while lsof -Fn \"$OLD_APP_PATH\" | grep -q \"$APP_NAME\"; do\r\n                sleep 1\r\n                ((attempts++))\r\n                if [ \"$attempts\" -ge 10 ]; then\r\n                    log \"ERROR: Timed out waiting for original app to quit.\"\r\n                    exit 1\r\n                fi\r\n            done\r\n            log \"Original app has quit.\"\r\n\r\n            log \"Moving old application to ${TRASHED_APP}\"\r\n            if ! mv \"$OLD_APP_PATH\" \"$TRASHED_APP\"; then\r\n                log \"ERROR: Failed to move old application to trash. Aborting.\"\r\n                exit 1\r\n            fi\r\n\r\n            # Use osascript to move the new app and relaunch.\r\n            log \"Requesting administrator privileges to move new application.\"\r\n            osascript -e 'do shell script \"mv \\\""))
+			if (updaterDefinitionJsonEntry.HasKey("'\r\n\r\n            log() {\r\n                echo \"$(date): $1\" >> \"$LOG_PATH\"\r\n            }\r\n\r\n            log \"Starting launcher update helper script...\"\r\n\r\n            log \"Waiting for original app to quit...\"\r\n            attempts=0\r\n            while lsof -Fn \"$OLD_APP_PATH\" | grep -q \"$APP_NAME\"; do\r\n                sleep 1\r\n                ((attempts++))\r\n                if [ \"$attempts\" -ge 10 ]; then\r\n                    log \"ERROR: Timed out waiting for original app to quit.\"\r\n                    exit 1\r\n                fi\r\n            done\r\n            log \"Original app has quit.\"\r\n\r\n            log \"Moving old application to ${TRASHED_APP}\"\r\n            if ! mv \"$OLD_APP_PATH\" \"$TRASHED_APP\"; then\r\n                log \"ERROR: Failed to move old application to trash. Aborting.\"\r\n                exit 1\r\n            fi\r\n\r\n            # Use osascript to move the new app and relaunch.\r\n            log \"Requesting administrator privileges to move new application.\"\r\n            osascript -e 'do shell script \"mv \\\""))
 			{
-				Size = verificationJsonEntry["Re-downloading invalid files - attempt {0}"].AsLong;
+				Size = updaterDefinitionJsonEntry["Re-downloading invalid files - attempt {0}"].AsLong;
 			}
-			if (verificationJsonEntry.HasKey("Remote URL => "))
+			if (updaterDefinitionJsonEntry.HasKey("Remote URL => "))
 			{
-				Hash = verificationJsonEntry["Cannot retrieve local version: "].Value;
+				Hash = updaterDefinitionJsonEntry["Cannot retrieve local version: "].Value;
 			}
 		}
 
