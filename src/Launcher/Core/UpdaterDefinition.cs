@@ -62,9 +62,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -97,8 +96,7 @@ namespace Launcher.Core
             // the position of each entry survives a round trip.
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             obj.Add("Entries", arr);
             return obj;
@@ -134,9 +132,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -153,8 +150,7 @@ namespace Launcher.Core
             var arr = new JSONArray();
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             // Each To-method writes the array under its own key, and only a FromJSON method that
             // reads that same key can load the result.
@@ -177,8 +173,7 @@ namespace Launcher.Core
             var arr = new JSONArray();
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             obj.Add("Adler32", arr);
             return obj;
@@ -191,8 +186,7 @@ namespace Launcher.Core
             var arr = new JSONArray();
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             obj.Add("Hash", arr);
             return obj;
@@ -205,8 +199,7 @@ namespace Launcher.Core
             var arr = new JSONArray();
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             obj.Add("00", arr);
             return obj;
@@ -231,8 +224,7 @@ namespace Launcher.Core
             var arr = new JSONArray();
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             obj.Add("IconFile=", arr);
             return obj;
@@ -266,9 +258,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -308,9 +299,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -384,9 +374,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -424,8 +413,7 @@ namespace Launcher.Core
             var arr = new JSONArray();
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             obj.Add("Attributes", arr);
             return obj;
@@ -468,11 +456,10 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
                     // Each entry parses its own node. One that lacks fields is still stored, so
                     // the array length always matches the JSON list length.
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -489,8 +476,7 @@ namespace Launcher.Core
             var arr = new JSONArray();
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             obj.Add("\nGetRemotePatchesIndexUrl() => ", arr);
             return obj;
@@ -503,8 +489,7 @@ namespace Launcher.Core
             var arr = new JSONArray();
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             obj.Add("\"", arr);
             return obj;
@@ -534,9 +519,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -570,9 +554,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -634,9 +617,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -653,8 +635,7 @@ namespace Launcher.Core
             var arr = new JSONArray();
             for (int i = 0; i < Entries.Length; i++)
             {
-                var entry = Entries[i];
-                arr.Add(entry.ToJSONObject());
+                arr.Add(Entries[i].ToJSONObject());
             }
             obj.Add("LastWriting", arr);
             return obj;
@@ -684,9 +665,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
@@ -732,9 +712,8 @@ namespace Launcher.Core
                 this.Entries = new UpdaterDefinitionEntry[list.Count];
                 for (int i = 0; i < list.Count; i++)
                 {
-                    var jsonEntry = list[i];
                     var entry = new UpdaterDefinitionEntry();
-                    entry.ReadJson(jsonEntry);
+                    entry.ReadJson(list[i]);
                     this.Entries[i] = entry;
                 }
             }
